@@ -1,0 +1,15 @@
+namespace MelneBex.PELTERIA.Controllers
+{
+    public enum ActionType : int {LoggingOn, RetrieveGroups, RetrieveNoteHistories, RetrieveUsers,
+                                  LoginFailed, CustomFieldCreationFailed, RetrieveActivities, RetrieveOpportunities};
+
+    public class DbCacheInfo
+    {
+        public string DatabaseName;
+        public ActionType ActionType;
+
+        public DbCacheInfo()
+        {
+        }
+    }
+}

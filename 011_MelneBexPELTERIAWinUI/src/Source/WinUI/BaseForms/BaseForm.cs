@@ -1,0 +1,28 @@
+using System.Windows.Forms;
+using MelneBex.PELTERIA.Controllers;
+using MelneBex.CommandManagement;
+using QuickActionsGrid = MelneBex.ControlLib.QuickActionsGrid;
+
+namespace MelneBex.PELTERIA.WinUI.BaseForms
+{
+    public class BaseForm : System.Windows.Forms.Form
+    {
+        /// <summary><persistentProperty/></summary>
+        public MelneBex.CommandManagement.Manager cmdMgr;
+
+        #region Command event handlers
+        protected virtual void OnCommandNew(Command cmd) { }
+        protected virtual void OnCommandOpen(Command cmd) { }
+        protected virtual void OnCommandSave(Command cmd) { }
+        
+        protected virtual void UpdateCommandOpen(Command cmd)
+        {
+        }
+
+        protected virtual void UpdateCommandSave(Command cmd)
+        {
+        }
+
+        #endregion
+    }
+}

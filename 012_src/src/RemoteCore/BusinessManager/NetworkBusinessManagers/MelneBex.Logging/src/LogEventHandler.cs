@@ -1,0 +1,4 @@
+namespace MelneBex.Logging
+{
+	public delegate void LogEventHandler(object sender, LogEventArgs e);	
+}
