@@ -1,0 +1,8 @@
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+namespace Act.Framework.Fields
+{
+    public enum FieldDataType
+    {
+        Character, Memo, Number, Decimal, Currency, Date, DateTime, YesNo, Phone, Email, URL, User, Guid
+    }
+}

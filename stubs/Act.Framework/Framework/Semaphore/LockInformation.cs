@@ -1,0 +1,18 @@
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+namespace Act.Framework.Semaphore
+{
+    /// <summary>Who locked a database, from which host, and why.</summary>
+    public class LockInformation
+    {
+        public LockInformation(string host, string userName, string lockReason)
+        {
+            Host = host;
+            UserName = userName;
+            LockReason = lockReason;
+        }
+
+        public string Host { get; private set; }
+        public string UserName { get; private set; }
+        public string LockReason { get; private set; }
+    }
+}
