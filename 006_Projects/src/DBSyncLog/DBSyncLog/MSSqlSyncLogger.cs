@@ -7,6 +7,7 @@ using MelneBex.Logging;
 
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
+using Resources = MelneBex.PELTERIA.Shared.Resources;
 
 namespace MelneBex.PELTERIA.DBSyncLog
 {

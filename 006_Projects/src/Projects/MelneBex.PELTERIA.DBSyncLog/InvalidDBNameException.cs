@@ -1,4 +1,5 @@
 using MelneBex.PELTERIA.Shared;
+using Resources = MelneBex.PELTERIA.Shared.Resources;
 using System;
 
 namespace MelneBex.PELTERIA.DBSyncLog

@@ -101,6 +101,15 @@ namespace MelneBex.PELTERIA.DomainModel
 		}//secondaryContacts
 
 		[JsonIgnore]
+		public PELTERIAActivity[] ActivityList { get { return m_activityList; } set { m_activityList = value; } }
+		[JsonIgnore]
+		public PELTERIANoteHistory[] NHistoryList { get { return m_NHistoryList; } set { m_NHistoryList = value; } }
+		[JsonIgnore]
+		public PELTERIAOpportunity[] OpportunityList { get { return m_opportunityList; } set { m_opportunityList = value; } }
+		[JsonIgnore]
+		public PELTERIASecondaryContact[] SecondaryContactsList { get { return m_secondaryContactsList; } set { m_secondaryContactsList = value; } }
+
+		[JsonIgnore]
 		public bool IsCreatedByPELTERIA
 		{
 			get
