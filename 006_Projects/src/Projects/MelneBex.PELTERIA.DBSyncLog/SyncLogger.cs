@@ -13,17 +13,6 @@ namespace MelneBex.PELTERIA.DBSyncLog
     /// </summary>
     public abstract class SyncLogger : IDisposable
     {
-        /// <summary>
-        /// Entities gathered by the Add...ToHashtable methods while sending all data, keyed by their GUID:
-        /// activity GUID -> Hashtable(contact GUID -> is cleared), note/history, opportunity and
-        /// secondary contact GUID -> contact GUID, opportunity product GUID -> PELTERIATempOppProduct.
-        /// </summary>
-        protected Hashtable htActivities = new Hashtable();
-        protected Hashtable htNH = new Hashtable();
-        protected Hashtable htOpportunities = new Hashtable();
-        protected Hashtable htOpportunityProducts = new Hashtable();
-        protected Hashtable htSecondaryContacts = new Hashtable();
-
         public abstract void Connect();
         public abstract void Disconnect();
         protected abstract string createConnectionString(string databaseName);

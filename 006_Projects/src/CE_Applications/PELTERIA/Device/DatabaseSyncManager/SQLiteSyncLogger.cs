@@ -178,7 +178,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
                     cmd.Prepare();
                     cmd.Parameters.Add(new SQLiteParameter("@dbid", dbKey));
                     cmd.Parameters.Add(new SQLiteParameter("@userGUID", userGUID));
-                    cmd.Parameters.Add(new SQLiteParameter("@hhcusername", pelteriaUserName));
+                    cmd.Parameters.Add(new SQLiteParameter("@pelteriaUserName", pelteriaUserName));
                     log.Debug("InsertUserGUID: " + sql);
                     cmd.ExecuteNonQuery();
                 }
@@ -271,7 +271,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
                                            "@isCleared" + ");";
 
                                     cmd.Parameters.Add(new SQLiteParameter("@cid", usersID));
-                                    cmd.Parameters.Add(new SQLiteParameter("@activityguid", enumAId.Key.ToString()));
+                                    cmd.Parameters.Add(new SQLiteParameter("@activityGUID", enumAId.Key.ToString()));
                                     cmd.Parameters.Add(new SQLiteParameter("@isCleared", iscleared));
 
                                     cmd.ExecuteNonQuery();
@@ -368,7 +368,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
                                            "@isCleared" + ");";
 
                                     cmd.Parameters.Add(new SQLiteParameter("@cid", usersID));
-                                    cmd.Parameters.Add(new SQLiteParameter("@activityguid", enumAId.Key.ToString()));
+                                    cmd.Parameters.Add(new SQLiteParameter("@activityGUID", enumAId.Key.ToString()));
                                     cmd.Parameters.Add(new SQLiteParameter("@isCleared", iscleared));
 
                                     cmd.ExecuteNonQuery();
@@ -751,7 +751,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
                 using (SQLiteCommand cmd = new SQLiteCommand(conn))
                 {
                     cmd.CommandText = sqlActivity;
-                    cmd.Parameters.Add(new SQLiteParameter("@cid", contactKey));
+                    cmd.Parameters.Add(new SQLiteParameter("@cID", contactKey));
                     cmd.Parameters.Add(new SQLiteParameter("@activityGUID", activityGUID));
 
                     cmd.ExecuteNonQuery();
@@ -1236,8 +1236,8 @@ namespace MelneBex.PELTERIA.DBSyncLog
                     // delete all opportunity products
 
                     sqlCommandText = "DELETE FROM OpportunityProducts " +
-                                                          "WHERE OpportunityProducts.opid IN " +
-                                                          "(SELECT OPID" +
+                                                          "WHERE OpportunityProducts.soid IN " +
+                                                          "(SELECT SOID" +
                                                           " FROM SalesOpportunities" +
                                                           " INNER JOIN Contacts ON SalesOpportunities.cid = Contacts.cid" +
                                                           " INNER JOIN Users ON Contacts.uid = Users.uid" +
