@@ -1599,6 +1599,15 @@ namespace MelneBex.PELTERIA.WinUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Android.
+        /// </summary>
+        internal static string text_android {
+            get {
+                return ResourceManager.GetString("text.android", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Android Basic.
         /// </summary>
         internal static string text_android_basic {
@@ -1644,6 +1653,15 @@ namespace MelneBex.PELTERIA.WinUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to BlackBerry QNX.
+        /// </summary>
+        internal static string text_bb_qnx {
+            get {
+                return ResourceManager.GetString("text.bb.qnx", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Database Name.
         /// </summary>
         internal static string text_dbname {
@@ -1676,6 +1694,15 @@ namespace MelneBex.PELTERIA.WinUI {
         internal static string text_enabled {
             get {
                 return ResourceManager.GetString("text.enabled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to iPad.
+        /// </summary>
+        internal static string text_iPad {
+            get {
+                return ResourceManager.GetString("text.iPad", resourceCulture);
             }
         }
         
@@ -1748,6 +1775,15 @@ namespace MelneBex.PELTERIA.WinUI {
         internal static string text_notset {
             get {
                 return ResourceManager.GetString("text.notset", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to BlackBerry PlayBook.
+        /// </summary>
+        internal static string text_playbook {
+            get {
+                return ResourceManager.GetString("text.playbook", resourceCulture);
             }
         }
         
