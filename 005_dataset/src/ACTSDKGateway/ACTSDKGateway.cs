@@ -37,7 +37,6 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
     public partial class ACTSDKGateway : DBGateway
     {
         public ActFramework m_actFramework;
-        static ILogger log;
         private Boolean m_isDatabaseLockedByPELTERIA = false;
         private bool m_isGroupUpdated = false;
         private ArrayList m_ExistingContactsAddedToGroupArrayList = new ArrayList();

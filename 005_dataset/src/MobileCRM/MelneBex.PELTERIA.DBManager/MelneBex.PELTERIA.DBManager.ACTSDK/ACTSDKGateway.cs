@@ -16,6 +16,7 @@ using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.Shared.Resources;
 using MelneBex.PELTERIA.DBSyncLog;
+using Process = Act.Framework.Opportunities.Process;
 
 namespace MelneBex.PELTERIA.DBManager.ACTSDK {
     public partial class ACTSDKGateway : DBGateway {
