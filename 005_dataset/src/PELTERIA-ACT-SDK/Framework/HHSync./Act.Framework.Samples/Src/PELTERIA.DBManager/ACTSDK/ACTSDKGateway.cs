@@ -26,6 +26,7 @@ using Act.Framework.Platform;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.DBSyncLog;
+using Resources = MelneBex.PELTERIA.Shared.Resources;
 using MelneBex.Logging;
 
 namespace MelneBex.PELTERIA.DBManager.ACTSDK
