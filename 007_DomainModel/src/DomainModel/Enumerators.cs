@@ -77,5 +77,7 @@ namespace MelneBex.PELTERIA.DomainModel
         Process = 3,         // Opportunity or PIP, can be in PELTERIANodes
         Stage = 4,           // Opportunity or PIP, can be in PELTERIANodes
         Product = 5,         // Enterprise note only, can be in PELTERIANodes
+        PELTERIAFile = Database,     // an HHCDBSettings node
+        PELTERIADatabase = Database,
     }
 }

@@ -39,8 +39,8 @@ namespace MelneBex.PELTERIA.Shared
 		WeekdayDay,
 		WeekdayNight,
 		Weekend,
-		WeekDayMorning,
-		WeekDayEvening
+		WeekDayMorning = WeekdayDay,
+		WeekDayEvening = WeekdayNight
 	}
 
 	/// <summary>
