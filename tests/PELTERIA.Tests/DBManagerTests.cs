@@ -18,9 +18,7 @@ namespace PELTERIA.Tests
         public ExampleDatabaseFixture()
         {
             string installDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\MelneBex\\PELTERIA"))
-                if (!File.Exists((key.GetValue("InstallDir") as string ?? "") + "DBManager.dll.config"))
-                    key.SetValue("InstallDir", installDir);
+            Assert.NotNull(MelneBex.PELTERIA.Tests.InstallDirFixture.Dir);
             string dir = Path.Combine(Path.GetTempPath(), "pelteria-db-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             PadPath = Path.Combine(dir, "Example.pad");
