@@ -1,17 +1,23 @@
+using System.Xml.Serialization;
+
 namespace MelneBex.PELTERIA.Shared
 {
 	/// <summary>
 	/// Which program the settings belong to (registry value PELTERIAMode: 0 = MUP, else CP).
-	/// The names of the multiple user (admin console) mode from the several versions are one value.
+	/// The names of the multiple user (admin console) mode from the several versions are one value; MUP
+	/// stands where the runtime's name lookup (binary search over the values) finds it, so ToString()
+	/// gives "MUP", and the first name (the one XmlSerializer writes) is saved as "MUP" too: ProfileLoader
+	/// compares the two.
 	/// </summary>
 	public enum PELTERIAPluginMode
 	{
-		MUP = 0,
-		Mobile = MUP,
-		MULTIPLE_USER_MODE = MUP,
-		MODE_1 = MUP,
-		SmartClient = MUP,
-		PELTERIAPlugin = MUP,
+		[XmlEnum("MUP")]
+		Mobile = 0,
+		MULTIPLE_USER_MODE = Mobile,
+		MODE_1 = Mobile,
+		SmartClient = Mobile,
+		PELTERIAPlugin = Mobile,
+		MUP = Mobile,
 		CP = 1,
 		SUP = 2,
 		ACT = 3,
