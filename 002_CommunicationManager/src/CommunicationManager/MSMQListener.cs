@@ -150,7 +150,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
     #endregion
 
     #region Sender type enum
-    public enum SenderType { MUP, SUP, SYNC, SDP, SDS };
+    public enum SenderType { MUP, SUP, SYNC, SDP, SDS, SyncEngine };
     #endregion
 
 }

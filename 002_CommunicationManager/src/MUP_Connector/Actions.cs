@@ -133,6 +133,23 @@ namespace MelneBex.PELTERIA.CommunicationManager
             }
         }
 
+        public void NotifyAboutSendAllActivitiesProcessing(UIMessage uiMessage)
+        {
+            switch (uiMessage.Notification)
+            {
+                case ProcessingType.Starting:
+
+                    break;
+                case ProcessingType.InProcess:
+
+                    break;
+
+                case ProcessingType.Finishing:
+
+                    break;
+            }
+        }
+
         public void NotifyAboutSyncNowProcessing(UIMessage uiMessage)
         {
             switch (uiMessage.Notification)
@@ -159,6 +176,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
             switch (uiMessage.Notification)
             {
 
+                case ProcessingType.SyncInProcess:
                 case ProcessingType.ConnectionEstablish:
                     isConnectionAlive = true;
                     break;
@@ -175,6 +193,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
         {
             switch (uiMessage.Notification)
             {
+                case ProcessingType.ReviewInProcess:
                 case ProcessingType.ConnectionReviewEstablish:
 
                     isConnectionAlive = true;
