@@ -127,16 +127,16 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueIn.MessageReadPropertyFilter.Label = true;
                             try
                             {
-                                msgQueueIn.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueIn, administratorsGroupName);
+                                SetFullControl(msgQueueIn, usersGroupName);
+                                SetFullControl(msgQueueIn, currentPrincipalName);
                             }
                             catch(Exception exa)
                             {
                                 Debug.WriteLine("\t\t\t" + exa.Message + ". Roll back to default names Administrators and Users.");
-                                msgQueueIn.SetPermissions("Administrators", MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions("Users", MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueIn, "Administrators");
+                                SetFullControl(msgQueueIn, "Users");
+                                SetFullControl(msgQueueIn, currentPrincipalName);
                             }
                             Debug.WriteLine("\t\t/MessageQueue exist: pelteriaIncomingPath - permissions set");
                         }
@@ -149,16 +149,16 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueIn.MessageReadPropertyFilter.Label = true;
                             try
                             {
-                                msgQueueIn.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueIn, administratorsGroupName);
+                                SetFullControl(msgQueueIn, usersGroupName);
+                                SetFullControl(msgQueueIn, currentPrincipalName);
                             }
                             catch(Exception exb)
                             {
                                 Debug.WriteLine("\t\t\t" + exb.Message + ". Roll back to default names Administrators and Users.");
-                                msgQueueIn.SetPermissions("Administrators", MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions("Users", MessageQueueAccessRights.FullControl);
-                                msgQueueIn.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueIn, "Administrators");
+                                SetFullControl(msgQueueIn, "Users");
+                                SetFullControl(msgQueueIn, currentPrincipalName);
                             }
                             Debug.WriteLine("\t\t/MessageQueue not exist: pelteriaIncomingPath - created");
                         }
@@ -172,16 +172,16 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueOut.MessageReadPropertyFilter.Label = true;
                             try
                             {
-                                msgQueueOut.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueOut, administratorsGroupName);
+                                SetFullControl(msgQueueOut, usersGroupName);
+                                SetFullControl(msgQueueOut, currentPrincipalName);
                             }
                             catch(Exception exi)
                             {
                                 Debug.WriteLine("\t\t\t" + exi.Message + ". Roll back to default names Administrators and Users.");
-                                msgQueueOut.SetPermissions("Administrators", MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions("Users", MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueOut, "Administrators");
+                                SetFullControl(msgQueueOut, "Users");
+                                SetFullControl(msgQueueOut, currentPrincipalName);
                             }
                             Debug.WriteLine("\t\t/MessageQueue exist: pelteriaOutcomingPath - permissions set");
                         }
@@ -194,16 +194,16 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueOut.MessageReadPropertyFilter.Label = true;
                             try
                             {
-                                msgQueueOut.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueOut, administratorsGroupName);
+                                SetFullControl(msgQueueOut, usersGroupName);
+                                SetFullControl(msgQueueOut, currentPrincipalName);
                             }
                             catch(Exception exo)
                             {
                                 Debug.WriteLine("\t\t\t" + exo.Message + ". Roll back to default names Administrators and Users.");
-                                msgQueueOut.SetPermissions("Administrators", MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions("Users", MessageQueueAccessRights.FullControl);
-                                msgQueueOut.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
+                                SetFullControl(msgQueueOut, "Administrators");
+                                SetFullControl(msgQueueOut, "Users");
+                                SetFullControl(msgQueueOut, currentPrincipalName);
                             }
                             Debug.WriteLine("\t\t/MessageQueue not exist: pelteriaOutcomingPath - created");
                         }
@@ -267,8 +267,8 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueIn.Formatter = new BinaryMessageFormatter();
                             msgQueueIn.MessageReadPropertyFilter.CorrelationId = true;
                             msgQueueIn.MessageReadPropertyFilter.Label = true;
-                            msgQueueIn.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                            msgQueueIn.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
+                            SetFullControl(msgQueueIn, administratorsGroupName);
+                            SetFullControl(msgQueueIn, usersGroupName);
                             Debug.WriteLine("\t\t/MessageQueue exist: pelteriaIncomingPath - permissions set");
                         }
                         else
@@ -278,8 +278,8 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueIn.Formatter = new BinaryMessageFormatter();
                             msgQueueIn.MessageReadPropertyFilter.CorrelationId = true;
                             msgQueueIn.MessageReadPropertyFilter.Label = true;
-                            msgQueueIn.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                            msgQueueIn.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
+                            SetFullControl(msgQueueIn, administratorsGroupName);
+                            SetFullControl(msgQueueIn, usersGroupName);
                             Debug.WriteLine("\t\t/MessageQueue not exist: pelteriaIncomingPath - created");
                         }
 
@@ -290,8 +290,8 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueOut.Formatter = new BinaryMessageFormatter();
                             msgQueueOut.MessageReadPropertyFilter.CorrelationId = true;
                             msgQueueOut.MessageReadPropertyFilter.Label = true;
-                            msgQueueOut.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                            msgQueueOut.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
+                            SetFullControl(msgQueueOut, administratorsGroupName);
+                            SetFullControl(msgQueueOut, usersGroupName);
                             Debug.WriteLine("\t\t/MessageQueue exist: pelteriaOutcomingPath - permissions set");
                         }
                         else
@@ -301,8 +301,8 @@ namespace MelneBex.PELTERIA.CommunicationManager
                             msgQueueOut.Formatter = new BinaryMessageFormatter();
                             msgQueueOut.MessageReadPropertyFilter.CorrelationId = true;
                             msgQueueOut.MessageReadPropertyFilter.Label = true;
-                            msgQueueOut.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
-                            msgQueueOut.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
+                            SetFullControl(msgQueueOut, administratorsGroupName);
+                            SetFullControl(msgQueueOut, usersGroupName);
                             Debug.WriteLine("\t\t/MessageQueue not exist: pelteriaOutcomingPath - created");
                         }
 
@@ -477,6 +477,20 @@ namespace MelneBex.PELTERIA.CommunicationManager
             {
                 lMessage.Dispose();
                 lMessage = null;
+            }
+        }
+        /// <summary>
+        /// Gives the group or user full control of the queue. Mono's System.Messaging has no queue
+        /// permissions (its queues belong to the local message broker): there is nothing to set.
+        /// </summary>
+        private void SetFullControl(MessageQueue queue, string name)
+        {
+            try
+            {
+                queue.SetPermissions(name, MessageQueueAccessRights.FullControl);
+            }
+            catch (NotImplementedException)
+            {
             }
         }
         private void RetrieveGroupNames(ref string administratorsGroupName, ref string usersGroupName)
