@@ -24,7 +24,7 @@ namespace MelneBex.PELTERIA.WinUI.ColumnStyles
 			DataTable dtUserAccounts = new DataTable(TableName);
 
 			//Add table columns
-			dtUserAccounts.Columns.Add(CreateTableColumn("SyncStatus", Type.GetType("System.Integer")));
+			dtUserAccounts.Columns.Add(CreateTableColumn("SyncStatus", Type.GetType("System.Int32")));
 			dtUserAccounts.Columns.Add(CreateTableColumn("DBName", Type.GetType("System.String")));
 			dtUserAccounts.Columns.Add(CreateTableColumn("DBUserName", Type.GetType("System.String")));
 			dtUserAccounts.Columns.Add(CreateTableColumn("PELTERIAUserName", Type.GetType("System.String")));

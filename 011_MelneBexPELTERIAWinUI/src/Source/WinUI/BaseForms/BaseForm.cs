@@ -10,6 +10,13 @@ namespace MelneBex.PELTERIA.WinUI.BaseForms
         /// <summary><persistentProperty/></summary>
         public MelneBex.CommandManagement.Manager cmdMgr;
 
+        public BaseForm()
+        {
+            this.Load += new System.EventHandler(this.OnForm_Load);
+        }
+
+        protected virtual void OnForm_Load(object sender, System.EventArgs e) { }
+
         #region Command event handlers
         protected virtual void OnCommandNew(Command cmd) { }
         protected virtual void OnCommandOpen(Command cmd) { }
