@@ -23,16 +23,19 @@ namespace MelneBex.PELTERIA.ConfigurationManager.MUP
 	}
 
 	/// <summary>
-	/// Values of the users grid's sync status column (the icon shown for a user).
+	/// Values of the users grid's sync status column (the icon shown for a user): 0 auto-sync off, 1 on,
+	/// 2-6 sync in process, 7 user (database) not reached, 8 invalid logon, 17/18 secure off/on.
+	/// MainForm writes a user whose SyncON is set as syncOff / secureSyncOff, where MainFormDgStyle writes 1 / 18:
+	/// the values follow the grid's numbers.
 	/// </summary>
 	public enum UserSyncStatus
 	{
-		syncOn,
-		syncOff,
-		secureSyncOn,
-		secureSyncOff,
-		SyncInProcess,
-		DBNotReached,
-		SyncOnConnectionOn
+		syncOn = 0,
+		syncOff = 1,
+		secureSyncOn = 17,
+		secureSyncOff = 18,
+		SyncInProcess = 2,
+		DBNotReached = 7,
+		SyncOnConnectionOn = 8
 	}
 }

@@ -8,7 +8,6 @@ using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.WinUI.BaseForms;
 using MelneBex.PELTERIA.WinUI.ColumnStyles;
 using MelneBex.Logging;
-using MelneBex.PELTERIA.WinUI.Utilities;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
 {

@@ -135,6 +135,28 @@ namespace MelneBex.PELTERIA.Shared.Resources
 			return list;
 		}
 
+		/// <summary>How often the engine looks for records deleted in ACT!; the value is the CheckForDeleted value.</summary>
+		public static ArrayList createCheckForDeletedList()
+		{
+			ArrayList list = new ArrayList();
+			add(list, 0, "Every sync");
+			add(list, 1, "First sync only");
+			add(list, 2, "Daily");
+			add(list, 3, "Weekly");
+			add(list, 4, "Every two weeks");
+			add(list, 5, "Never");
+			return list;
+		}
+
+		/// <summary>Seconds the console waits between looks at the stopping sync service before starting it again.</summary>
+		public static ArrayList createRestartAfterList()
+		{
+			ArrayList list = new ArrayList();
+			foreach (int seconds in new int[] { 0, 5, 10, 30, 60 })
+				add(list, seconds, String.Format("{0} seconds", seconds));
+			return list;
+		}
+
 		private static void add(ArrayList list, int enumValue, string data)
 		{
 			list.Add(new EnumeratedDataSource(enumValue, data));

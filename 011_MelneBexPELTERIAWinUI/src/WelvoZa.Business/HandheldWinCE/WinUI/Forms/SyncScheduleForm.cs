@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MelneBex.Logging;
-using MelneBex.PELTERIA.WinUI.Helpers;
 using MelneBex.PELTERIA.WinUI.BaseForms;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared.Resources;
