@@ -173,5 +173,23 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal(WinUIUtils.getResourceString("msg.currentpassword.incorect"), error);
             Assert.False(app.UsePassword);
         }
+
+        [Fact]
+        public void UserStatisticsShowsTheServersPageForTheUser()
+        {
+            string user = "p8-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var wc = new System.Net.WebClient())
+                wc.UploadString("http://127.0.0.1:8444/accounts", "{\"userName\":\"" + user + "\",\"password\":\"pw1\"}");
+            foreach (string pwd in new[] { "pw1", "wrong" })
+            {
+                var form = new UserStatisticsForm("https://mware.example/ws2007/servlet/SubscriberLoginServlet",
+                    System.Text.Encoding.UTF8.GetBytes("Username=" + Uri.EscapeDataString(user) + "&Password=" + pwd),
+                    "Content-Type: application/x-www-form-urlencoded\n\r");
+                form.Show();
+                string text = F<TextBox>(form, "tbStatistics").Text;
+                form.Dispose();
+                Assert.Contains(pwd == "pw1" ? "User: " + user + "\r\nSubscription status: Expired" : "Login failed", text);
+            }
+        }
     }
 }
