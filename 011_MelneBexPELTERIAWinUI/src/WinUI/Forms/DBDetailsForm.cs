@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MelneBex.Logging;
-using MelneBex.CommandManager.CommandClasses;
+using MelneBex.CommandManagement;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DBManager;
 using MelneBex.PELTERIA.DomainModel;

@@ -10,14 +10,12 @@ using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.Shared.Publisher;
 using MelneBex.PELTERIA.Shared.Resources;
 using MelneBex.PELTERIA.Controllers;
-using MelneBex.PELTERIA.Controllers.OAuth;
-using MelneBex.PELTERIA.WinUI.AppServices;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.DBManager;
 using MelneBex.PELTERIA.WinUI.BaseForms;
 using MelneBex.ControlLib;
-using SteepValley.Windows.Forms;
+using Resources = MelneBex.PELTERIA.Shared.Resources;
 using MelneBex.PELTERIA.CommunicationManager;
 
 
