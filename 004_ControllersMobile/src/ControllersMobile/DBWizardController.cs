@@ -3,7 +3,6 @@ using System;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.DBManager;
-using MelneBex.PELTERIA.Logging;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.Shared.Publisher;
 namespace MelneBex.PELTERIA.Controllers

@@ -2,7 +2,6 @@ using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.DomainModel;
-using MelneBex.PELTERIA.Shared.PropertyProvider.Account;
 using MelneBex.PELTERIA.Shared.Resources;
 
 namespace MelneBex.PELTERIA.Controllers

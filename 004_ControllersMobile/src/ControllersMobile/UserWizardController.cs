@@ -3,7 +3,6 @@ using System;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.Shared.Publisher;
-using MelneBex.PELTERIA.Logging;
 
 namespace MelneBex.PELTERIA.Controllers
 {
