@@ -65,7 +65,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
 		/// <summary>
 		/// Rows of the contact field-mapping grid of a user or profile: its own mapping (the default one of
 		/// the account type when it has none), each handheld field with the ACT! fields it may be mapped to
-		/// (custom fields too) and, while logged on to the database, the structure of its ACT! field.
+		/// (custom fields too) and, while logged on to the database, the structure and display name of its ACT! field.
 		/// </summary>
 		public DTOFieldInfo[] CreateFieldMappingDataSource(ArrayList customFields, DatabaseManager dbManager,
 			ISyncFilter filter, AccountTypeName accTypeName)
@@ -95,6 +95,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
 					dtoFI.SetFieldStruct(fs);
 					if (fs != null)
 					{
+						dtoFI.DisplayName = fs.DisplayName;
 						dtoFI.SampleData = fs.SampleData;
 						dtoFI.DropDownListName = fs.getFormattedDropDownListName();
 						dtoFI.PELTERIADataType = fs.PELTERIADataType;
@@ -136,6 +137,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
 					dtoFI.SetFieldStruct(fs);
 					if (fs != null)
 					{
+						dtoFI.DisplayName = fs.DisplayName;
 						dtoFI.SampleData = fs.SampleData;
 						dtoFI.DropDownListName = fs.getFormattedDropDownListName();
 						dtoFI.PELTERIADataType = fs.PELTERIADataType;
