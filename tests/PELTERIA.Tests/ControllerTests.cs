@@ -168,20 +168,27 @@ namespace MelneBex.PELTERIA.Tests
             var statuses = new List<UIMessage>();
             string user = Guid.NewGuid().ToString("N") + "@example.com";
             mc.InitializeActionManager(m => statuses.Add(m), m => { });
-            using (var engineQueue = new MessageQueue(@".\private$\HHCUIIncoming") { Formatter = new BinaryMessageFormatter() })
+            try
             {
-                WaitForConnectionState("https://mware.example/ws2007/", ConnectionState.ConnectingToServer);
-                mc.SyncNow(new ArrayList { "Example" }, new ArrayList { user });
-                Assert.True(mc.IsSyncInProcess);
-                IPCMessage request = ReceiveFor(engineQueue, user, 15);
-                Assert.Equal("MUPSyncNow", request.Action);
-                Assert.Equal("Example", ((SyncParams)request.Body).DatabaseNamesList[0]);
+                using (var engineQueue = new MessageQueue(@".\private$\HHCUIIncoming") { Formatter = new BinaryMessageFormatter() })
+                {
+                    WaitForConnectionState("https://mware.example/ws2007/", ConnectionState.ConnectingToServer);
+                    mc.SyncNow(new ArrayList { "Example" }, new ArrayList { user });
+                    Assert.True(mc.IsSyncInProcess);
+                    IPCMessage request = ReceiveFor(engineQueue, user, 15);
+                    Assert.Equal("MUPSyncNow", request.Action);
+                    Assert.Equal("Example", ((SyncParams)request.Body).DatabaseNamesList[0]);
 
-                WaitForConnectionState("https://127.0.0.1:1/ws2007/", ConnectionState.Offline);
-                mc.SyncNow(new ArrayList { "Example" }, new ArrayList { user });
-                Assert.False(mc.IsSyncInProcess);
-                Assert.Equal("No Internet connection.", statuses.Last().FormattedErrorDescription);
-                Assert.Null(ReceiveFor(engineQueue, user, 2));
+                    WaitForConnectionState("https://127.0.0.1:1/ws2007/", ConnectionState.Offline);
+                    mc.SyncNow(new ArrayList { "Example" }, new ArrayList { user });
+                    Assert.False(mc.IsSyncInProcess);
+                    Assert.Equal("No Internet connection.", statuses.Last().FormattedErrorDescription);
+                    Assert.Null(ReceiveFor(engineQueue, user, 2));
+                }
+            }
+            finally
+            {
+                mc.Dispose();       // stops watching the server and leaves the console's queues to the other tests
             }
         }
     }
