@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.DBManager;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
@@ -142,6 +143,33 @@ namespace PELTERIA.Tests
                 Assert.Equal("Nina Berg", gateway.GetContactFullName(nina.id));
             }
             finally { gateway.LogOff(); }
+        }
+
+        [Fact]
+        public void BuildsAUsersFieldMappingFromTheDatabaseAndTakesItBack()
+        {
+            var user = new PELTERIAUser { id = "5e1e0000-0000-4000-8000-000000000002", AccountTypeName = AccountTypeName.Android };
+            var syncConfig = new SyncConfigMUP();
+            DTOFieldInfo[] rows;
+            gateway.LogOn(Login("Admin", "Admin123"));
+            try
+            {
+                gateway.AddIsCreatedByPELTERIAFieldToContactTable();
+                rows = syncConfig.CreateFieldMappingDataSource(gateway.GetContactCustomFields(), DatabaseManager.GetInstance(), user, user.AccountTypeName);
+            }
+            finally { gateway.LogOff(); }
+            DTOFieldInfo company = rows.Single(r => r.HHName == "company"), title = rows.Single(r => r.HHName == "title");
+            Assert.Equal(new object[] { "TBL_CONTACT.COMPANYNAME", "Company", "Company" }, new object[] { company.DBName, company.DisplayName, company.UserDefinedName });
+            Assert.Contains("TBL_CONTACT.CUST_IsCreatedByPELTERIA", company.getMappedOptions().Cast<string>());
+            Assert.False(rows.Single(r => r.HHName == "personalEmailAddress").IsMapped);
+            // the admin leaves the company unmapped in the grid
+            company.DBName = "";
+            company.SetFieldStruct(null);
+            syncConfig.setFieldInfoList(rows, user);
+            Assert.Equal(rows.Length, user.FieldInfoList.Length);
+            Assert.False(user.FieldInfoList.Single(f => f.bbName == "company").isMapped);
+            PELTERIAFieldInfo titleField = user.FieldInfoList.Single(f => f.bbName == "title");
+            Assert.Equal(new object[] { "TBL_CONTACT.JOBTITLE", 128, PELTERIADataType.Character }, new object[] { titleField.dbName, titleField.length, titleField.dataType });
         }
     }
 }
