@@ -1,7 +1,10 @@
 namespace MelneBex.PELTERIA.Controllers
 {
     public enum ActionType : int {LoggingOn, RetrieveGroups, RetrieveNoteHistories, RetrieveUsers,
-                                  LoginFailed, CustomFieldCreationFailed, RetrieveActivities, RetrieveOpportunities};
+                                  LoginFailed, CustomFieldCreationFailed, RetrieveActivities, RetrieveOpportunities,
+                                  // the names the login form uses
+                                  START = LoggingOn, GROUPS = RetrieveGroups, NOTES = RetrieveNoteHistories, USERS = RetrieveUsers,
+                                  ERROR = LoginFailed, OPPORTUNITIES = RetrieveOpportunities, UNKNOWN = -1};
 
     public class DbCacheInfo
     {
