@@ -365,37 +365,37 @@ protected override void UpdateCommandOK(Command cmd)
 
 			switch(dbCacheInfo.ActionType)
 			{
-				case ActionType.START:
+				case ActionType.LoggingOn:
 				    dbLabel = String.Format(Resources.ResourceMgr.getResourceString("loginform.database.name"), dbCacheInfo.DatabaseName );
 					dbLabelInfo = String.Format(Resources.ResourceMgr.getResourceString("loginform.logging.on") );
                     lblDbName.Text = dbLabel; 
 					lblDbInfo.Text = dbLabelInfo;
 					break;
-				case ActionType.GROUPS:
+				case ActionType.RetrieveGroups:
                     dbLabel = String.Format(Resources.ResourceMgr.getResourceString("loginform.database.name"), dbCacheInfo.DatabaseName );
                     dbLabelInfo = String.Format(Resources.ResourceMgr.getResourceString("loginform.retrieve.groups"));
                     lblDbName.Text = dbLabel; 
 					lblDbInfo.Text = dbLabelInfo;
 					break;
-				case ActionType.NOTES:
+				case ActionType.RetrieveNoteHistories:
                     dbLabel = String.Format(Resources.ResourceMgr.getResourceString("loginform.database.name"), dbCacheInfo.DatabaseName );
                     dbLabelInfo = String.Format(Resources.ResourceMgr.getResourceString("loginform.retrieve.notehistories"));
 					lblDbName.Text = dbLabel; 
 					lblDbInfo.Text = dbLabelInfo;
 					break;
-                case ActionType.OPPORTUNITIES:
+                case ActionType.RetrieveOpportunities:
                     dbLabel = String.Format(Resources.ResourceMgr.getResourceString("loginform.database.name"), dbCacheInfo.DatabaseName);
                     dbLabelInfo = String.Format(Resources.ResourceMgr.getResourceString("loginform.retrieve.opportunities"));
                     lblDbName.Text = dbLabel;
                     lblDbInfo.Text = dbLabelInfo;
                     break;
-				case ActionType.USERS:
+				case ActionType.RetrieveUsers:
                     dbLabel = String.Format(Resources.ResourceMgr.getResourceString("loginform.database.name"), dbCacheInfo.DatabaseName );
                     dbLabelInfo = String.Format(Resources.ResourceMgr.getResourceString("loginform.retrieve.users"));
                     lblDbName.Text = dbLabel; 
 					lblDbInfo.Text = dbLabelInfo;
 					break;
-				case ActionType.ERROR:
+				case ActionType.LoginFailed:
                     dbLabel = String.Format(Resources.ResourceMgr.getResourceString("loginform.database.name"), dbCacheInfo.DatabaseName );
                     dbLabelInfo = "";
 					lblDbName.Text = dbLabel; 
