@@ -1,19 +1,30 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
+using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.WinUI;
+using MelneBex.PELTERIA.WinUI.ColumnStyles;
 using MelneBex.PELTERIA.WinUI.Forms;
 using Xunit;
 
 namespace MelneBex.PELTERIA.Tests
 {
     /// <summary>The console's dialogs, shown modally on real settings: they refuse harmless mistakes and save what they edit.</summary>
-    public class DialogTests
+    public class DialogTests : IClassFixture<global::PELTERIA.Tests.ExampleDatabaseFixture>
     {
+        readonly string pad;
+
+        public DialogTests(global::PELTERIA.Tests.ExampleDatabaseFixture db)
+        {
+            pad = db.PadPath;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+        }
+
         // Shows the dialog modally and runs one step per timer tick (the application goes idle in between).
         static DialogResult RunModal(Form form, params Func<bool>[] steps)
         {
@@ -45,7 +56,32 @@ namespace MelneBex.PELTERIA.Tests
             return () => { Button ok = F<Button>(form, "btnOKNext"); if (!ok.Enabled) return false; ok.PerformClick(); return true; };
         }
 
+        // The same, after the timer tick (a message box it opens runs its own loop, where the next steps tick).
+        static Func<bool> ClickOKLater(Form form)
+        {
+            return () => { Button ok = F<Button>(form, "btnOKNext"); if (!ok.Enabled) return false; form.BeginInvoke((Action)ok.PerformClick); return true; };
+        }
+
         static string Error(Form form, Control control) { return F<ErrorProvider>(form, "epDialogErrorProvider").GetError(control); }
+
+        // Closes the message box shown over the dialog and tells its text.
+        static string CloseMessageBox()
+        {
+            Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+            if (box == null) return null;
+            string text = string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text)) + F<string>(box, "msgbox_text");
+            box.Close();
+            return text;
+        }
+
+        static HHCDBSettings Users(params string[] names)
+        {
+            HHCDBSettings db = new HHCDBSettings(PELTERIAPluginMode.MUP);
+            db.DatabaseFileName = "/data/Example.pad";
+            foreach (string name in names)
+                db.AddPELTERIAUser(new PELTERIAUser { DBUserName = name, PELTERIAUserName = name + "@example.com" });
+            return db;
+        }
 
         static PELTERIAAppSettingsMUP Settings()
         {
@@ -88,10 +124,7 @@ namespace MelneBex.PELTERIA.Tests
         [Fact]
         public void MaintenanceWaitsForATickedUserAndMarksOnlyThoseForResend()
         {
-            HHCDBSettings db = new HHCDBSettings(PELTERIAPluginMode.MUP);
-            db.DatabaseFileName = "/data/Example.pad";
-            foreach (string name in new[] { "Chris", "Dana" })
-                db.AddPELTERIAUser(new PELTERIAUser { DBUserName = name, PELTERIAUserName = name + "@example.com" });
+            HHCDBSettings db = Users("Chris", "Dana");
             var form = new MaintenanceForm("SendAll", new[] { db });
             ListView users = F<ListView>(form, "lvMaintenance");
             bool okWithNoUser = true;
@@ -190,6 +223,92 @@ namespace MelneBex.PELTERIA.Tests
                 form.Dispose();
                 Assert.Contains(pwd == "pw1" ? "User: " + user + "\r\nSubscription status: Expired" : "Login failed", text);
             }
+        }
+
+        [Fact]
+        public void LoginRefusesAWrongAdminPasswordThenReadsTheACTDatabasesAndSavesTheSettings()
+        {
+            MainController mc = MainController.GetInstance();
+            var app = (PELTERIAAppSettingsMUP)mc.ConfigurationManager.AppSettings;
+            app.UsePassword = true;
+            app.MUPPassword = new Password("console");
+            mc.ConfigurationManager.DBSettingsList = new[] { new DTODBWizardData { DatabaseFileName = pad, AdminUserName = "Admin", AdminPassword = new Password("Admin123") }.CreateDBSettings() };
+            var form = new MUPLoginForm(mc);
+            TextBox pwd = F<TextBox>(form, "txtPassword");
+            string message = null;
+            bool stillAsking = false;
+            mc.AttachSubscriber(form);
+            try
+            {
+                Assert.Equal(DialogResult.OK, RunModal(form,
+                    () => { pwd.Text = "Console"; return true; },
+                    ClickOKLater(form),
+                    () => (message = CloseMessageBox()) != null,
+                    () => { stillAsking = pwd.Visible; pwd.Text = "console"; return true; },
+                    ClickOK(form)));
+                Assert.Contains(WinUIUtils.getResourceString("warn.settings.login.incorrect").Trim(), message);
+                Assert.True(stillAsking);
+                Assert.Equal("Database: Example", F<Label>(form, "lblDbName").Text);
+                Assert.NotEmpty(mc.GetDBCache("Example").UserList);
+                Assert.Contains("Example.pad", System.IO.File.ReadAllText(ConfigurationMgr.GetSettingsFileName()));
+            }
+            finally
+            {
+                mc.DetachSubscriber(form);
+                app.UsePassword = false;
+                mc.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+            }
+        }
+
+        [Fact]
+        public void FindUserRefusesABadCharacterAndFindsTheGridsUsers()
+        {
+            var table = MainFormDgStyle.CreateUsersAccountsDataTable(new[] { Users("Chris", "Dana") }, false);
+            var form = new FindUserForm(table);
+            TextBox query = F<TextBox>(form, "txtQuery");
+            ListView results = F<ListView>(form, "lvResults");
+            string message = null;
+            bool valid = true;
+            Assert.Equal(DialogResult.OK, RunModal(form,
+                () => { query.Text = "dan'a"; form.BeginInvoke((Action)(() => valid = form.ValidateChildren())); return true; },
+                () => (message = CloseMessageBox()) != null || !valid,
+                () => { query.Text = "DAN"; F<Button>(form, "btnSearch").PerformClick(); return results.Items.Count == 1; },
+                () => { results.Items[0].Selected = true; return true; },
+                ClickOK(form)));
+            Assert.False(valid);
+            Assert.Contains(WinUIUtils.getResourceString("findusers.validate").Trim(), message);
+            Assert.Equal(1, form.SelectedUserIndex);
+        }
+
+        [Fact]
+        public void CustomizeColumnsHidesARemovedColumnAndKeepsOrder()
+        {
+            var grid = new DataGrid();
+            grid.TableStyles.Add(MainFormDgStyle.CreateUserAccountsTableStyle(false));
+            var form = new CustomizeColumnsForm(ref grid, false);
+            ListBox shown = F<ListBox>(form, "lbDisplayed");
+            Assert.Equal(DialogResult.OK, RunModal(form,
+                () => { shown.SelectedIndex = 1; return true; },
+                () => { Button remove = F<Button>(form, "btnRemove"); if (!remove.Enabled) return false; remove.PerformClick(); return true; },
+                ClickOK(form)));
+            var columns = grid.TableStyles["PELTERIAUsers"].GridColumnStyles.Cast<DataGridColumnStyle>().ToList();
+            Assert.Equal(new[] { "SyncStatus", "DBUserName" }, columns.Take(2).Select(c => c.MappingName));
+            Assert.Equal(0, columns.Single(c => c.MappingName == "DBName").Width);
+        }
+
+        [Fact]
+        public void ResetPasswordWantsSixOrMoreCharactersTypedTwice()
+        {
+            var form = new ResetPasswordForm(MainController.GetInstance(), new PELTERIAUser { PELTERIAUserName = "dana@example.com" });
+            TextBox pwd = F<TextBox>(form, "tbNewPassword");
+            string error = null;
+            Assert.Equal(DialogResult.OK, RunModal(form,
+                () => { pwd.Text = "abc12"; F<TextBox>(form, "tbConfirmPassword").Text = "abc12"; return true; },
+                ClickOK(form),
+                () => { error = Error(form, pwd); pwd.Text = F<TextBox>(form, "tbConfirmPassword").Text = "abc123"; return true; },
+                ClickOK(form)));
+            Assert.Equal(WinUIUtils.getResourceString("msg.newpasswordreset.length"), error);
+            Assert.Equal("abc123", form.NewUserPassword);
         }
     }
 }
