@@ -310,5 +310,30 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal(WinUIUtils.getResourceString("msg.newpasswordreset.length"), error);
             Assert.Equal("abc123", form.NewUserPassword);
         }
+
+        [Fact]
+        public void MoveUserToProfileHandsBackTheProfilePicked()
+        {
+            var profiles = new SyncProfilesList();
+            profiles.Add(new SyncProfile { Name = "Sales" });
+            profiles.Add(new SyncProfile { Name = "Service" });
+            var form = new MoveUserToProfileForm(profiles);
+            Assert.Equal(DialogResult.OK, RunModal(form,
+                () => { F<ListBox>(form, "lbProfiles").SelectedIndex = 1; return true; },
+                ClickOK(form)));
+            Assert.Same(profiles[1], form.SelectedProfile);
+        }
+
+        [Fact]
+        public void DataInfoShowsTheLastReviewsCountsSizesAndShares()
+        {
+            HHCDBSettings db = Users("Dana");
+            var summary = new SyncSummary { ContactCount = 120, ContactSize = 48000, ActivityCount = 30, ActivitySize = 12000 };
+            var form = new DBDetailsForm(false, summary, MainController.GetInstance(), "Dana@example.com", db);
+            RunModal(form, () => { form.Close(); return true; });
+            Assert.Equal("150", F<Label>(form, "lblTotalNo").Text);
+            Assert.Equal("60.00", F<Label>(form, "lblTotalSize").Text);
+            Assert.Equal("80.00 %", F<Label>(form, "lblContactsTotal").Text);
+        }
     }
 }
