@@ -131,18 +131,21 @@ namespace MelneBex.PELTERIA.SyncEngine
                     }
 				}
 
-                //re-starting the daily summary timer thread ...
-                if (m_DailyAlertTimer != null)
-                {
-                    m_DailyAlertTimer.HasDailySummaryTimerFired = false;
-                    m_DailyAlertTimer.startDailySummaryTimer();
-                }
 			}
 			catch (Exception ex)
 			{
 
                 log.Error("\tError sending daily summary: ", ex);
 
+			}
+			finally
+			{
+                //re-starting the daily summary timer thread ...
+                if (m_DailyAlertTimer != null)
+                {
+                    m_DailyAlertTimer.HasDailySummaryTimerFired = false;
+                    m_DailyAlertTimer.startDailySummaryTimer();
+                }
 			}
 		}
 
