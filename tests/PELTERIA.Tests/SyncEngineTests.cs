@@ -1,0 +1,224 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using MelneBex.PELTERIA.CommunicationManager;
+using MelneBex.PELTERIA.ConfigurationManager;
+using MelneBex.PELTERIA.ConfigurationManager.MUP;
+using MelneBex.PELTERIA.DBSyncLog;
+using MelneBex.PELTERIA.DomainModel;
+using MelneBex.PELTERIA.Shared;
+using MelneBex.PELTERIA.SyncEngine;
+using Xunit;
+
+// The engine, the console side and the ACT! gateway are process-wide singletons over shared MSMQ queues.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MelneBex.PELTERIA.Tests
+{
+    /// <summary>
+    /// The sync engine as the service starts it (PELTERIA7Service.OnStart), with a copy of the example ACT!
+    /// database, the PELTERIA server stand-in and a local SMTP sink; the console side is Actions or, where
+    /// Actions passes nothing on, a console-side MessageDispatcher.
+    /// </summary>
+    public class EngineFixture : IDisposable
+    {
+        public const string Server = "https://mware.example/ws2007/", Chris = "5e1e0000-0000-4000-8000-000000000002";
+        public readonly string Pad, Db;
+        public readonly List<string> Mails = new List<string>();
+        readonly TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
+
+        public EngineFixture()
+        {
+            if (Environment.GetEnvironmentVariable("MONO_MESSAGING_PROVIDER") == null)
+                Environment.SetEnvironmentVariable("MONO_MESSAGING_PROVIDER", "Mono.Messaging.RabbitMQ.RabbitMQMessagingProvider,Mono.Messaging.RabbitMQ");
+            Db = "sync" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Pad = InstallDirFixture.Dir + Db + ".pad";
+            File.Copy(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../stubs/Act.Framework/ExampleDB/Example.pad")), Pad);
+            smtp.Start();
+            new Thread(Smtp) { IsBackground = true }.Start();
+
+            ConfigurationMgr cfg = ConfigurationMgr.Create(PELTERIAPluginMode.MUP, "7");
+            var app = (PELTERIAAppSettingsMUP)cfg.AppSettings;
+            app.PELTERIAServer = Server;
+            app.SyncSchedule.Hours = 100000;
+            app.EmailSettings = new EMailSettings("127.0.0.1", ((IPEndPoint)smtp.LocalEndpoint).Port.ToString(), "", "", "PELTERIA", "engine@example.com", 20, false, false,
+                "", "", "", "", false, "", "", "", "", "", "", "", "", "", "", EmailProviderType.SMTP, new Token());
+            app.ErrorAlerts.SendAlerts = app.StatusAlerts.SendAlerts = true;
+            app.ErrorAlerts.SendToList = app.StatusAlerts.SendToList = new[] { "admin@example.com" };
+            var dbs = new HHCDBSettings { DatabaseFileName = Pad, AdminUserName = "Admin", AdminPassword = new Password("Admin123"), SyncConfig = new SyncConfigMUP(), SyncStatus = new SyncStatus() };
+            dbs.UserList = new PELTERIAUser[0];
+            cfg.DBSettingsList = new[] { dbs };
+            cfg.SaveConfigurationToXML(ConfigurationMgr.GetSettingsFileName());
+            GlobalUtils.setRegistryValue("Software\\MelneBex\\PELTERIA", "SyncInProcess", 0);
+
+            SyncManager.GetInstance().Start();          // as PELTERIA7Service.OnStart
+            PELTERIADataSender.GetInstance().Start();
+            PELTERIADailySummary.GetInstance().Start();
+        }
+
+        /// <summary>A new PELTERIA account (unpaid) for ACT! user Chris, syncing Customers and Prospects.</summary>
+        public string AddUser(Action<PELTERIAUser> change = null)
+        {
+            string name = "p7-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Admin("/accounts", "{\"userName\":\"" + name + "\",\"password\":\"pw1\"}");
+            var user = new PELTERIAUser
+            {
+                id = Chris, DBUserName = "Chris", DBPassword = new Password("chris1"), PELTERIAUserName = name, PELTERIAPassword = new Password("pw1"),
+                SyncON = false, GroupsToSyncGUIDs = new[] { "5e1e0000-0000-4000-8000-00000000012d", "5e1e0000-0000-4000-8000-00000000012f" },
+                GroupForNewContactsGUID = "5e1e0000-0000-4000-8000-00000000012f", SyncActivitiesFor = SyncActivitiesFor.AllActivities,
+                FieldInfoList = new[] { Field("firstName", "TBL_CONTACT.FIRSTNAME"), Field("lastName", "TBL_CONTACT.LASTNAME"), Field("company", "TBL_CONTACT.COMPANYNAME") },
+            };
+            change?.Invoke(user);
+            Settings(cfg => { var d = cfg.DBSettingsList[0]; d.UserList = d.UserList.Concat(new[] { user }).ToArray(); });
+            return name;
+        }
+
+        static PELTERIAFieldInfo Field(string hh, string db) { return new PELTERIAFieldInfo(db, hh, hh, false, FieldSecurityAccess.None, true, false); }
+
+        public void Settings(Action<ConfigurationMgr> change)
+        {
+            ConfigurationMgr cfg = ConfigurationMgr.loadConfigurationFromXML(false);
+            change(cfg);
+            cfg.SaveConfigurationToXML(ConfigurationMgr.GetSettingsFileName());
+        }
+
+        public PELTERIAUser User(string name) { return ConfigurationMgr.loadConfigurationFromXML(false).DBSettingsList[0].GetUserByPELTERIAName(name); }
+
+        public static string Admin(string path, string json = null)
+        {
+            using (var wc = new WebClient())
+            {
+                wc.Headers[HttpRequestHeader.ContentType] = "application/json";
+                return json == null ? wc.DownloadString("http://127.0.0.1:8444" + path) : wc.UploadString("http://127.0.0.1:8444" + path, json);
+            }
+        }
+
+        /// <summary>The bodies of the given kind (update, config, receive) the server keeps for the account, oldest first.</summary>
+        public static string[] Received(string user, string kind)
+        {
+            string dataDir = Environment.GetEnvironmentVariable("PELTERIA_DATA") ?? "/tmp/pelteria-server";
+            return Directory.GetFiles(Path.Combine(dataDir, "users", user), "*-" + kind + ".json").OrderBy(f => f).Select(File.ReadAllText).ToArray();
+        }
+
+        /// <summary>Waits until the engine is done with a request (a sync, or a review when review is true).</summary>
+        public static void WaitEngine(bool review = false)
+        {
+            SyncManager sm = SyncManager.GetInstance();
+            Func<bool> busy = () => review ? sm.ReviewInProcess : sm.SyncInProcess;
+            for (int i = 0; i < 100 && !busy(); i++) Thread.Sleep(100);
+            for (int i = 0; i < 1200 && busy(); i++) Thread.Sleep(100);
+            Assert.False(busy());
+        }
+
+        public string WaitMail(string text, int seconds = 30)
+        {
+            for (int i = 0; i < seconds * 10; i++, Thread.Sleep(100))
+                lock (Mails) { string m = Mails.FirstOrDefault(x => x.Contains(text)); if (m != null) return m; }
+            return null;
+        }
+
+        void Smtp()
+        {
+            while (true)
+            {
+                using (TcpClient client = smtp.AcceptTcpClient())
+                using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+                using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+                {
+                    var mail = new StringBuilder();
+                    writer.WriteLine("220 localhost");
+                    string line;
+                    bool data = false;
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        if (data) { if (line == ".") { data = false; writer.WriteLine("250 queued"); lock (Mails) Mails.Add(mail.ToString()); } else mail.AppendLine(line); continue; }
+                        string verb = line.Split(' ')[0].ToUpperInvariant();
+                        if (verb == "DATA") { data = true; writer.WriteLine("354 go on"); }
+                        else if (verb == "QUIT") { writer.WriteLine("221 bye"); break; }
+                        else { mail.AppendLine(line); writer.WriteLine("250 OK"); }
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            SyncManager.GetInstance().SyncTimer.stopSyncTimer();
+            SyncManager.GetInstance().FinalizeSyncManager();
+            PELTERIADataSender.GetInstance().FinalizeDataSender();
+            smtp.Stop();
+        }
+    }
+
+    /// <summary>Records what the engine tells the console.</summary>
+    public class ConsoleSide : IDisposable
+    {
+        public readonly List<KeyValuePair<string, UIMessage>> Messages = new List<KeyValuePair<string, UIMessage>>();
+        readonly MessageDispatcher mup;
+        string action;
+
+        public ConsoleSide()
+        {
+            mup = new MessageDispatcher(SenderType.MUP, this, true);
+            foreach (string a in new[] { "SyncStatusInfo", "SyncFailed", "SyncInProcess", "ReviewData", "ReviewInProcess", "ReviewFailed", "SyncNow", "SendAllData", "EraseAllData" })
+                mup.AddCallBackMethod(a, "On" + a);
+        }
+
+        void Add(string a, UIMessage m) { lock (Messages) Messages.Add(new KeyValuePair<string, UIMessage>(a, m)); }
+        public void OnSyncStatusInfo(UIMessage m) { Add("SyncStatusInfo", m); }
+        public void OnSyncFailed(UIMessage m) { Add("SyncFailed", m); }
+        public void OnSyncInProcess(UIMessage m) { Add("SyncInProcess", m); }
+        public void OnReviewData(UIMessage m) { Add("ReviewData", m); }
+        public void OnReviewInProcess(UIMessage m) { Add("ReviewInProcess", m); }
+        public void OnReviewFailed(UIMessage m) { Add("ReviewFailed", m); }
+        public void OnSyncNow(UIMessage m) { Add("SyncNow", m); }
+        public void OnSendAllData(UIMessage m) { Add("SendAllData", m); }
+        public void OnEraseAllData(UIMessage m) { Add("EraseAllData", m); }
+
+        /// <summary>Asks the engine as Actions does (action MUPSyncNow, MUPSendAllData ... with its SyncParams).</summary>
+        public void Ask(string request, string db, string user)
+        {
+            var p = new SyncParams { DatabaseNamesList = new ArrayList { db }, PELTERIAUserNamesList = new ArrayList { user } };
+            mup.Send(new IPCMessage { Action = request, Body = p, Sender = "HHCMUP", Receiver = "PELTERIASyncManager", SentTime = DateTime.Now });
+        }
+
+        public UIMessage Wait(string action, ProcessingType type)
+        {
+            for (int i = 0; i < 300; i++, Thread.Sleep(100))
+                lock (Messages) { var m = Messages.FirstOrDefault(x => x.Key == action && x.Value.Notification == type); if (m.Value != null) return m.Value; }
+            return null;
+        }
+
+        public void Dispose() { mup.Dispose(); }
+    }
+
+    public class SyncEngineTests : IClassFixture<EngineFixture>
+    {
+        readonly EngineFixture engine;
+
+        public SyncEngineTests(EngineFixture engine) { this.engine = engine; }
+
+        [Fact]
+        public void SyncNowOfAnUnpaidAccountStopsAtTheSubscriptionCheckAndSaysSo()
+        {
+            string user = engine.AddUser();
+            using (var console = new ConsoleSide())
+            {
+                console.Ask("MUPSyncNow", engine.Db, user);
+                EngineFixture.WaitEngine();
+                UIMessage failed = console.Wait("SyncFailed", ProcessingType.SyncHasErrors);
+                Assert.NotNull(failed);
+                Assert.Contains("SubscriptionExpiration", failed.FormattedErrorDescription);
+            }
+            Assert.NotNull(engine.WaitMail("SubscriptionExpiration"));
+            Assert.Empty(EngineFixture.Received(user, "update"));
+            Assert.Empty(EngineFixture.Received(user, "config"));
+        }
+    }
+}
