@@ -102,8 +102,8 @@ namespace MelneBex.PELTERIA.Tests
         /// <summary>The bodies of the given kind (update, config, receive) the server keeps for the account, oldest first.</summary>
         public static string[] Received(string user, string kind)
         {
-            string dataDir = Environment.GetEnvironmentVariable("PELTERIA_DATA") ?? "/tmp/pelteria-server";
-            return Directory.GetFiles(Path.Combine(dataDir, "users", user), "*-" + kind + ".json").OrderBy(f => f).Select(File.ReadAllText).ToArray();
+            string dir = Path.Combine(Environment.GetEnvironmentVariable("PELTERIA_DATA") ?? "/tmp/pelteria-server", "users", user);
+            return !Directory.Exists(dir) ? new string[0] : Directory.GetFiles(dir, "*-" + kind + ".json").OrderBy(f => f).Select(File.ReadAllText).ToArray();
         }
 
         /// <summary>Waits until the engine is done with a request (a sync, or a review when review is true).</summary>
