@@ -188,13 +188,6 @@ namespace MelneBex.PELTERIA.Tests
             mup.Send(new IPCMessage { Action = request, Body = p, Sender = "HHCMUP", Receiver = "PELTERIASyncManager", SentTime = DateTime.Now });
         }
 
-        public UIMessage Wait(string action, ProcessingType type)
-        {
-            for (int i = 0; i < 300; i++, Thread.Sleep(100))
-                lock (Messages) { var m = Messages.FirstOrDefault(x => x.Key == action && x.Value.Notification == type); if (m.Value != null) return m.Value; }
-            return null;
-        }
-
         public void Dispose() { mup.Dispose(); }
     }
 
@@ -204,21 +197,209 @@ namespace MelneBex.PELTERIA.Tests
 
         public SyncEngineTests(EngineFixture engine) { this.engine = engine; }
 
+        const string Maria = "5e1e0000-0000-4000-8000-000000000065", John = "5e1e0000-0000-4000-8000-000000000066", Aiko = "5e1e0000-0000-4000-8000-000000000067";
+
+        /// <summary>
+        /// Asks the engine for a user's sync (request MUPSyncNow ...) and returns what the console was told about it,
+        /// up to the last message of the run (success or errors).
+        /// </summary>
+        static List<KeyValuePair<string, UIMessage>> Run(EngineFixture engine, string request, string user)
+        {
+            var end = new[] { ProcessingType.SyncSuccess, ProcessingType.SyncHasErrors, ProcessingType.SyncFailed, ProcessingType.ReviewSuccess, ProcessingType.ReviewHasErrors };
+            using (var console = new ConsoleSide())
+            {
+                console.Ask(request, engine.Db, user);
+                EngineFixture.WaitEngine(request == "MUPReviewData");
+                for (int i = 0; i < 300; i++, Thread.Sleep(100))
+                    lock (console.Messages)
+                    {
+                        var mine = console.Messages.SkipWhile(m => m.Value.SyncSummary == null || m.Value.SyncSummary.UserName != user).ToList();
+                        if (mine.Any(m => end.Contains(m.Value.Notification) && m.Key != "SyncStatusInfo"))
+                            return mine;
+                    }
+                throw new TimeoutException("no end of the run for " + user);
+            }
+        }
+
+        static string Active(string user)
+        {
+            EngineFixture.Admin("/accounts/" + user + "/status", "{\"status\":\"Active\"}");
+            return user;
+        }
+
+        /// <summary>Changes the ACT! database file (the stand-in rereads it).</summary>
+        void Act(Action<Newtonsoft.Json.Linq.JObject> change)
+        {
+            var pad = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(engine.Pad));
+            change(pad);
+            File.WriteAllText(engine.Pad, pad.ToString());
+        }
+
         [Fact]
         public void SyncNowOfAnUnpaidAccountStopsAtTheSubscriptionCheckAndSaysSo()
         {
             string user = engine.AddUser();
-            using (var console = new ConsoleSide())
-            {
-                console.Ask("MUPSyncNow", engine.Db, user);
-                EngineFixture.WaitEngine();
-                UIMessage failed = console.Wait("SyncFailed", ProcessingType.SyncHasErrors);
-                Assert.NotNull(failed);
-                Assert.Contains("SubscriptionExpiration", failed.FormattedErrorDescription);
-            }
+            UIMessage failed = Run(engine, "MUPSyncNow", user).Last().Value;
+            Assert.Equal(ProcessingType.SyncHasErrors, failed.Notification);
+            Assert.Contains("SubscriptionExpiration", failed.FormattedErrorDescription);
             Assert.NotNull(engine.WaitMail("SubscriptionExpiration"));
             Assert.Empty(EngineFixture.Received(user, "update"));
             Assert.Empty(EngineFixture.Received(user, "config"));
+        }
+
+        [Fact]
+        public void SyncNowOfAPaidAccountRunsTheWholeSyncAndAppliesTheHandheldUpdates()
+        {
+            string user = Active(engine.AddUser());
+            string now = DateTime.UtcNow.AddMinutes(1).ToString("o");
+            EngineFixture.Admin("/accounts/" + user + "/pending", "{\"contacts\":[{\"bbid\":\"N7\",\"firstName\":\"Hana\",\"lastName\":\"Held\",\"company\":\"Held GmbH\",\"updateType\":\"N\"}," +
+                "{\"id\":\"" + John + "\",\"bbid\":\"3\",\"company\":\"Smith Changed\",\"editTime\":\"" + now + "\",\"updateType\":\"M\"}]}");
+            var ui = Run(engine, "MUPSyncNow", user);
+
+            Assert.Contains(ui, m => m.Value.Notification == ProcessingType.SyncStatusInfoDataReceived && m.Value.SyncSummary.ContactReceivedCount == 2);
+            Assert.Contains(ui, m => m.Value.Notification == ProcessingType.SyncStatusInfoConfigDataSendingFinished);
+            Assert.Single(EngineFixture.Received(user, "config"));
+            string data = string.Join("", EngineFixture.Received(user, "update"));
+            Assert.Contains("\"flush\": true", data);
+            foreach (string name in new[] { "Maria", "Aiko", "Hana" })
+                Assert.Contains(name, data);
+            Assert.Contains("\"contacts\": []", EngineFixture.Admin("/accounts/" + user));   // acknowledged
+            string act = File.ReadAllText(engine.Pad);
+            Assert.Contains("Held GmbH", act);
+            Assert.Contains("Smith Changed", act);
+
+            SyncLogger log = SyncLoggerFactory.CreateSyncLogger();
+            log.Connect();
+            string[] logged = log.GetContactGUIDs(EngineFixture.Chris, engine.Db, user);
+            Assert.Contains(John, logged);
+            Assert.Equal(4, logged.Length);   // Maria, Aiko, John and Hana
+            Assert.True(engine.User(user).IsConfigSent);
+        }
+
+        [Fact]
+        public void NextSyncNowSendsOnlyWhatChangedAndDeletesWhatLeftTheScope()
+        {
+            string user = Active(engine.AddUser()), pad = File.ReadAllText(engine.Pad);
+            Run(engine, "MUPSyncNow", user);
+            int sent = EngineFixture.Received(user, "update").Length;
+            try
+            {
+                Act(act =>
+                {
+                    var john = act["contacts"].First(c => (string)c["id"] == John)["fields"];
+                    john["COMPANYNAME"] = "Smith Trading"; john["EDITDATE"] = DateTime.Now.ToString("s");
+                    foreach (var g in act["groups"])
+                        ((Newtonsoft.Json.Linq.JArray)g["contacts"]).Where(c => (string)c == Maria).ToList().ForEach(c => c.Remove());
+                });
+                Run(engine, "MUPSyncNow", user);
+            }
+            finally { File.WriteAllText(engine.Pad, pad); }
+
+            string[] updates = EngineFixture.Received(user, "update");
+            var chunk = Newtonsoft.Json.Linq.JObject.Parse(updates.Last());
+            Assert.Equal(sent + 1, updates.Length);
+            Assert.False((bool)chunk["flush"]);
+            var contacts = chunk["contacts"].ToDictionary(c => (string)c["id"], c => (string)c["updateType"]);
+            Assert.Equal("M", contacts[John]);
+            Assert.Equal("D", contacts[Maria]);
+            Assert.False(contacts.ContainsKey(Aiko));
+            Assert.Contains("Smith Trading", updates.Last());
+        }
+
+        [Fact]
+        public void ReviewReportsCountsAndSizesToTheConsole()
+        {
+            string user = engine.AddUser();
+            File.Copy(ConfigurationMgr.GetSettingsFileName(), InstallDirFixture.Dir + "review.pelteria", true);
+            var review = Run(engine, "MUPReviewData", user).First(m => m.Key == "ReviewData").Value.SyncSummary;
+            Assert.True(review.ContactCount >= 3);
+            Assert.True(review.ContactSize > 0 && review.ActivityCount > 0);
+            Assert.Empty(EngineFixture.Received(user, "update"));
+        }
+
+        [Fact]
+        public void SendAllDataRebuildsTheHandheld()
+        {
+            string user = Active(engine.AddUser());
+            Run(engine, "MUPSendAllData", user);
+            var chunk = Newtonsoft.Json.Linq.JObject.Parse(EngineFixture.Received(user, "update").Single());
+            Assert.True((bool)chunk["flush"]);
+            Assert.All(chunk["contacts"], c => Assert.Equal("N", (string)c["updateType"]));
+            Assert.Contains(chunk["contacts"], c => (string)c["id"] == Maria && (string)c["company"] != null);
+        }
+
+        [Fact]
+        public void SendAllActivitiesSendsTheActivitiesOfTheContactsAgain()
+        {
+            string user = Active(engine.AddUser());
+            Run(engine, "MUPSyncNow", user);
+            Run(engine, "MUPSendAllActivities", user);
+            var chunk = Newtonsoft.Json.Linq.JObject.Parse(EngineFixture.Received(user, "update").Last());
+            Assert.True((bool)chunk["flushActivities"]);
+            Assert.All(chunk["contacts"], c => Assert.NotEmpty(c["activities"]));
+            Assert.Contains(chunk["contacts"].SelectMany(c => c["activities"]), a => (string)a["regarding"] == "Product demo" && (string)a["updateType"] == "N");
+        }
+
+        [Fact]
+        public void EraseDataOnHandheldSendsAnEmptyRebuildAndForgetsTheUser()
+        {
+            string user = Active(engine.AddUser());
+            Run(engine, "MUPSyncNow", user);
+            engine.Settings(cfg => cfg.DBSettingsList[0].GetUserByPELTERIAName(user).SyncModeUIRequest = SyncModeUIRequest.EraseDataOnHandheld);
+            Assert.Contains(Run(engine, "MUPSyncNow", user), m => m.Value.Notification == ProcessingType.SyncStatusInfoDataEraseRequestSending);
+
+            var chunk = Newtonsoft.Json.Linq.JObject.Parse(EngineFixture.Received(user, "update").Last());
+            Assert.True((bool)chunk["flush"]);
+            Assert.Empty(chunk["contacts"]);
+            SyncLogger log = SyncLoggerFactory.CreateSyncLogger();
+            log.Connect();
+            Assert.Empty(log.GetContactGUIDs(EngineFixture.Chris, engine.Db, user));
+            Assert.False(engine.User(user).SyncON);
+        }
+
+        [Fact]
+        public void ScheduledSyncRunsFromTheTimerForUsersOnAutoSync()
+        {
+            string user = Active(engine.AddUser(u => u.SyncON = true));
+            engine.Settings(cfg => ((PELTERIAAppSettingsMUP)cfg.AppSettings).SyncSchedule.Hours = 0);
+            try
+            {
+                for (int i = 0; i < 900 && EngineFixture.Received(user, "update").Length == 0; i++) Thread.Sleep(100);
+                Assert.NotEmpty(EngineFixture.Received(user, "update"));
+            }
+            finally
+            {
+                EngineFixture.WaitEngine();
+                engine.Settings(cfg => { ((PELTERIAAppSettingsMUP)cfg.AppSettings).SyncSchedule.Hours = 100000; cfg.DBSettingsList[0].GetUserByPELTERIAName(user).SyncON = false; });
+            }
+        }
+
+        [Fact]
+        public void DailySummaryIsMailedToTheUsersList()
+        {
+            string user = engine.AddUser(u =>
+            {
+                u.EnableDailyAlerts = true;
+                u.DailyAlerts = new EmailDailyAlerts { SendAlerts = true, SendToList = new[] { "chris@example.com" } };
+            });
+            string mail = engine.WaitMail("Daily summary of " + user, 90);
+            Assert.NotNull(mail);
+            Assert.Contains("RCPT TO:<chris@example.com>", mail);
+            Assert.Contains("Activities today", mail);
+            for (int i = 0; i < 50 && engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date != DateTime.Today; i++) Thread.Sleep(100);
+            Assert.Equal(DateTime.Today, engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date);
+        }
+
+        [Fact]
+        public void StatusAlertIsMailedAfterASyncWhenDue()
+        {
+            engine.Settings(cfg => ((PELTERIAAppSettingsMUP)cfg.AppSettings).StatusAlerts.LastTimeStatusAlertSent = DateTime.MinValue);
+            lock (engine.Mails) engine.Mails.Clear();
+            Run(engine, "MUPSyncNow", engine.AddUser());
+            string mail = engine.WaitMail("PELTERIA status alert");
+            Assert.NotNull(mail);
+            Assert.Contains(engine.Db, mail);
+            Assert.Equal(DateTime.Today, ((PELTERIAAppSettingsMUP)ConfigurationMgr.loadConfigurationFromXML(false).AppSettings).StatusAlerts.LastTimeStatusAlertSent.Date);
         }
     }
 }

@@ -218,7 +218,7 @@ namespace MelneBex.PELTERIA.SyncEngine
 					PELTERIAContact deleted = new PELTERIAContact();
 					deleted.id = cid;
 					deleted.UpdateType = PELTERIAEntity.UPDATETYPE_Deleted;
-					contacts.Add(deleted);
+					contacts.Add(EnsureChildren(deleted));
 					m_syncLogger.DeleteAllDataForContact(cid, uid, db, syncSecondaryContacts, name);
 					m_syncLogger.DeleteContactGUID(cid, uid, db, name);
 				}

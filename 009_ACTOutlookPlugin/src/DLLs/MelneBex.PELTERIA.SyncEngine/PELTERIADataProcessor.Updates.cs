@@ -242,7 +242,7 @@ namespace MelneBex.PELTERIA.SyncEngine
 				{
 					if (created.Count == 0)
 						return;
-					sentContact = new PELTERIAContact();
+					sentContact = EnsureChildren(new PELTERIAContact());
 					sentContact.id = contact.id;
 					sentContact.UpdateType = PELTERIAEntity.UPDATETYPE_UnModified;
 				}

@@ -33,6 +33,9 @@ namespace MelneBex.PELTERIA.SyncEngine
 					"", "", "", "", "", "");
 				if (contacts == null)
 					contacts = new PELTERIAContact[0];
+				// what the gateway leaves out (Send All Activities reads activities only) is sent as none
+				foreach (PELTERIAContact contact in contacts)
+					EnsureChildren(contact);
 
 				PELTERIADataHolder dataHolder = new PELTERIADataHolder(contacts, isSendAllData, 0, 0, 0, pelteriaUser.AccountTypeName,
 					pelteriaUser.SecurityPurchased, 0, 0, pelteriaUser.IsSetForSendAllData, isSendAllActivities, pelteriaUser.IsSetForSendAllActivities);
@@ -269,6 +272,7 @@ namespace MelneBex.PELTERIA.SyncEngine
 			{
 				if (contact.UpdateType == PELTERIAEntity.UPDATETYPE_Ignore)
 					continue;
+				EnsureChildren(contact);
 				if (contact.opportunities != null)
 					foreach (PELTERIAOpportunity opportunity in contact.opportunities)
 						opportunity.opportunityProducts = (PELTERIAOpportunityProduct[])KeepToSend(opportunity.opportunityProducts);
@@ -306,6 +310,18 @@ namespace MelneBex.PELTERIA.SyncEngine
 		#endregion
 
 		#region Children of a contact
+
+		/// <summary>
+		/// A contact's child lists, empty where there are none (the sync manager counts and splits them).
+		/// </summary>
+		private static PELTERIAContact EnsureChildren(PELTERIAContact contact)
+		{
+			if (contact.activities == null) contact.activities = new PELTERIAActivity[0];
+			if (contact.notesHistory == null) contact.notesHistory = new PELTERIANoteHistory[0];
+			if (contact.opportunities == null) contact.opportunities = new PELTERIAOpportunity[0];
+			if (contact.secondaryContacts == null) contact.secondaryContacts = new PELTERIASecondaryContact[0];
+			return contact;
+		}
 
 		private static Array NotNull(Array entities)
 		{

@@ -1,14 +1,16 @@
 using System;
 using System.Threading;
 using MelneBex.Logging;
+using MelneBex.PELTERIA.Shared;
+using MelneBex.PELTERIA.ConfigurationManager;
 
 namespace MelneBex.PELTERIA.SyncEngine
 {
 	/// <summary>
-	/// The automatic sync: checks every minute (first shortly after the engine starts) and starts a sync
-	/// of the users set for automatic sync. Whether the settings' schedule is due (time since the last sync,
-	/// hours allowed) SyncManager decides, as HasTimerFired tells it the sync comes from the timer.
-	/// SyncManager stops the timer while a sync runs and starts it again after.
+	/// The automatic sync: checks every minute (first shortly after the engine starts) whether the settings'
+	/// schedule is due (time since the last sync, hours allowed) and then starts a sync of the users set for
+	/// automatic sync (HasTimerFired tells SyncManager the sync comes from the timer). SyncManager stops the
+	/// timer while a sync runs and starts it again after.
 	/// </summary>
 	public class PELTERIASyncTimer
 	{
@@ -62,6 +64,21 @@ namespace MelneBex.PELTERIA.SyncEngine
 			if (syncManager.SyncInProcess)
 			{
 				// the sync running starts the timer again when it ends
+				return;
+			}
+			try
+			{
+				ConfigurationMgr configMgr = ConfigurationMgr.loadConfigurationFromXML(false);
+				if (configMgr.PluginMode == PELTERIAPluginMode.MUP && !configMgr.IsMUPSyncScheduled())
+				{
+					startSyncTimer();
+					return;
+				}
+			}
+			catch (Exception ex)
+			{
+				log.Warn("Sync timer: settings can not be read: " + ex.Message);
+				startSyncTimer();
 				return;
 			}
 			log.Debug("Sync timer fired");

@@ -1612,6 +1612,7 @@ namespace MelneBex.PELTERIA.SyncEngine
                     }
                     log.Info("\t\tSending xml data");                    
                     SendUserData(pelteriaUserXmlData);
+                    waitForSendingAllUserData(syncMode);
                     dataProcessor.MoveSentDataToLog();
                     #endregion
 
