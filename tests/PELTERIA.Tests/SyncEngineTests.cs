@@ -16,9 +16,6 @@ using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.SyncEngine;
 using Xunit;
 
-// The engine, the console side and the ACT! gateway are process-wide singletons over shared MSMQ queues.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace MelneBex.PELTERIA.Tests
 {
     /// <summary>
