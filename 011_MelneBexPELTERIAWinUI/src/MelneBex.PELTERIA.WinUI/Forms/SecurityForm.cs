@@ -35,8 +35,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			((System.ComponentModel.ISupportInitialize)(this.nudDisableAfter)).BeginInit();
 			this.SuspendLayout();
 			this.lblLockAfter.Location = new System.Drawing.Point(16, 16);
-			this.lblLockAfter.Size = new System.Drawing.Size(280, 21);
-			this.lblLockAfter.Text = "Lock the handheld after failed logins (0 = never):";
+			this.lblLockAfter.Size = new System.Drawing.Size(284, 21);
+			this.lblLockAfter.Text = "Lock the handheld after (failed logins, 0 = never):";
 			this.lblLockAfter.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			this.nudLockAfter.Location = new System.Drawing.Point(300, 16);
 			this.nudLockAfter.Maximum = 99;
@@ -44,8 +44,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			this.nudLockAfter.Size = new System.Drawing.Size(60, 21);
 			this.nudLockAfter.TabIndex = 0;
 			this.lblDisableAfter.Location = new System.Drawing.Point(16, 48);
-			this.lblDisableAfter.Size = new System.Drawing.Size(280, 21);
-			this.lblDisableAfter.Text = "Disable the handheld after failed logins (0 = never):";
+			this.lblDisableAfter.Size = new System.Drawing.Size(284, 21);
+			this.lblDisableAfter.Text = "Disable it after (failed logins, 0 = never):";
 			this.lblDisableAfter.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			this.nudDisableAfter.Location = new System.Drawing.Point(300, 48);
 			this.nudDisableAfter.Maximum = 99;
