@@ -69,7 +69,7 @@ namespace MelneBex.PELTERIA.Tests
         {
             Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
             if (box == null) return null;
-            string text = string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text)) + F<string>(box, "msgbox_text");
+            string text = F<string>(box, "msgbox_text");
             box.Close();
             return text;
         }
@@ -257,6 +257,7 @@ namespace MelneBex.PELTERIA.Tests
                 mc.DetachSubscriber(form);
                 app.UsePassword = false;
                 mc.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+                mc.ConfigurationManager.SaveConfigurationFromUI(false);
             }
         }
 
