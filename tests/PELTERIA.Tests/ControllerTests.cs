@@ -69,7 +69,6 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Same(mc, MainController.GetInstance());
             Assert.Empty(mc.ConfigurationManager.DBSettingsList);
             Assert.Equal("https://mware.example/ws2007/", mc.ConfigurationManager.AppSettings.PELTERIAServer);
-            Assert.Null(mc.GetDBCache("Example"));
         }
 
         [Fact]

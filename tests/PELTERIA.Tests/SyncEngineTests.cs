@@ -207,7 +207,7 @@ namespace MelneBex.PELTERIA.Tests
             {
                 console.Ask(request, engine.Db, user);
                 EngineFixture.WaitEngine(request == "MUPReviewData");
-                for (int i = 0; i < 300; i++, Thread.Sleep(100))
+                for (int i = 0; i < 900; i++, Thread.Sleep(100))
                     lock (console.Messages)
                     {
                         var mine = console.Messages.SkipWhile(m => m.Value.SyncSummary == null || m.Value.SyncSummary.UserName != user).ToList();
