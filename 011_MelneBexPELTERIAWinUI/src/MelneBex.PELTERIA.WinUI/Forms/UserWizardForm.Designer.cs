@@ -76,13 +76,16 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private bool m_isBrowseUser = false;
         #endregion
 
+#if USERWIZARD_DESIGNER_COPY
         private System.ComponentModel.IContainer components = null;
+#endif
 
         public UserWizardForm()
         {
             InitializeComponent();
         }
 
+#if USERWIZARD_DESIGNER_COPY // components, Dispose and the control fields repeat AccountConfigWS.Designer.cs
         #region Dispose
 
         /// <summary> 
@@ -211,5 +214,6 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private System.Windows.Forms.CheckBox cbEnableDailyAlerts;
         private System.Windows.Forms.LinkLabel llDailyAlerts;
         #endregion
+#endif
     }
 }

@@ -3,20 +3,15 @@ using System.Collections;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Controllers;
-using MelneBex.PELTERIA.Controllers.UI;
 using MelneBex.PELTERIA.Shared.Resources;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
-using MelneBex.PELTERIA.CommunicationManager.OLConvertor;
 using MelneBex.CommandManagement;
 using MelneBex.ControlLib;
 using MelneBex.Logging;
-using MelneBex.PELTERIA.WinUI.BaseForms.WizardFormStates;
 using MelneBex.PELTERIA.WinUI.BaseForms;
-using MelneBex.PELTERIA.WinUI.Utils;
 using System.Windows.Forms;
 using System.Drawing;
-using MelneBex.ControlLib.Properties;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
 {

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Windows.Forms;
 using MelneBex.Logging;
 using MelneBex.PELTERIA.Shared;
-using MelneBex.PELTERIA.Shared.Utils;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.DomainModel;

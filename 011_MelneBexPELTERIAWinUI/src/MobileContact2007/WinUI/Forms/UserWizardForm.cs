@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using log4net;
 
 using MelneBex.PELTERIA.WinUI.BaseForms;
-using MelneBex.PELTERIA.WinUI.Custom;
-using MelneBex.PELTERIA.WinUI.Utils;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.ConfigurationManager;
@@ -13,7 +11,6 @@ using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.Shared.Resources;
 using MelneBex.PELTERIA.CommunicationManager;
-using MelneBex.PELTERIA.WinUI.Forms.Print;
 
 
 namespace MelneBex.PELTERIA.WinUI.Forms

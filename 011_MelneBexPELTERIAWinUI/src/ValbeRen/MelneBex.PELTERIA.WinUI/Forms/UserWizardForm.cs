@@ -789,7 +789,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 		{
 			if (rbCustom.Checked)
 			{
-				Controller.CurrentState.NextStateId = (int)UserWizardController.State.ContactsData;
+				Controller.CurrentState.NextStateId = (int)UserWizardState.SelectContactsToSync;
 				btnOKNext.Text = Shared.Resources.ResourceMgr.getResourceString("wizard.button.next");
 			}
 		}
@@ -834,7 +834,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				if (IsInWizardMode) 
 				{				
 					Controllers.DTOUserWizardData data = (Controllers.DTOUserWizardData)Controller.Data;
-					Controller.GotoState((int)UserWizardController.State.ProfilesSettings);
+					Controller.GotoState((int)UserWizardState.FieldMapping);
 					data.CurrentDBSetting = (ConfigurationManager.HHCDBSettings)lbActDatabases.SelectedItem;
 					data.CurrentFilter = (DomainModel.SyncProfile)this.cmbProfile.SelectedValue;
 				}
@@ -842,8 +842,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			else
 			{
 				btnOKNext.Text = Shared.Resources.ResourceMgr.getResourceString("wizard.button.next");
-				SetViewState((int)UserWizardController.State.PELTERIADevice);
-				Controller.CurrentState.NextStateId = (int)UserWizardController.State.ContactsData;
+				SetViewState((int)UserWizardState.PELTERIAAccount);
+				Controller.CurrentState.NextStateId = (int)UserWizardState.SelectContactsToSync;
 				Controllers.DTOUserWizardData data = (Controllers.DTOUserWizardData)Controller.Data;
 				if (IsInWizardMode) 
 				{

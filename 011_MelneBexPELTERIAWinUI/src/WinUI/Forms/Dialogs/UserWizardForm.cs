@@ -4,16 +4,12 @@ using System.Collections;
 using System.Windows.Forms;
 using System.IO;
 using MelneBex.PELTERIA.WinUI.BaseForms;
-using MelneBex.PELTERIA.WinUI.Controls;
-using MelneBex.PELTERIA.WinUI.Tooltips;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.Shared.Resources;
-using MelneBex.PELTERIA.Shared.DataExchange;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.CommunicationManager;
-using Steepvalley.Windows.Forms;
 using MelneBex.Logging;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
@@ -307,7 +303,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             else
                 line1 = String.Format(WinUIUtils.getResourceString("loginform.database.name"), Path.GetFileNameWithoutExtension(((HHCDBSettings)lbActDatabases.SelectedItem).DatabaseFileName));
 
-            ProgressForm.DisplayProgressForm(title, LayoutType.TwoLabels, line1);
+            ProgressForm.DisplayProgressForm(title, LayoutType.TwoLabels, line1, false, "");
 
             ((UserWizardController)Controller).AttachSubscriber(ProgressForm.progressForm);
         }
