@@ -15,6 +15,7 @@ using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.CommunicationManager;
 using MelneBex.PELTERIA.WinUI.BaseForms;
+using Resources = MelneBex.PELTERIA.Shared.Resources;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
 {
@@ -850,7 +851,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 }
                 pnlAddUsers.BringToFront();
             }
-            else if (viewState == (int)MultipleUsersWizardState.UserProfile)
+            else if (viewState == (int)MultipleUsersWizardState.SyncProfiles)
             {
                 btnBack.Enabled = true;
                 btnOKNext.Enabled = true;
@@ -1407,7 +1408,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 return ValidateDBAccountData();
             else if (viewState == (int)MultipleUsersWizardState.AddUsers)
                 return ValidateUsersData();
-            else if (viewState == (int)MultipleUsersWizardState.UserProfile)
+            else if (viewState == (int)MultipleUsersWizardState.SyncProfiles)
                 return ValidateProfilesData();
             else return true;
         }
@@ -1638,7 +1639,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				return ValidateDBAccountData_next();
             else if (viewState == (int)MultipleUsersWizardState.AddUsers)
                 return ValidateAddUsers_next();
-            else if (viewState == (int)MultipleUsersWizardState.UserProfile)
+            else if (viewState == (int)MultipleUsersWizardState.SyncProfiles)
                 return ValidatesSyncProfiles_next();
             else return true;
 		}
@@ -2247,7 +2248,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
 
                 ComboTextCol = new MelneBex.PELTERIA.WinUI.ColumnStyles.DataGridComboBoxColumn((DTOMultipleUsersWizardData)Controller.Data);
-                ComboTextCol.DataGridComboBoxDataChanged += new MelneBex.PELTERIA.WinUI.ColumnStyles.DataGridComboBoxDataChangedEventHandler(ComboTextCol_DataGridComboBoxDataChanged); 
+                ComboTextCol.DataGridComboBoxDataChanged += new DataGridComboBoxDataChangedEventHandler(ComboTextCol_DataGridComboBoxDataChanged); 
                 ComboTextCol.MappingName = "Profile";
                 ComboTextCol.HeaderText = Resources.ResourceMgr.getResourceString("map.header.profile");
                 ComboTextCol.Width = width;

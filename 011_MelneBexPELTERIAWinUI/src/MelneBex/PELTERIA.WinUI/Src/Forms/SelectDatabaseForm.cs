@@ -9,8 +9,6 @@ using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.Shared;
-using MelneBex.PELTERIA.WinUI.Views;
-using MelneBex.PELTERIA.WinUI.Forms.Settings;
 using MelneBex.CommandManagement;
 using MelneBex.Logging;
 using MelneBex.PELTERIA.WinUI.Wizard;
