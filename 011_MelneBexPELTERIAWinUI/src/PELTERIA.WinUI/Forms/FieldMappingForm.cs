@@ -639,13 +639,13 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 for (int i = 0; i < dtoFieldInfoArr.Length; i++)
                 {
                     dtoFieldInfo = dtoFieldInfoArr[i];
-                    if (dtoFieldInfo.DBName.Equals("FIRSTNAME"))
+                    if (dtoFieldInfo.DBName.EndsWith("FIRSTNAME"))
                         if (!dtoFieldInfo.DBName.Equals(doNotMapStr) && !dtoFieldInfo.DBName.Equals(doNotMapOldStr)) 
                             hasFirstName = true;
-                    if (dtoFieldInfo.DBName.Equals("LASTNAME"))
+                    if (dtoFieldInfo.DBName.EndsWith("LASTNAME"))
                         if (!dtoFieldInfo.DBName.Equals(doNotMapStr) && !dtoFieldInfo.DBName.Equals(doNotMapOldStr)) 
                             hasLastName = true;
-                    if (dtoFieldInfo.DBName.Equals("COMPANYNAME"))
+                    if (dtoFieldInfo.DBName.EndsWith("COMPANYNAME"))
                         if (!dtoFieldInfo.DBName.Equals(doNotMapStr) && !dtoFieldInfo.DBName.Equals(doNotMapOldStr)) 
                             hasCompany = true;
 

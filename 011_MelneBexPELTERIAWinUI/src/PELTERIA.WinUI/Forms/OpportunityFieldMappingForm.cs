@@ -185,7 +185,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
 			if (fs == null)
 			{
-				item.DBName = ResourceUtils.getDoNotMapString();
+				item.DBName = "";
 				item.DisplayName = ResourceUtils.getDoNotMapString();
 				item.UserDefinedName = item.HHName;
 				item.SampleData = "";

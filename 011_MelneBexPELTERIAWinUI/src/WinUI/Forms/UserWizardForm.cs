@@ -66,7 +66,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     if (dto != null)
                     {
                         int iMaxContactsNo = GetMaxContactsNo(m_accountTypeName, m_pelteriaPlusType);
-                        if (((dto.DBContactsNumber > iMaxContactsNo && pelteriaGroupList.Length == 0) || alSelectedGroups.Count != ((DTOUserWizardData)Controller.Data).CurrentFilter.GroupsToSyncGUIDs.Length))
+                        if (((dto.DBContactsNumber > iMaxContactsNo && pelteriaGroupList.Length == 0) || alSelectedGroups.Count != (((DTOUserWizardData)Controller.Data).CurrentFilter.GroupsToSyncGUIDs ?? new string[0]).Length))
                             tstvGroups.SetChecked(autoSyncgroupNode, MelneBex.ControlLib.CheckState.Checked);
                     }
                 }

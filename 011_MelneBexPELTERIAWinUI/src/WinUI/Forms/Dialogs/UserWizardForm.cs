@@ -282,6 +282,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 string title = WinUIUtils.getResourceString("progressform.add.database");
                 DisplayDBProgressForm(title);
                 RunLoadDBCacheThread();
+                ProgressForm.CloseForm();
             }
             catch (Exception ex)
             {
