@@ -581,7 +581,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 }
 
                 // Close the ProgressForm and also the methods thread
-                else if (progressEvent.FormState.Equals(ProgressFormState.FormInClose))
+                else if (progressEvent.FormState.Equals(ProgressFormState.FormInClose) || progressEvent.FormState.Equals(ProgressFormState.Success) || progressEvent.FormState.Equals(ProgressFormState.TerminateProgress))
                 {
                     CloseForm();
                 }
