@@ -582,7 +582,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         cmbDatabases.Enabled     = true;
         cmbDatabases.DataSource  = dbSettings;
         cmbDatabases.DisplayMember = "CurrentDatabase";
-        cmbDatabases.SelectedItem = dtoDBCache.DatabaseFileName;
+        if (cmbDatabases.Items.Contains(dtoDBCache.DatabaseFileName)) cmbDatabases.SelectedItem = dtoDBCache.DatabaseFileName;  // an item not listed leaves the selection (Mono would clear it)
         tbAdmin.Text         = ((HHCDBSettings)cmbDatabases.SelectedValue).AdminUserName;
         tbAdminPassword.Text = ((HHCDBSettings)cmbDatabases.SelectedValue).AdminPassword.getDecryptedText();
       }
