@@ -1612,6 +1612,7 @@ namespace MelneBex.PELTERIA.SyncEngine
                     }
                     log.Info("\t\tSending xml data");                    
                     SendUserData(pelteriaUserXmlData);
+                    waitForSendingAllUserData(syncMode);
                     dataProcessor.MoveSentDataToLog();
                     #endregion
 
@@ -1655,7 +1656,7 @@ namespace MelneBex.PELTERIA.SyncEngine
                 log.Info("\t\tRetrieve updates from mWare");
                 PELTERIAUserXmlData dataToSend = null;
                 pelteriaReceivedXmlData = ReceiveUserData(pelteriaUser, configMgr.AppSettings.PELTERIAServer, dataToSend); //No report progress here 
-                while (pelteriaReceivedXmlData == null && (PELTERIADataSender.httpConnectionError == null || !(PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.ServerError) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.Timeout) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.HttpConnectionSyncFail) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.UnknownError))))
+                while (pelteriaReceivedXmlData == null && (PELTERIADataSender.httpConnectionError == null || !(PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.ServerError) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.Timeout) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.HttpConnectionSyncFail) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.UnknownError) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.SubscriptionExpiration) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.UserAuthentication) || PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.WebOrderServiceAccessDenied))))
                 {
                     log.Debug("No updates received from m-ware - return xml data is null. Trying again...");
                     dataToSend = dataProcessor.SerializeAcknowledgeUserData(pelteriaReceivedDataHolder, pelteriaUser, configMgr.AppSettings.PELTERIAServer);
