@@ -1,7 +1,7 @@
 namespace MelneBex.PELTERIA.Controllers
 {
     public enum ActionType : int {LoggingOn, RetrieveGroups, RetrieveNoteHistories, RetrieveUsers,
-                                  LoginFailed, CustomFieldCreationFailed, RetrieveActivities, RetrieveOpportunities};
+                                  LoginFailed, CustomFieldCreationFailed, RetrieveActivities, RetrieveOpportunities, UNKNOWN};
 
     public class DbCacheInfo
     {
