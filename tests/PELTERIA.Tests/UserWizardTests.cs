@@ -19,7 +19,7 @@ using Xunit;
 namespace MelneBex.PELTERIA.Tests
 {
     /// <summary>The user wizard over the example ACT! database and the PELTERIA server stand-in, driven through its controls.</summary>
-    public class UserWizardTests : IClassFixture<global::PELTERIA.Tests.ExampleDatabaseFixture>
+    public class UserWizardTests : IClassFixture<global::PELTERIA.Tests.ExampleDatabaseFixture>, IDisposable
     {
         readonly MainController mc = MainController.GetInstance();
         readonly string pad;
@@ -29,6 +29,13 @@ namespace MelneBex.PELTERIA.Tests
         {
             pad = db.PadPath;
             System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+        }
+
+        // the console (one per process) is left without databases, as the other tests expect it
+        public void Dispose()
+        {
+            mc.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+            mc.CreateDatabaseCacheRegistry();
         }
 
         // ---- driving the forms: one step per timer tick; clicks are posted, message boxes are read and closed ----
@@ -93,6 +100,7 @@ namespace MelneBex.PELTERIA.Tests
             HHCDBSettings db = new DTODBWizardData { DatabaseFileName = pad, AdminUserName = "Admin", AdminPassword = new Password("Admin123") }.CreateDBSettings();
             db.AddPELTERIAUser(new PELTERIAUser { DBUserName = "Dana", DBPassword = new Password("dana1"), PELTERIAUserName = takenName, PELTERIAPassword = new Password("x") });
             mc.ConfigurationManager.DBSettingsList = new[] { db };
+            mc.ConfigurationManager.AppSettings.PELTERIAServer = "https://mware.example/ws2007/";
             mc.CreateDatabaseCacheRegistry();
             return db;
         }
