@@ -19,7 +19,7 @@ using ProgressForm = MelneBex.PELTERIA.WinUI.Forms.ProgressForm;
 namespace MelneBex.PELTERIA.Tests
 {
     /// <summary>The console's database, multiple users and profile dialogs, driven as the user would, over the example ACT! database.</summary>
-    public class DatabaseProfileTests : IClassFixture<ExampleDatabaseFixture>
+    public class DatabaseProfileTests : IClassFixture<ExampleDatabaseFixture>, IDisposable
     {
         readonly ExampleDatabaseFixture db;
         readonly MainController main = MainController.GetInstance();
@@ -36,6 +36,12 @@ namespace MelneBex.PELTERIA.Tests
         }
 
         static void OnSaved(object sender, ControllerDataUpdatedArgs e) { }
+
+        public void Dispose()       // the MainController is one per process: leave it without databases
+        {
+            main.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+            main.CreateDatabaseCacheRegistry();
+        }
 
         /// <summary>The example database as the only one configured, its cache loaded (as after the console's login).</summary>
         HHCDBSettings Example()
@@ -69,7 +75,7 @@ namespace MelneBex.PELTERIA.Tests
                 if (box != null)
                 {
                     messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.DialogResult = DialogResult.Yes;
+                    ((Button[])box.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box))[0].PerformClick();
                 }
                 else if (++ticks > 600 || failure != null)
                 {
@@ -297,6 +303,57 @@ namespace MelneBex.PELTERIA.Tests
             Assert.False(result.UserList.Single(u => u.PELTERIAUserName == accounts[1]).UseProfile);
             string saved = Saved("adduser");
             Assert.All(accounts, a => Assert.Contains(a, saved));
+        }
+        [Fact]
+        public void ProfileMadeFromAUserIsRenamedGetsAMovedUserAndTheOldProfileIsRemoved()
+        {
+            HHCDBSettings example = Example();
+            var sales = new SyncProfile { id = Guid.NewGuid().ToString(), Name = "Sales", GroupsToSyncGUIDs = new string[0] };
+            example.SyncProfilesList.Add(sales);
+            var chris = new PELTERIAUser { DBUserName = "Chris", PELTERIAUserName = "chris@example.com", GroupsToSyncGUIDs = new string[0] };
+            var dana = new PELTERIAUser { DBUserName = "Dana", PELTERIAUserName = "dana@example.com", UseProfile = true, SyncProfileID = sales.id };
+            example.AddPELTERIAUser(chris);
+            example.AddPELTERIAUser(dana);
+
+            var form = new ProfileEditorForm(main, chris, "Example");       // the main form's "create profile from this user"
+            var tree = Get<TreeView>(form, "tvProfiles");
+            Func<string, bool> rename = name =>       // the label edit of the profile's tree node
+            {
+                tree.SelectedNode.BeginEdit();
+                tree.Controls.OfType<TextBox>().Single().Text = name;
+                tree.SelectedNode.EndEdit(false);
+                return true;
+            };
+            SyncProfile created = null;
+            Drive(() => form.ShowDialog(),
+                () => form.Visible && (created = tree.SelectedNode.Tag as SyncProfile) != null && created != sales,
+                () => rename(""),
+                () => rename("SALES"),
+                () => rename("Field team"),
+                () => Click(form, "btnOKNext"));
+            Assert.Equal(2, messages.Count);                                  // empty and repeated names refused
+            Assert.Equal("Field team", created.Name);
+            Assert.Equal(created.id, chris.SyncProfileID);
+            Assert.Contains("<Name>Field team</Name>", Saved("ChangeProfile"));
+
+            form = new ProfileEditorForm(main);
+            tree = Get<TreeView>(form, "tvProfiles");
+            var users = Get<ListView>(form, "lvUsersProfiles");
+            MoveUserToProfileForm move = null;
+            Drive(() => form.ShowDialog(),
+                () => { if (!form.Visible) return false; tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Sales"); return true; },
+                () => { users.Items[0].Selected = true; return true; },
+                () => Later(form, () => Command(form, "MoveUserToProfile")),
+                () => (move = Open<MoveUserToProfileForm>()) != null,
+                () => { var list = Get<ListBox>(move, "lbProfiles"); list.SelectedItem = list.Items.Cast<SyncProfile>().Single(p => p.Name == "Field team"); return Click(move, "btnOKNext"); },
+                () => Open<MoveUserToProfileForm>() == null && users.Items.Count == 0,
+                () => { Command(form, "RemoveProfile"); return true; },          // confirmed OK
+                () => tree.Nodes[0].Nodes.Count == 1 && Click(form, "btnOKNext"));
+
+            HHCDBSettings saved = main.ConfigurationManager.DBSettingsList.Single();
+            Assert.Equal("Field team", saved.SyncProfilesList.Cast<SyncProfile>().Single().Name);
+            Assert.Equal(created.id, saved.UserList.Single(u => u.DBUserName == "Dana").SyncProfileID);
+            Assert.DoesNotContain("<Name>Sales</Name>", Saved("ChangeProfile"));
         }
     }
 }
