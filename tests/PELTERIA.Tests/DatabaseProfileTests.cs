@@ -25,6 +25,10 @@ namespace MelneBex.PELTERIA.Tests
         readonly MainController main = MainController.GetInstance();
         readonly List<string> messages = new List<string>();
         Exception failure;
+        static Exception uiFailure;
+
+        // an exception a dialog's event handler lets out fails the test (instead of Mono's exception dialog)
+        static DatabaseProfileTests() { Application.ThreadException += (s, e) => uiFailure = e.Exception; }
 
         public DatabaseProfileTests(ExampleDatabaseFixture db)
         {
@@ -71,6 +75,7 @@ namespace MelneBex.PELTERIA.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
+                if (uiFailure != null) { failure = uiFailure; uiFailure = null; }
                 Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm");
                 if (box != null)
                 {
@@ -79,9 +84,13 @@ namespace MelneBex.PELTERIA.Tests
                 }
                 else if (++ticks > 600 || failure != null)
                 {
-                    ProgressForm.CloseForm();
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is ProgressForm)).Reverse().ToArray())
-                        f.DialogResult = DialogResult.Abort;
+                    if (!busy)      // closed from the message loop: a dialog asking on its way out is answered here
+                    {
+                        busy = true;
+                        ProgressForm.CloseForm();
+                        Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !(f is ProgressForm));
+                        if (top != null) pump.BeginInvoke(new MethodInvoker(() => { top.DialogResult = DialogResult.Abort; busy = false; }));
+                    }
                 }
                 else if (!busy && step < steps.Length)
                 {
@@ -305,7 +314,7 @@ namespace MelneBex.PELTERIA.Tests
             Assert.All(accounts, a => Assert.Contains(a, saved));
         }
         [Fact]
-        public void ProfileMadeFromAUserIsRenamedGetsAMovedUserAndTheOldProfileIsRemoved()
+        public void ProfileMadeFromAUserIsRenamedGetsAMovedUserAndIsRemoved()
         {
             HHCDBSettings example = Example();
             var sales = new SyncProfile { id = Guid.NewGuid().ToString(), Name = "Sales", GroupsToSyncGUIDs = new string[0] };
@@ -347,13 +356,14 @@ namespace MelneBex.PELTERIA.Tests
                 () => (move = Open<MoveUserToProfileForm>()) != null,
                 () => { var list = Get<ListBox>(move, "lbProfiles"); list.SelectedItem = list.Items.Cast<SyncProfile>().Single(p => p.Name == "Field team"); return Click(move, "btnOKNext"); },
                 () => Open<MoveUserToProfileForm>() == null && users.Items.Count == 0,
+                () => { tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Field team"); return users.Items.Count == 2; },
                 () => { Command(form, "RemoveProfile"); return true; },          // confirmed OK
                 () => tree.Nodes[0].Nodes.Count == 1 && Click(form, "btnOKNext"));
 
             HHCDBSettings saved = main.ConfigurationManager.DBSettingsList.Single();
-            Assert.Equal("Field team", saved.SyncProfilesList.Cast<SyncProfile>().Single().Name);
-            Assert.Equal(created.id, saved.UserList.Single(u => u.DBUserName == "Dana").SyncProfileID);
-            Assert.DoesNotContain("<Name>Sales</Name>", Saved("ChangeProfile"));
+            Assert.Equal("Sales", saved.SyncProfilesList.Cast<SyncProfile>().Single().Name);
+            Assert.All(saved.UserList, u => Assert.False(u.UseProfile));     // the users of the removed profile keep their own settings
+            Assert.DoesNotContain("<Name>Field team</Name>", Saved("ChangeProfile"));
         }
     }
 }

@@ -152,7 +152,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 }
 
                 //Remove profile from "Profiles" tree-view.
-                tvProfiles.SelectedNode.Remove();
+                TreeNode removedNode = tvProfiles.SelectedNode;
+                tvProfiles.SelectedNode = removedNode.Parent;   // Windows selects another node when the selected one goes; Mono selects none
+                removedNode.Remove();
 
                 //Update details in related users.
                 InitUsersProfilesListView();
