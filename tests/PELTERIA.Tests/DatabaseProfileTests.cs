@@ -314,7 +314,7 @@ namespace MelneBex.PELTERIA.Tests
             Assert.All(accounts, a => Assert.Contains(a, saved));
         }
         [Fact]
-        public void ProfileMadeFromAUserIsRenamedGetsAMovedUserAndIsRemoved()
+        public void ProfileMadeFromAUserIsRenamedGetsAMovedUserLosesAnotherAndIsRemoved()
         {
             HHCDBSettings example = Example();
             var sales = new SyncProfile { id = Guid.NewGuid().ToString(), Name = "Sales", GroupsToSyncGUIDs = new string[0] };
@@ -349,6 +349,7 @@ namespace MelneBex.PELTERIA.Tests
             tree = Get<TreeView>(form, "tvProfiles");
             var users = Get<ListView>(form, "lvUsersProfiles");
             MoveUserToProfileForm move = null;
+            AddUsersToProfileForm pick = null;
             Drive(() => form.ShowDialog(),
                 () => { if (!form.Visible) return false; tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Sales"); return true; },
                 () => { users.Items[0].Selected = true; return true; },
@@ -357,6 +358,11 @@ namespace MelneBex.PELTERIA.Tests
                 () => { var list = Get<ListBox>(move, "lbProfiles"); list.SelectedItem = list.Items.Cast<SyncProfile>().Single(p => p.Name == "Field team"); return Click(move, "btnOKNext"); },
                 () => Open<MoveUserToProfileForm>() == null && users.Items.Count == 0,
                 () => { tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Field team"); return users.Items.Count == 2; },
+                () => Later(form, () => Command(form, "RemoveUserFromProfile")),
+                () => (pick = Open<AddUsersToProfileForm>()) != null,
+                () => { var list = Get<CheckedListBox>(pick, "clbUsers"); list.SetItemChecked(list.Items.IndexOf(chris), true); return true; },
+                () => Click(pick, "btnOKNext"),
+                () => Open<AddUsersToProfileForm>() == null && users.Items.Count == 1 && !chris.UseProfile,
                 () => { Command(form, "RemoveProfile"); return true; },          // confirmed OK
                 () => tree.Nodes[0].Nodes.Count == 1 && Click(form, "btnOKNext"));
 
