@@ -19,12 +19,16 @@ using ProgressForm = MelneBex.PELTERIA.WinUI.Forms.ProgressForm;
 namespace MelneBex.PELTERIA.Tests
 {
     /// <summary>The console's database, multiple users and profile dialogs, driven as the user would, over the example ACT! database.</summary>
-    public class DatabaseProfileTests : IClassFixture<ExampleDatabaseFixture>
+    public class DatabaseProfileTests : IClassFixture<ExampleDatabaseFixture>, IDisposable
     {
         readonly ExampleDatabaseFixture db;
         readonly MainController main = MainController.GetInstance();
         readonly List<string> messages = new List<string>();
         Exception failure;
+        static Exception uiFailure;
+
+        // an exception a dialog's event handler lets out fails the test (instead of Mono's exception dialog)
+        static DatabaseProfileTests() { Application.ThreadException += (s, e) => uiFailure = e.Exception; }
 
         public DatabaseProfileTests(ExampleDatabaseFixture db)
         {
@@ -36,6 +40,12 @@ namespace MelneBex.PELTERIA.Tests
         }
 
         static void OnSaved(object sender, ControllerDataUpdatedArgs e) { }
+
+        public void Dispose()       // the MainController is one per process: leave it without databases
+        {
+            main.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+            main.CreateDatabaseCacheRegistry();
+        }
 
         /// <summary>The example database as the only one configured, its cache loaded (as after the console's login).</summary>
         HHCDBSettings Example()
@@ -65,17 +75,22 @@ namespace MelneBex.PELTERIA.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
+                if (uiFailure != null) { failure = uiFailure; uiFailure = null; }
                 Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm");
                 if (box != null)
                 {
                     messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.DialogResult = DialogResult.Yes;
+                    ((Button[])box.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box))[0].PerformClick();
                 }
                 else if (++ticks > 600 || failure != null)
                 {
-                    ProgressForm.CloseForm();
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is ProgressForm)).Reverse().ToArray())
-                        f.DialogResult = DialogResult.Abort;
+                    if (!busy)      // closed from the message loop: a dialog asking on its way out is answered here
+                    {
+                        busy = true;
+                        ProgressForm.CloseForm();
+                        Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !(f is ProgressForm));
+                        if (top != null) pump.BeginInvoke(new MethodInvoker(() => { top.DialogResult = DialogResult.Abort; busy = false; }));
+                    }
                 }
                 else if (!busy && step < steps.Length)
                 {
@@ -297,6 +312,64 @@ namespace MelneBex.PELTERIA.Tests
             Assert.False(result.UserList.Single(u => u.PELTERIAUserName == accounts[1]).UseProfile);
             string saved = Saved("adduser");
             Assert.All(accounts, a => Assert.Contains(a, saved));
+        }
+        [Fact]
+        public void ProfileMadeFromAUserIsRenamedGetsAMovedUserLosesAnotherAndIsRemoved()
+        {
+            HHCDBSettings example = Example();
+            var sales = new SyncProfile { id = Guid.NewGuid().ToString(), Name = "Sales", GroupsToSyncGUIDs = new string[0] };
+            example.SyncProfilesList.Add(sales);
+            var chris = new PELTERIAUser { DBUserName = "Chris", PELTERIAUserName = "chris@example.com", GroupsToSyncGUIDs = new string[0] };
+            var dana = new PELTERIAUser { DBUserName = "Dana", PELTERIAUserName = "dana@example.com", UseProfile = true, SyncProfileID = sales.id };
+            example.AddPELTERIAUser(chris);
+            example.AddPELTERIAUser(dana);
+
+            var form = new ProfileEditorForm(main, chris, "Example");       // the main form's "create profile from this user"
+            var tree = Get<TreeView>(form, "tvProfiles");
+            Func<string, bool> rename = name =>       // the label edit of the profile's tree node
+            {
+                tree.SelectedNode.BeginEdit();
+                tree.Controls.OfType<TextBox>().Single().Text = name;
+                tree.SelectedNode.EndEdit(false);
+                return true;
+            };
+            SyncProfile created = null;
+            Drive(() => form.ShowDialog(),
+                () => form.Visible && (created = tree.SelectedNode.Tag as SyncProfile) != null && created != sales,
+                () => rename(""),
+                () => rename("SALES"),
+                () => rename("Field team"),
+                () => Click(form, "btnOKNext"));
+            Assert.Equal(2, messages.Count);                                  // empty and repeated names refused
+            Assert.Equal("Field team", created.Name);
+            Assert.Equal(created.id, chris.SyncProfileID);
+            Assert.Contains("<Name>Field team</Name>", Saved("ChangeProfile"));
+
+            form = new ProfileEditorForm(main);
+            tree = Get<TreeView>(form, "tvProfiles");
+            var users = Get<ListView>(form, "lvUsersProfiles");
+            MoveUserToProfileForm move = null;
+            AddUsersToProfileForm pick = null;
+            Drive(() => form.ShowDialog(),
+                () => { if (!form.Visible) return false; tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Sales"); return true; },
+                () => { users.Items[0].Selected = true; return true; },
+                () => Later(form, () => Command(form, "MoveUserToProfile")),
+                () => (move = Open<MoveUserToProfileForm>()) != null,
+                () => { var list = Get<ListBox>(move, "lbProfiles"); list.SelectedItem = list.Items.Cast<SyncProfile>().Single(p => p.Name == "Field team"); return Click(move, "btnOKNext"); },
+                () => Open<MoveUserToProfileForm>() == null && users.Items.Count == 0,
+                () => { tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Field team"); return users.Items.Count == 2; },
+                () => Later(form, () => Command(form, "RemoveUserFromProfile")),
+                () => (pick = Open<AddUsersToProfileForm>()) != null,
+                () => { var list = Get<CheckedListBox>(pick, "clbUsers"); list.SetItemChecked(list.Items.IndexOf(chris), true); return true; },
+                () => Click(pick, "btnOKNext"),
+                () => Open<AddUsersToProfileForm>() == null && users.Items.Count == 1 && !chris.UseProfile,
+                () => { Command(form, "RemoveProfile"); return true; },          // confirmed OK
+                () => tree.Nodes[0].Nodes.Count == 1 && Click(form, "btnOKNext"));
+
+            HHCDBSettings saved = main.ConfigurationManager.DBSettingsList.Single();
+            Assert.Equal("Sales", saved.SyncProfilesList.Cast<SyncProfile>().Single().Name);
+            Assert.All(saved.UserList, u => Assert.False(u.UseProfile));     // the users of the removed profile keep their own settings
+            Assert.DoesNotContain("<Name>Field team</Name>", Saved("ChangeProfile"));
         }
     }
 }
