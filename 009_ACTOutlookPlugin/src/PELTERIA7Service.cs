@@ -1,5 +1,8 @@
 using System;
 using System.ServiceProcess;
+using MelneBex.Logging;
+using MelneBex.PELTERIA.Shared;
+using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.SyncEngine;
 
 namespace MelneBex.PELTERIA.Service
@@ -17,9 +20,40 @@ namespace MelneBex.PELTERIA.Service
 
 		protected override void OnStart(string[] args)
 		{
+			InitializeLogging();
 			SyncManager.GetInstance().Start();
 			PELTERIADataSender.GetInstance().Start();
 			PELTERIADailySummary.GetInstance().Start();
+		}
+
+		/// <summary>
+		/// Stops listening to the console and the sync queues, so that the process can end.
+		/// </summary>
+		protected override void OnStop()
+		{
+			SyncManager.GetInstance().FinalizeSyncManager();
+			PELTERIADataSender.GetInstance().FinalizeDataSender();
+		}
+
+		/// <summary>
+		/// The engine's logs (SyncEngine, DBManager) in the settings' log folder, as the console sets up its own;
+		/// without pelteriaLogger.config in the install folder the engine runs without logs.
+		/// </summary>
+		private static void InitializeLogging()
+		{
+			try
+			{
+				LogManager.GetInstance().ConfigureLogging(GlobalUtils.GetLoggerConfigFilePath());
+				PELTERIAAppSettings appSettings = ConfigurationMgr.GetConfiguration().AppSettings;
+				string logDir = appSettings.LogFilesLocation;
+				LogManager.CreateLoggers(new LoggerConfig[] {
+					new LoggerConfig("SyncEngine", new RollingFileAppender[] { new RollingFileAppender("SyncEngineFileAppender", logDir + "syncengine.log", appSettings.LogFileSize) }, appSettings.CreateExtensiveLogFiles),
+					new LoggerConfig("DBManager", new RollingFileAppender[] { new RollingFileAppender("DBManagerFileAppender", logDir + "dbmanager.log", appSettings.LogFileSize) }, appSettings.CreateExtensiveLogFiles) });
+			}
+			catch (Exception ex)
+			{
+				Console.Error.WriteLine("PELTERIA7Service: logging not configured: " + ex.Message);
+			}
 		}
 
 		public static void Main()

@@ -232,11 +232,26 @@ namespace MelneBex.PELTERIA.Tests
             File.WriteAllText(engine.Pad, pad.ToString());
         }
 
+        /// <summary>The console's Sync Now (Actions) of a user: what its delegates were told, up to the end of the run.</summary>
+        static List<UIMessage> ConsoleSyncNow(EngineFixture engine, string user)
+        {
+            var told = new List<UIMessage>();
+            var finished = new ManualResetEvent(false);
+            var actions = new Actions(m => { lock (told) told.Add(m); }, m => { lock (told) told.Add(m); finished.Set(); });
+            try
+            {
+                actions.SyncNow(new ArrayList { engine.Db }, new ArrayList { user });
+                Assert.True(finished.WaitOne(120000));
+                lock (told) return told.ToList();
+            }
+            finally { actions.CancelSync(true); actions.FinalizeMessageDispatcher(); }
+        }
+
         [Fact]
         public void SyncNowOfAnUnpaidAccountStopsAtTheSubscriptionCheckAndSaysSo()
         {
             string user = engine.AddUser();
-            UIMessage failed = Run(engine, "MUPSyncNow", user).Last().Value;
+            UIMessage failed = ConsoleSyncNow(engine, user).Last();
             Assert.Equal(ProcessingType.SyncHasErrors, failed.Notification);
             Assert.Contains("SubscriptionExpiration", failed.FormattedErrorDescription);
             Assert.NotNull(engine.WaitMail("SubscriptionExpiration"));

@@ -212,6 +212,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
             switch (uiMessage.Notification)
             {
                 case ProcessingType.ReviewFailed:
+                case ProcessingType.ReviewHasErrors:
                     checkConnectionTimer.Stop();
                     updateReviewFinished(uiMessage);
                     break;
@@ -224,6 +225,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
             switch (uiMessage.Notification)
             {
                 case ProcessingType.SyncFailed:
+                case ProcessingType.SyncHasErrors:
                     updateSyncFinished(uiMessage);
                     checkConnectionTimer.Stop();
                     break;
