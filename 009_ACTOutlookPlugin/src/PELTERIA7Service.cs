@@ -27,12 +27,14 @@ namespace MelneBex.PELTERIA.Service
 		}
 
 		/// <summary>
-		/// Stops listening to the console and the sync queues, so that the process can end.
+		/// Stops listening to the console and the sync queues and ends the process (the messaging
+		/// provider's connection threads would keep it alive).
 		/// </summary>
 		protected override void OnStop()
 		{
 			SyncManager.GetInstance().FinalizeSyncManager();
 			PELTERIADataSender.GetInstance().FinalizeDataSender();
+			Environment.Exit(0);
 		}
 
 		/// <summary>

@@ -182,6 +182,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
                     break;
 
                 case ProcessingType.AlreadySyncInProcess:
+                case ProcessingType.SyncSuccess:
                     checkConnectionTimer.Stop();
                     updateSyncFinished(uiMessage);
                     break;
@@ -201,6 +202,11 @@ namespace MelneBex.PELTERIA.CommunicationManager
 
                 case ProcessingType.AlreadyReviewInProcess:
                     checkConnectionTimer.Stop();
+                    break;
+
+                case ProcessingType.ReviewSuccess:
+                    checkConnectionTimer.Stop();
+                    updateReviewFinished(uiMessage);
                     break;
             }
         }
