@@ -242,6 +242,7 @@ namespace MelneBex.PELTERIA.Tests
             {
                 actions.SyncNow(new ArrayList { engine.Db }, new ArrayList { user });
                 Assert.True(finished.WaitOne(120000));
+                for (int i = 0; i < 100 && SyncManager.GetInstance().SyncInProcess; i++) Thread.Sleep(100);
                 lock (told) return told.ToList();
             }
             finally { actions.CancelSync(true); actions.FinalizeMessageDispatcher(); }
@@ -266,10 +267,11 @@ namespace MelneBex.PELTERIA.Tests
             string now = DateTime.UtcNow.AddMinutes(1).ToString("o");
             EngineFixture.Admin("/accounts/" + user + "/pending", "{\"contacts\":[{\"bbid\":\"N7\",\"firstName\":\"Hana\",\"lastName\":\"Held\",\"company\":\"Held GmbH\",\"updateType\":\"N\"}," +
                 "{\"id\":\"" + John + "\",\"bbid\":\"3\",\"company\":\"Smith Changed\",\"editTime\":\"" + now + "\",\"updateType\":\"M\"}]}");
-            var ui = Run(engine, "MUPSyncNow", user);
+            var ui = ConsoleSyncNow(engine, user);
 
-            Assert.Contains(ui, m => m.Value.Notification == ProcessingType.SyncStatusInfoDataReceived && m.Value.SyncSummary.ContactReceivedCount == 2);
-            Assert.Contains(ui, m => m.Value.Notification == ProcessingType.SyncStatusInfoConfigDataSendingFinished);
+            Assert.Equal(ProcessingType.SyncSuccess, ui.Last().Notification);
+            Assert.Contains(ui, m => m.Notification == ProcessingType.SyncStatusInfoDataReceived && m.SyncSummary.ContactReceivedCount == 2);
+            Assert.Contains(ui, m => m.Notification == ProcessingType.SyncStatusInfoConfigDataSendingFinished);
             Assert.Single(EngineFixture.Received(user, "config"));
             string data = string.Join("", EngineFixture.Received(user, "update"));
             Assert.Contains("\"flush\": true", data);
