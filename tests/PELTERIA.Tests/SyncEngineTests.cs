@@ -232,11 +232,27 @@ namespace MelneBex.PELTERIA.Tests
             File.WriteAllText(engine.Pad, pad.ToString());
         }
 
+        /// <summary>The console's Sync Now (Actions) of a user: what its delegates were told, up to the end of the run.</summary>
+        static List<UIMessage> ConsoleSyncNow(EngineFixture engine, string user)
+        {
+            var told = new List<UIMessage>();
+            var finished = new ManualResetEvent(false);
+            var actions = new Actions(m => { lock (told) told.Add(m); }, m => { lock (told) told.Add(m); finished.Set(); });
+            try
+            {
+                actions.SyncNow(new ArrayList { engine.Db }, new ArrayList { user });
+                Assert.True(finished.WaitOne(120000));
+                for (int i = 0; i < 100 && SyncManager.GetInstance().SyncInProcess; i++) Thread.Sleep(100);
+                lock (told) return told.ToList();
+            }
+            finally { actions.CancelSync(true); actions.FinalizeMessageDispatcher(); }
+        }
+
         [Fact]
         public void SyncNowOfAnUnpaidAccountStopsAtTheSubscriptionCheckAndSaysSo()
         {
             string user = engine.AddUser();
-            UIMessage failed = Run(engine, "MUPSyncNow", user).Last().Value;
+            UIMessage failed = ConsoleSyncNow(engine, user).Last();
             Assert.Equal(ProcessingType.SyncHasErrors, failed.Notification);
             Assert.Contains("SubscriptionExpiration", failed.FormattedErrorDescription);
             Assert.NotNull(engine.WaitMail("SubscriptionExpiration"));
@@ -251,10 +267,11 @@ namespace MelneBex.PELTERIA.Tests
             string now = DateTime.UtcNow.AddMinutes(1).ToString("o");
             EngineFixture.Admin("/accounts/" + user + "/pending", "{\"contacts\":[{\"bbid\":\"N7\",\"firstName\":\"Hana\",\"lastName\":\"Held\",\"company\":\"Held GmbH\",\"updateType\":\"N\"}," +
                 "{\"id\":\"" + John + "\",\"bbid\":\"3\",\"company\":\"Smith Changed\",\"editTime\":\"" + now + "\",\"updateType\":\"M\"}]}");
-            var ui = Run(engine, "MUPSyncNow", user);
+            var ui = ConsoleSyncNow(engine, user);
 
-            Assert.Contains(ui, m => m.Value.Notification == ProcessingType.SyncStatusInfoDataReceived && m.Value.SyncSummary.ContactReceivedCount == 2);
-            Assert.Contains(ui, m => m.Value.Notification == ProcessingType.SyncStatusInfoConfigDataSendingFinished);
+            Assert.Equal(ProcessingType.SyncSuccess, ui.Last().Notification);
+            Assert.Contains(ui, m => m.Notification == ProcessingType.SyncStatusInfoDataReceived && m.SyncSummary.ContactReceivedCount == 2);
+            Assert.Contains(ui, m => m.Notification == ProcessingType.SyncStatusInfoConfigDataSendingFinished);
             Assert.Single(EngineFixture.Received(user, "config"));
             string data = string.Join("", EngineFixture.Received(user, "update"));
             Assert.Contains("\"flush\": true", data);

@@ -182,6 +182,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
                     break;
 
                 case ProcessingType.AlreadySyncInProcess:
+                case ProcessingType.SyncSuccess:
                     checkConnectionTimer.Stop();
                     updateSyncFinished(uiMessage);
                     break;
@@ -202,6 +203,11 @@ namespace MelneBex.PELTERIA.CommunicationManager
                 case ProcessingType.AlreadyReviewInProcess:
                     checkConnectionTimer.Stop();
                     break;
+
+                case ProcessingType.ReviewSuccess:
+                    checkConnectionTimer.Stop();
+                    updateReviewFinished(uiMessage);
+                    break;
             }
         }
 
@@ -212,6 +218,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
             switch (uiMessage.Notification)
             {
                 case ProcessingType.ReviewFailed:
+                case ProcessingType.ReviewHasErrors:
                     checkConnectionTimer.Stop();
                     updateReviewFinished(uiMessage);
                     break;
@@ -224,6 +231,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
             switch (uiMessage.Notification)
             {
                 case ProcessingType.SyncFailed:
+                case ProcessingType.SyncHasErrors:
                     updateSyncFinished(uiMessage);
                     checkConnectionTimer.Stop();
                     break;
