@@ -18,10 +18,6 @@ using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.Shared.Publisher;
-using MelneBex.PELTERIA.DBManager.Mapping;
-using MelneBex.PELTERIA.Service.ConnectorService;
-using MelneBex.PELTERIA.CommunicationManager.Formatters;
-using MelneBex.ControlLib.DataGridPELTERIAPaging;
 using KQC.OAuth;
 using System.ServiceProcess;
 #endregion
@@ -176,7 +172,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 					
 			        this.xpAccountInfo.Expand();			   
 
-			        m_mainController.OnConfigurationUpdated(new ControllerDataUpdatedArgs("LoadSettings"));
+			        m_mainController.OnConfigurationUpdated(new ControllerDataUpdatedArgs("Load"));
 					
 				}
 			}

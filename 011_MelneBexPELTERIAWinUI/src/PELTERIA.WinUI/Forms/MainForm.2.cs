@@ -8,9 +8,6 @@ using System.Text;
 using MelneBex.Logging;
 using MelneBex.PELTERIA.WinUI.Forms;
 using MelneBex.PELTERIA.WinUI.BaseForms;
-using MelneBex.PELTERIA.WinUI.Properties;
-using MelneBex.PELTERIA.WinUI.UserControls;
-using MelneBex.PELTERIA.WinUI.AdapterClasses;
 using MelneBex.PELTERIA.WinUI.ColumnStyles;
 
 using MelneBex.PELTERIA.Shared;
@@ -787,6 +784,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				return;
 			}
 
+			m_syncSummaryDTO = null;	// no summary kept between openings: the dialog reviews the selected user's data now
 			DBDetailsForm dbDetailsForm =
 				new DBDetailsForm(m_mainController.IsDataDirty, m_syncSummaryDTO, m_mainController,
 					m_selectedPELTERIAUser.PELTERIAUserName, GetDBSettingsForSelectedUser());

@@ -8,15 +8,10 @@ using System.ServiceProcess;
 using MelneBex.PELTERIA.WinUI.BaseForms;
 using MelneBex.PELTERIA.DBManager;
 using MelneBex.PELTERIA.Controllers;
-using MelneBex.CommandManager;
+using MelneBex.CommandManagement;
 using System.Security.Principal;
 using MelneBex.Logging;
-using MelneBex.Logging.Targets.Xml;
-using MelneBex.Logging.Targets;
-using MelneBex.ControlLib.Data;
-using MelneBex.PELTERIA.WinUI.Controls;
 using MelneBex.PELTERIA.CommunicationManager;
-using MelneBex.PELTERIA.DBManager.Settings;
 
 namespace MelneBex.
 	PELTERIA.WinUI.Forms

@@ -13,10 +13,9 @@ using System.Security.Principal;
 
 using MelneBex.Logging;
 using KQC.OAuth;
-using MelneBex.CommandManager;
+using MelneBex.CommandManagement;
 
 using MelneBex.ControlLib;
-using MelneBex.ControlLib.WizardControls;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.CommunicationManager;
 using MelneBex.PELTERIA.ConfigurationManager;

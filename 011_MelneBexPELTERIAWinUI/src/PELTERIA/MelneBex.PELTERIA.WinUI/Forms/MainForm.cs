@@ -20,7 +20,6 @@ using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DBManager;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.WinUI.BaseForms;
-using MelneBex.PELTERIA.WinUI.Utility;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.CommandManagement;
 

@@ -19,6 +19,7 @@ using MelneBex.CommandManagement;
 using MelneBex.Logging;
 using DataTable = System.Data.DataTable;
 using DataColumn = System.Data.DataColumn;
+using ConnectionState = MelneBex.PELTERIA.Shared.ConnectionManagement.ConnectionState;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
 {
