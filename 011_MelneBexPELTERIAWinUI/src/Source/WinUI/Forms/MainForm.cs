@@ -544,7 +544,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 DataGridColumnStyle[] arrDataGridColumnStyle = new DataGridColumnStyle[15];
                 DataGridTableStyle tableStyle = dgUserAccounts.TableStyles["PELTERIAUsers"];
 
-                if (hkHHCUIColumns != null)
+                if (hkHHCUIColumns != null && hkHHCUIColumns.ValueCount > 0)
                 {
                     if (tableStyle != null)
                     {
@@ -656,7 +656,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             {
                 if (hkHHCUI != null)
                     hkHHCUI.Close();
-                if (hkHHCUIColumns != null)
+                if (hkHHCUIColumns != null && hkHHCUIColumns.ValueCount > 0)
                     hkHHCUIColumns.Close();
                 log.Debug("/RestoreUISettings");
             }
