@@ -656,7 +656,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             {
                 if (hkHHCUI != null)
                     hkHHCUI.Close();
-                if (hkHHCUIColumns != null && hkHHCUIColumns.ValueCount > 0)
+                if (hkHHCUIColumns != null)
                     hkHHCUIColumns.Close();
                 log.Debug("/RestoreUISettings");
             }
