@@ -5,7 +5,12 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Data;
 using System.Windows.Forms;
+using Microsoft.Win32;
+using MelneBex.PELTERIA.Controllers;
+using MelneBex.PELTERIA.DomainModel;
+using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.WinUI;
@@ -17,7 +22,7 @@ namespace MelneBex.PELTERIA.Tests
     /// <summary>The console's own forms: e-mail alerts.</summary>
     public class ConsoleTests
     {
-        static T F<T>(object o, string name)
+        internal static T F<T>(object o, string name)
         {
             for (Type t = o.GetType(); t != null; t = t.BaseType)
             {
@@ -28,7 +33,7 @@ namespace MelneBex.PELTERIA.Tests
         }
 
         // Shows the form modally, one step per timer tick, until every step has run (or it gives up).
-        static DialogResult RunModal(Form form, params Func<bool>[] steps)
+        internal static DialogResult RunModal(Form form, params Func<bool>[] steps)
         {
             int step = 0, ticks = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -98,6 +103,43 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal(WinUIUtils.getResourceString("warn.erroralerts.emaillist.empty"), error);
             Assert.Equal(new[] { "ops@example.com" }, app.ErrorAlerts.SendToList);
             Assert.Equal("127.0.0.1", app.EmailSettings.SmtpServer);
+        }
+    }
+
+    /// <summary>The console's main window over the example ACT! database.</summary>
+    public class MainFormTests : IClassFixture<global::PELTERIA.Tests.ExampleDatabaseFixture>
+    {
+        readonly string pad;
+
+        public MainFormTests(global::PELTERIA.Tests.ExampleDatabaseFixture db) { pad = db.PadPath; }
+
+        [Fact]
+        public void StartShowsEachUserInTheGridWithAllColumnsAfterAFirstRunThatSavedNone()
+        {
+            MainController mc = MainController.GetInstance();
+            HHCDBSettings db = new DTODBWizardData { DatabaseFileName = pad, AdminUserName = "Admin", AdminPassword = new Password("Admin123") }.CreateDBSettings();
+            foreach (string name in new[] { "Chris", "Dana" })
+                db.AddPELTERIAUser(new PELTERIAUser { DBUserName = name, DBPassword = new Password(name.ToLower() + "1"), PELTERIAUserName = name.ToLower() + "@example.com" });
+            mc.ConfigurationManager.DBSettingsList = new[] { db };
+            // a first run closed at its user wizard saves the window's settings, but no columns: the grid did not exist yet
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\MelneBex\HHCUI", false);
+            Registry.CurrentUser.CreateSubKey(@"Software\MelneBex\HHCUI\Columns").Close();
+
+            var form = new MainForm(mc);
+            DataGrid grid = ConsoleTests.F<DataGrid>(form, "dgUserAccounts");
+            int rows = -1, columns = -1;
+            var closer = new System.Windows.Forms.Timer { Interval = 200 };   // answers "save changes?" with No
+            closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f != form) { f.DialogResult = DialogResult.No; break; } };
+            ConsoleTests.RunModal(form, () =>
+            {
+                if (!(grid.DataSource is DataView) || Application.OpenForms.Count > 1) return false;   // the login form loads the database first
+                rows = ((DataView)grid.DataSource).Count;
+                columns = grid.TableStyles["PELTERIAUsers"].GridColumnStyles.Count;
+                closer.Start(); form.Close(); return true;
+            });
+            closer.Dispose();
+            Assert.Equal(2, rows);
+            Assert.True(columns > 10, columns + " columns");
         }
     }
 }
