@@ -121,6 +121,9 @@ namespace MelneBex.PELTERIA.Tests
             foreach (string name in new[] { "Chris", "Dana" })
                 db.AddPELTERIAUser(new PELTERIAUser { DBUserName = name, DBPassword = new Password(name.ToLower() + "1"), PELTERIAUserName = name.ToLower() + "@example.com" });
             mc.ConfigurationManager.DBSettingsList = new[] { db };
+            var app = (PELTERIAAppSettingsMUP)mc.ConfigurationManager.AppSettings;
+            app.UsePassword = false;            // no admin password: the login form only reads the databases
+            app.MUPPassword = new Password("");
             // a first run closed at its user wizard saves the window's settings, but no columns: the grid did not exist yet
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\MelneBex\HHCUI", false);
             Registry.CurrentUser.CreateSubKey(@"Software\MelneBex\HHCUI\Columns").Close();
