@@ -19,6 +19,7 @@ using MelneBex.CommandManagement;
 using MelneBex.Logging;
 using DataTable = System.Data.DataTable;
 using DataColumn = System.Data.DataColumn;
+using ConnectionState = MelneBex.PELTERIA.Shared.ConnectionManagement.ConnectionState;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
 {
@@ -543,7 +544,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 DataGridColumnStyle[] arrDataGridColumnStyle = new DataGridColumnStyle[15];
                 DataGridTableStyle tableStyle = dgUserAccounts.TableStyles["PELTERIAUsers"];
 
-                if (hkHHCUIColumns != null)
+                if (hkHHCUIColumns != null && hkHHCUIColumns.ValueCount > 0)
                 {
                     if (tableStyle != null)
                     {
