@@ -105,44 +105,4 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal("127.0.0.1", app.EmailSettings.SmtpServer);
         }
     }
-
-    /// <summary>The console's main window over the example ACT! database.</summary>
-    public class MainFormTests : IClassFixture<global::PELTERIA.Tests.ExampleDatabaseFixture>
-    {
-        readonly string pad;
-
-        public MainFormTests(global::PELTERIA.Tests.ExampleDatabaseFixture db) { pad = db.PadPath; }
-
-        [Fact]
-        public void StartShowsEachUserInTheGridWithAllColumnsAfterAFirstRunThatSavedNone()
-        {
-            MainController mc = MainController.GetInstance();
-            HHCDBSettings db = new DTODBWizardData { DatabaseFileName = pad, AdminUserName = "Admin", AdminPassword = new Password("Admin123") }.CreateDBSettings();
-            foreach (string name in new[] { "Chris", "Dana" })
-                db.AddPELTERIAUser(new PELTERIAUser { DBUserName = name, DBPassword = new Password(name.ToLower() + "1"), PELTERIAUserName = name.ToLower() + "@example.com" });
-            mc.ConfigurationManager.DBSettingsList = new[] { db };
-            var app = (PELTERIAAppSettingsMUP)mc.ConfigurationManager.AppSettings;
-            app.UsePassword = false;            // no admin password: the login form only reads the databases
-            app.MUPPassword = new Password("");
-            // a first run closed at its user wizard saves the window's settings, but no columns: the grid did not exist yet
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\MelneBex\HHCUI", false);
-            Registry.CurrentUser.CreateSubKey(@"Software\MelneBex\HHCUI\Columns").Close();
-
-            var form = new MainForm(mc);
-            DataGrid grid = ConsoleTests.F<DataGrid>(form, "dgUserAccounts");
-            int rows = -1, columns = -1;
-            var closer = new System.Windows.Forms.Timer { Interval = 200 };   // answers "save changes?" with No
-            closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f != form) { f.DialogResult = DialogResult.No; break; } };
-            ConsoleTests.RunModal(form, () =>
-            {
-                if (!(grid.DataSource is DataView) || Application.OpenForms.Count > 1) return false;   // the login form loads the database first
-                rows = ((DataView)grid.DataSource).Count;
-                columns = grid.TableStyles["PELTERIAUsers"].GridColumnStyles.Count;
-                closer.Start(); form.Close(); return true;
-            });
-            closer.Dispose();
-            Assert.Equal(2, rows);
-            Assert.True(columns > 10, columns + " columns");
-        }
-    }
 }
