@@ -33,11 +33,13 @@ namespace MelneBex.PELTERIA.Tests
         }
 
         // Shows the form modally, one step per timer tick, until every step has run (or it gives up).
-        internal static DialogResult RunModal(Form form, params Func<bool>[] steps)
+        internal static DialogResult RunModal(Form form, params Func<bool>[] steps) { return RunModal(form, 200, steps); }
+
+        internal static DialogResult RunModal(Form form, int limit, params Func<bool>[] steps)
         {
             int step = 0, ticks = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) => { if (++ticks > 200) { timer.Stop(); form.Close(); } else if (step < steps.Length && steps[step]()) step++; };
+            timer.Tick += (s, e) => { if (++ticks > limit) { timer.Stop(); form.Close(); } else if (step < steps.Length && steps[step]()) step++; };
             form.Shown += (s, e) => timer.Start();
             try { return form.ShowDialog(); } finally { timer.Dispose(); form.Dispose(); }
         }
@@ -70,6 +72,8 @@ namespace MelneBex.PELTERIA.Tests
         {
             Assert.NotNull(InstallDirFixture.Dir);
             var app = (PELTERIAAppSettingsMUP)ConfigurationMgr.GetConfiguration().AppSettings;
+            app.ErrorAlerts.SendAlerts = false;
+            app.ErrorAlerts.SendToList = new string[0];
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             string received = null, status = null, error = null;

@@ -1,12 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using MelneBex.CommandManagement;
+using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.CommunicationManager;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
@@ -14,6 +19,7 @@ using MelneBex.PELTERIA.DBSyncLog;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.SyncEngine;
+using MelneBex.PELTERIA.WinUI.Forms;
 using Xunit;
 
 namespace MelneBex.PELTERIA.Tests
@@ -414,6 +420,53 @@ namespace MelneBex.PELTERIA.Tests
             Assert.NotNull(mail);
             Assert.Contains(engine.Db, mail);
             Assert.Equal(DateTime.Today, ((PELTERIAAppSettingsMUP)ConfigurationMgr.loadConfigurationFromXML(false).AppSettings).StatusAlerts.LastTimeStatusAlertSent.Date);
+        }
+
+        /// <summary>
+        /// The console's main window on the shared MainController, as HHCMUP.Main starts it: Sync Now of the selected
+        /// user reaches the engine and the grid shows the result; data info shows the engine's review of that user.
+        /// </summary>
+        [Fact]
+        public void MainWindowSyncsTheSelectedUserAndReviewsItsDataThroughTheEngine()
+        {
+            string user = Active(engine.AddUser());
+            FieldInfo single = typeof(MainController).GetField("mcSingleInstance", BindingFlags.NonPublic | BindingFlags.Static);
+            ((MainController)single.GetValue(null))?.Dispose();     // a controller left by other tests listens on the console's queue
+            single.SetValue(null, null);
+            MainController.GetInstance().StartConnectionManager();
+            var form = new MainForm(MainController.GetInstance());
+            DataGrid grid = ConsoleTests.F<DataGrid>(form, "dgUserAccounts");
+            DataRow row = null;
+            Func<DataRow> find = () => { var view = (DataView)grid.DataSource; int i = Enumerable.Range(0, view.Count).Single(n => user.Equals(view[n]["PELTERIAUserName"])); grid.CurrentRowIndex = i; return row = view[i].Row; };
+            int reviewed = 0;
+            Func<string, Func<bool>> command = tag => () =>
+            {
+                Command c = ConsoleTests.F<CommandManager>(form, "m_cmdMgr").Commands[tag];
+                c.ProcessUpdates();
+                if (c.Enabled) form.BeginInvoke((Action)c.Execute);
+                return c.Enabled;
+            };
+            try
+            {
+                ConsoleTests.RunModal(form, 2400,
+                    () => grid.DataSource is DataView,     // the login form loads the database and closes (no console password)
+                    () => find() != null,
+                    command("UserSyncNow"),
+                    () => "Success".Equals(find()["LastSyncResult"]),
+                    command("SyncDataInfo"),
+                    () => { Form d = Application.OpenForms.OfType<DBDetailsForm>().FirstOrDefault(); if (d == null || !int.TryParse(ConsoleTests.F<Label>(d, "lblContactsNo").Text, out reviewed) || reviewed == 0) return false; d.Close(); return true; },
+                    () => { form.BeginInvoke((Action)form.Close); return true; },
+                    () => { Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"); if (box != null) { box.DialogResult = DialogResult.No; box.Close(); } return false; });
+            }
+            finally
+            {
+                single.SetValue(null, null);
+                foreach (Form left in Application.OpenForms.Cast<Form>().ToList()) left.Dispose();   // the review's progress form
+            }
+            Assert.True("Success".Equals(row["LastSyncResult"]), ConsoleTests.F<TextBox>(form, "tbSyncDisplay").Text);
+            Assert.NotEqual("Not Set", row["LastTimeSynced"]);
+            Assert.NotEmpty(EngineFixture.Received(user, "update"));
+            Assert.True(reviewed >= 3);
         }
     }
 }

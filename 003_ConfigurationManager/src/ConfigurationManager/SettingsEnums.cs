@@ -18,11 +18,11 @@ namespace MelneBex.PELTERIA.Shared
 		SmartClient = Mobile,
 		PELTERIAPlugin = Mobile,
 		MUP = Mobile,
+		NonPlugin = Mobile,
 		CP = 1,
 		SUP = 2,
 		ACT = 3,
-		Activesync = 4,
-		NonPlugin = 5
+		Activesync = 4
 	}
 
 	/// <summary>

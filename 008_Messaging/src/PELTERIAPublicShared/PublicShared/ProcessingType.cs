@@ -6,10 +6,8 @@ namespace MelneBex.PELTERIA.Shared
 	public enum ProcessingType
 	{
 		Ready,
-		AbnormalTerminationOcurred,
 		AlreadyReviewInProcess,
 		AlreadySyncInProcess,
-		BuildInTypeNotification,
 		ConnectionEstablish,
 		ConnectionLost,
 		ConnectionReviewEstablish,
@@ -28,7 +26,6 @@ namespace MelneBex.PELTERIA.Shared
 		SyncFailed,
 		SyncHasErrors,
 		SyncInProcess,
-		SyncInProgress,
 		SyncStatusInfoConfigDataSendingFinished,
 		SyncStatusInfoDataDownloadCompleted,
 		SyncStatusInfoDataEraseRequestSending,
@@ -57,6 +54,10 @@ namespace MelneBex.PELTERIA.Shared
 		SyncFailedForUser = SyncStatusInfoUserError,
 		SyncFailedForDatabase = SyncStatusInfoError,
 		SyncFinished = SyncSuccess,
-		SyncFinishedWithSomeProblems = SyncHasErrors
+		SyncFinishedWithSomeProblems = SyncHasErrors,
+		// the data sender's: data sent (counts), the user's sync ended (last sync time), the user's sync failed
+		SyncInProgress = SyncStatusInfoUploadCompleted,
+		BuildInTypeNotification = SyncStatusInfoSyncingOfUserFinished,
+		AbnormalTerminationOcurred = SyncStatusInfoUserError
 	}
 }

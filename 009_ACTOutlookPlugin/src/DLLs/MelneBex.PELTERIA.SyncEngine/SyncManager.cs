@@ -1062,7 +1062,7 @@ namespace MelneBex.PELTERIA.SyncEngine
                 if (configMgr != null)
                 {
                     if (ReviewFailed == false)
-                        SendMessageToUI("ReviewInProcess", ProcessingType.ReviewSuccess, syncSummary);
+                        SendMessageToUI("ReviewInProcess", ProcessingType.ReviewSuccess, null);   // keeps the reviewed user's counts and sizes, sent last
                     else
                     {
                         string formattedErrorMessages = FormatErrorMessages();
