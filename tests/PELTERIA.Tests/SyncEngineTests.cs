@@ -454,15 +454,11 @@ namespace MelneBex.PELTERIA.Tests
                     command("UserSyncNow"),
                     () => "Success".Equals(find()["LastSyncResult"]),
                     command("SyncDataInfo"),
-                    () => { Form d = Application.OpenForms.OfType<DBDetailsForm>().FirstOrDefault(); if (d == null || !int.TryParse(ConsoleTests.F<Label>(d, "lblContactsNo").Text, out reviewed) || reviewed == 0) return false; d.Close(); return true; },
+                    () => { Form d = Application.OpenForms.OfType<DBDetailsForm>().FirstOrDefault(); if (d == null || WinUI.Forms.ProgressForm.progressForm != null || !int.TryParse(ConsoleTests.F<Label>(d, "lblContactsNo").Text, out reviewed) || reviewed == 0) return false; d.Close(); return true; },
                     () => { form.BeginInvoke((Action)form.Close); return true; },
                     () => { Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"); if (box != null) { box.DialogResult = DialogResult.No; box.Close(); } return false; });
             }
-            finally
-            {
-                single.SetValue(null, null);
-                foreach (Form left in Application.OpenForms.Cast<Form>().ToList()) left.Dispose();   // the review's progress form
-            }
+            finally { single.SetValue(null, null); }
             Assert.True("Success".Equals(row["LastSyncResult"]), ConsoleTests.F<TextBox>(form, "tbSyncDisplay").Text);
             Assert.NotEqual("Not Set", row["LastTimeSynced"]);
             Assert.NotEmpty(EngineFixture.Received(user, "update"));
