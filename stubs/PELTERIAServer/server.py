@@ -12,6 +12,8 @@ errors answer JSON {"message": ...}.
   GET  .../api/v2/account/status    -> 200 {"accountType","accountTypeName","status",
          "securityPurchased","plusType","isMobileDisabled","subscriptionType"} (strings, as
          GlobalUtils' parsers read them); 404 unknown user; 401 bad password
+  POST .../api/v2/account/password  body {"newPassword"} -> {"result":"OK"}: the account
+         logs in with the new password from then on; 401 bad user/password, 400 no newPassword
   POST .../api/v2/sync/config?connectionType=PLUGIN   body: sync config JSON -> {"result":"OK"}
   POST .../api/v2/sync/update?connectionType=PLUGIN   body: PELTERIADataHolder JSON (a data
          chunk) -> {"result":"OK","contactsReceived":n}
@@ -180,6 +182,8 @@ class ServerHandler(Handler):
         self.body()
         if path.endswith("/servlet/SubscriberLoginServlet"):
             return self.statistics()
+        if path.endswith("/api/v2/account/password"):
+            return self.change_password()
         kind = next((k for k in ("config", "update", "receive") if path.endswith("/api/v2/sync/" + k)), None)
         if kind is None:
             return self.fail(404, "Not found: " + path)
@@ -206,6 +210,21 @@ class ServerHandler(Handler):
                 record(user, kind, data, connectionType=conn, contacts=n, flush=bool((data or {}).get("flush")))
                 return self.answer(200, {"result": "OK", "contactsReceived": n})
             self.answer(200, self.receive(user, acc, data or {}, conn))
+
+    def change_password(self):
+        with LOCK:
+            user, acc = self.authenticate()
+            if not acc:
+                return self.fail(401, "Invalid user name or password.")
+            data = self.json_body()
+            if data is None:
+                return
+            if not (data or {}).get("newPassword"):
+                return self.fail(400, "newPassword is required.")
+            accounts = load(accounts_path(), {})
+            accounts[user]["password"] = data["newPassword"]
+            save(accounts_path(), accounts)
+            self.answer(200, {"result": "OK"})
 
     def receive(self, user, acc, ack, conn):
         pending_path = os.path.join(user_dir(user), "pending.json")

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using MelneBex.PELTERIA.CommunicationManager;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.Controllers;
@@ -298,18 +299,30 @@ namespace MelneBex.PELTERIA.Tests
         }
 
         [Fact]
-        public void ResetPasswordWantsSixOrMoreCharactersTypedTwice()
+        public void ResetPasswordWantsSixOrMoreCharactersTypedTwiceAndChangesItOnTheServer()
         {
-            var form = new ResetPasswordForm(MainController.GetInstance(), new PELTERIAUser { PELTERIAUserName = "dana@example.com" });
+            string user = "p19-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var wc = new System.Net.WebClient())
+                wc.UploadString("http://127.0.0.1:8444/accounts", "{\"userName\":\"" + user + "\",\"password\":\"pw1\"}");
+            var account = new PELTERIAUser { PELTERIAUserName = user, PELTERIAPassword = new Password("wrong1") };
+            var form = new ResetPasswordForm(MainController.GetInstance(), account);
             TextBox pwd = F<TextBox>(form, "tbNewPassword");
-            string error = null;
+            string error = null, message = null;
             Assert.Equal(DialogResult.OK, RunModal(form,
                 () => { pwd.Text = "abc12"; F<TextBox>(form, "tbConfirmPassword").Text = "abc12"; return true; },
                 ClickOK(form),
                 () => { error = Error(form, pwd); pwd.Text = F<TextBox>(form, "tbConfirmPassword").Text = "abc123"; return true; },
+                ClickOKLater(form),
+                () => (message = CloseMessageBox()) != null,
+                () => { account.PELTERIAPassword = new Password("pw1"); return true; },   // the server's current one
                 ClickOK(form)));
             Assert.Equal(WinUIUtils.getResourceString("msg.newpasswordreset.length"), error);
+            Assert.Equal("Invalid user name or password.", message);
             Assert.Equal("abc123", form.NewUserPassword);
+            var http = new PELTERIAHttpManager();
+            string server = MainController.GetInstance().ConfigurationManager.AppSettings.PELTERIAServer;
+            Assert.True(http.TestLoginRequest(server, user, "abc123"));
+            Assert.Throws<AuthorizationFailedException>(() => http.TestLoginRequest(server, user, "pw1"));
         }
 
         [Fact]

@@ -14,6 +14,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
 	/// (PELTERIA user name and password) and exchanges JSON.
 	///   GET  {server}api/v2/account/login                           - login test
 	///   GET  {server}api/v2/account/status                          - account status
+	///   POST {server}api/v2/account/password                        - new password in (JSON newPassword)
 	///   POST {server}api/v2/sync/config?connectionType=PLUGIN       - sync configuration
 	///   POST {url as given}   (SyncManager: {server}/api/v2/sync/update?connectionType=PLUGIN) - data chunk
 	///   POST {server}api/v2/sync/receive?connectionType=PLUGIN      - acknowledge in, updates from handheld out
@@ -24,6 +25,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
 	{
 		private const string LOGIN_PATH = "api/v2/account/login";
 		private const string STATUS_PATH = "api/v2/account/status";
+		private const string PASSWORD_PATH = "api/v2/account/password";
 		private const string CONFIG_PATH = "api/v2/sync/config?connectionType=PLUGIN";
 		private const string RECEIVE_PATH = "api/v2/sync/receive?connectionType=PLUGIN";
 		private const int TIMEOUT = 300000;
@@ -76,6 +78,16 @@ namespace MelneBex.PELTERIA.CommunicationManager
 			accountStatus.SubscriptionType = GlobalUtils.GetSubscriptionType((string)json["subscriptionType"]);
 			accountStatus.IsApiKey = "API".Equals((string)json["subscriptionType"]);
 			return accountStatus;
+		}
+
+		/// <summary>
+		/// Changes the account's password on the server (the account logs in with the current one).
+		/// </summary>
+		public bool ChangePasswordRequest(string url, string userName, string password, string newPassword)
+		{
+			JObject json = new JObject();
+			json["newPassword"] = newPassword;
+			return PostJson(CombineUrl(url, PASSWORD_PATH), userName, password, json.ToString());
 		}
 
 		public bool SendJsonConfigDataToMWare(string url, string userName, string password, string jsonData)

@@ -1,13 +1,16 @@
 using System;
 using System.Windows.Forms;
+using MelneBex.PELTERIA.CommunicationManager;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DomainModel;
+using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.WinUI.BaseForms;
 
 namespace MelneBex.PELTERIA.WinUI.Forms
 {
 	/// <summary>
-	/// Takes a new PELTERIA password for a user (typed twice); the caller keeps it in the user's settings.
+	/// Takes a new PELTERIA password for a user (typed twice) and changes it on the PELTERIA server;
+	/// the caller keeps it in the user's settings. A refusal of the server keeps the dialog open.
 	/// </summary>
 	public class ResetPasswordForm : BaseDialogForm
 	{
@@ -67,7 +70,21 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				new FormValidator.ControlValidator(HasPasswordLength));
 			valid &= FormValidator.FieldIsValid(epDialogErrorProvider, tbConfirmPassword, WinUIUtils.getResourceString("msg.newpassword.confirm"),
 				new FormValidator.ControlValidator(IsConfirmed));
-			return valid;
+			return valid && ChangePasswordOnServer();
+		}
+
+		private bool ChangePasswordOnServer()
+		{
+			try
+			{
+				return new PELTERIAHttpManager().ChangePasswordRequest(m_mainController.ConfigurationManager.AppSettings.PELTERIAServer,
+					m_pelteriaUser.PELTERIAUserName, m_pelteriaUser.PELTERIAPassword.getDecryptedText(), tbNewPassword.Text);
+			}
+			catch (Exception ex)
+			{
+				GlobalUtils.Message(ex.Message, MessageBoxIcon.Warning);
+				return false;
+			}
 		}
 
 		private static bool HasPasswordLength(Control control)
