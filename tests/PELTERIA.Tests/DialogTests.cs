@@ -121,6 +121,32 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal(0, schedule.weekend);
         }
 
+        // Clicks a cell of the grid as the mouse does: the pointer over it, then the button's down and up messages.
+        static void ClickCell(DataGrid grid, int row, int column)
+        {
+            System.Drawing.Rectangle cell = grid.GetCellBounds(row, column);
+            System.Drawing.Point p = new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2);
+            Cursor.Position = grid.PointToScreen(p);
+            foreach (int msg in new[] { 0x201, 0x202 })   // WM_LBUTTONDOWN, WM_LBUTTONUP
+                typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid,
+                    new object[] { Message.Create(grid.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)((p.Y << 16) | p.X)) });
+        }
+
+        [Fact]
+        public void ScheduleSavesTheHoursClickedOff()
+        {
+            PELTERIAAppSettingsMUP app = Settings();
+            app.SyncSchedule.DailySchedule[2][9] = app.SyncSchedule.DailySchedule[3][9] = true;
+            var form = new SchedulingForm(app);
+            DataGrid grid = F<DataGrid>(form, "dgSchedule");
+            Assert.Equal(DialogResult.OK, RunModal(form,
+                () => { ClickCell(grid, 2, 10); return true; },   // Tuesday 9:00
+                () => { ClickCell(grid, 3, 10); return true; },   // then Wednesday 9:00
+                ClickOK(form)));
+            Assert.False(app.SyncSchedule.DailySchedule[2][9]);
+            Assert.False(app.SyncSchedule.DailySchedule[3][9]);
+        }
+
         [Fact]
         public void MaintenanceWaitsForATickedUserAndMarksOnlyThoseForResend()
         {

@@ -152,7 +152,6 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			this.nudWaitMinutes.Name = "nudWaitMinutes";
 			this.nudWaitMinutes.Size = new System.Drawing.Size(56, 21);
 			this.nudWaitMinutes.TabIndex = 5;
-			this.nudWaitMinutes.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.nudWaitMinutes.Value = new System.Decimal(new int[] {
             15,
             0,
@@ -171,7 +170,6 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			this.nudWaitHours.Name = "nudWaitHours";
 			this.nudWaitHours.Size = new System.Drawing.Size(56, 21);
 			this.nudWaitHours.TabIndex = 3;
-			this.nudWaitHours.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.nudWaitHours.Validating += new System.ComponentModel.CancelEventHandler(this.OnWaitHours_Validating);
 			// 
 			// lblminutes
@@ -378,6 +376,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			dgSchedule.TableStyles.Add(tsSchedule);
 			workTable.DefaultView.AllowNew = false;
 			dgSchedule.DataSource = workTable;
+			foreach (DataGridColumnStyle dgc in tsSchedule.GridColumnStyles) dgSchedule.EndEdit(dgc, 0, true); // Mono's check box columns start out editing, and drawing, the first row
 			dgSchedule.Click += new EventHandler(OnSchedule_Click);
 			dgSchedule.SizeChanged += new EventHandler(OnSchedule_SizeChanged);
 			log.Debug("/InitSchedule");
@@ -401,6 +400,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			{
 				object val = dgSchedule[hit.Row,hit.Column];
 				if(val.GetType() != Type.GetType("System.Boolean" )) return;  // only interested in boolean
+				dgSchedule.EndEdit(tsSchedule.GridColumnStyles[hit.Column], hit.Row, true); // drop the grid's own edit of the cell: its commit would undo the toggle
 
 				bool newVal = !Convert.ToBoolean(val);
 				dgSchedule[hit.Row, hit.Column] = newVal;
