@@ -261,6 +261,33 @@ namespace MelneBex.PELTERIA.Tests
             }
         }
 
+        /// <summary>Admin security turned off in its dialog: the next start's login lets the console in without asking.</summary>
+        [Fact]
+        public void DisabledAdminSecurityStartsWithoutTheAdminLogin()
+        {
+            MainController mc = MainController.GetInstance();
+            var app = (PELTERIAAppSettingsMUP)mc.ConfigurationManager.AppSettings;
+            app.UsePassword = true;
+            app.MUPPassword = new Password("console");
+            var disable = new DisableAdminSecurityForm(app, true);
+            Assert.Equal(DialogResult.OK, RunModal(disable,
+                () => { F<TextBox>(disable, "tbPassword").Text = "console"; return true; },
+                ClickOK(disable)));
+            mc.ConfigurationManager.SaveConfigurationFromUI(false);
+            mc.ReloadConfigurationManager();        // the next start reads settings.pelteria
+            var login = new MUPLoginForm(mc);
+            mc.AttachSubscriber(login);
+            try
+            {
+                Assert.Equal(DialogResult.OK, RunModal(login));     // no step: it loads and closes by itself
+            }
+            finally
+            {
+                mc.DetachSubscriber(login);
+            }
+            Assert.False(((PELTERIAAppSettingsMUP)mc.ConfigurationManager.AppSettings).UsePassword);
+        }
+
         [Fact]
         public void FindUserRefusesABadCharacterAndFindsTheGridsUsers()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using MelneBex.ControlLib;
 using MelneBex.PELTERIA.ConfigurationManager;
+using MelneBex.PELTERIA.ConfigurationManager.MUP;
 using MelneBex.PELTERIA.Controllers;
 using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
@@ -166,6 +168,59 @@ namespace MelneBex.PELTERIA.Tests
             mc.ConfigurationManager.DBSettingsList = new[] { saved };
             mc.OnConfigurationUpdated(new ControllerDataUpdatedArgs("adduser"));
             Assert.Contains(account, File.ReadAllText(ConfigurationMgr.GetSettingsFileName()));
+        }
+
+        /// <summary>
+        /// A fresh install, no database set up yet, started as HHCMUP.Main does: the login lets the console in, the wizard
+        /// opens, its PELTERIA account page refuses a wrong password (no progress form left) and takes the right one, and
+        /// the first user is saved and shown in the main window.
+        /// </summary>
+        [Fact]
+        public void FirstUserOnAFreshInstallIsSavedAndShownInTheMainWindow()
+        {
+            string account = NewAccount();
+            FieldInfo single = typeof(MainController).GetField("mcSingleInstance", BindingFlags.NonPublic | BindingFlags.Static);
+            ((MainController)single.GetValue(null))?.Dispose();     // a controller left by other tests listens on the console's queue
+            single.SetValue(null, null);
+            MainController main = MainController.GetInstance();
+            main.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+            ((PELTERIAAppSettingsMUP)main.ConfigurationManager.AppSettings).UsePassword = false;
+            ((PELTERIAAppSettingsMUP)main.ConfigurationManager.AppSettings).MUPPassword = new Password("");
+            MainForm form = null;
+            UserWizardForm w = null;
+            DataView users = null;
+            bool wrongPasswordStays = false;
+            try
+            {
+                Run(() => (form = new MainForm(main)).ShowDialog(),
+                    () => (w = Open<UserWizardForm>()) != null && Page(w) == 0,
+                    () => { Ctl<TextBox>(w, "tbDatabase").Text = pad; Ctl<TextBox>(w, "tbDBAdmin").Text = "Admin"; Ctl<TextBox>(w, "tbAdminPassword").Text = "Admin123"; return Next(w); },
+                    () => Page(w) == 1,
+                    () => { Ctl<TextBox>(w, "tbDBUserName").Text = "Chris"; Ctl<TextBox>(w, "tbDBPassword").Text = "chris1"; return Next(w); },
+                    () => Page(w) == 2,
+                    () => { Ctl<TextBox>(w, "tbPELTERIAUserName").Text = account; Ctl<TextBox>(w, "tbPELTERIAPassword").Text = "wrong"; return Next(w); },
+                    () => messages.Count > 0 && (wrongPasswordStays = Page(w) == 2 && !Application.OpenForms.OfType<WinUI.Forms.ProgressForm>().Any(f => f.Visible)),
+                    () => { messages.Clear(); Ctl<TextBox>(w, "tbPELTERIAPassword").Text = "pw"; return Next(w); },
+                    () => Page(w) == 3 && Next(w),
+                    () => Page(w) == 4 && Next(w),
+                    () => Page(w) == 5 && Next(w),
+                    () => Page(w) == 6 && Next(w),
+                    () => Page(w) == 7 && Next(w),
+                    () => Page(w) == 8 && Next(w),
+                    () => (users = ConsoleTests.F<DataGrid>(form, "dgUserAccounts").DataSource as DataView) != null && users.Count > 0,
+                    () => { form.Close(); return true; });
+                Assert.True(wrongPasswordStays);
+                Assert.Empty(messages);
+                Assert.Equal(account, users[0]["PELTERIAUserName"]);
+                Assert.Contains(account, File.ReadAllText(ConfigurationMgr.GetSettingsFileName()));
+            }
+            finally
+            {
+                main.ConfigurationManager.DBSettingsList = new HHCDBSettings[0];
+                main.ConfigurationManager.SaveConfigurationFromUI(false);
+                main.Dispose();
+                single.SetValue(null, null);
+            }
         }
 
         // an existing handheld user: Chris, with the field mappings the console made for him

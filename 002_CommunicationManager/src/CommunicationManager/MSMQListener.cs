@@ -31,6 +31,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
 			entryPoint = new ThreadStart(Listen);
 			messageListener = new Thread(entryPoint);
 			messageListener.Name = "Message Listener";
+			messageListener.IsBackground = true;
 			messageListener.Start();
 		}
 		public void StopListening()

@@ -64,6 +64,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			if (!m_applyChange)
 				return;
 			m_appSettings.UsePassword = false;
+			m_appSettings.MUPPassword = new Password("");
 			m_appSettings.IsAdminSecurityChanged = true;
 		}
 	}

@@ -393,7 +393,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
             try
             {
-                progressForm.Hide();
+                progressForm.Invoke(new MethodInvoker(progressForm.Hide));
             }
             catch (Exception e)
             {

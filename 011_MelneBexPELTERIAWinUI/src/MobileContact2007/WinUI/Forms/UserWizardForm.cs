@@ -553,6 +553,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             catch (System.Exception e)
             {
                 log.Error("Error detecting if account exists in both servers: " + e.Message, e);
+                ProgressForm.HideForm();
             }
 
             tbPELTERIAPassword.Tag = (Object)TestInternetConnection(tbPELTERIAUserName.Text, tbPELTERIAPassword.Text);
