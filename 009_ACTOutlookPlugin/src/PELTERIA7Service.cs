@@ -1,5 +1,6 @@
 using System;
 using System.ServiceProcess;
+using System.Threading;
 using MelneBex.Logging;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.ConfigurationManager;
@@ -27,14 +28,14 @@ namespace MelneBex.PELTERIA.Service
 		}
 
 		/// <summary>
-		/// Stops listening to the console and the sync queues and ends the process (the messaging
-		/// provider's connection threads would keep it alive).
+		/// Stops listening to the console and the sync queues. The messaging provider's connection threads
+		/// would keep the process alive: it ends once mono-service has finished its stop (and removed its lock file).
 		/// </summary>
 		protected override void OnStop()
 		{
 			SyncManager.GetInstance().FinalizeSyncManager();
 			PELTERIADataSender.GetInstance().FinalizeDataSender();
-			Environment.Exit(0);
+			new Thread(delegate() { Thread.Sleep(2000); Environment.Exit(0); }) { IsBackground = true }.Start();
 		}
 
 		/// <summary>
