@@ -464,5 +464,44 @@ namespace MelneBex.PELTERIA.Tests
             Assert.NotEmpty(EngineFixture.Received(user, "update"));
             Assert.True(reviewed >= 3);
         }
+
+        /// <summary>
+        /// Cancel Sync of the main window while the console's controller has a sync in process (Sync Now was sent) and
+        /// the engine's SyncInProcess registry value reads 0, as the console's process sees it under Mono: the console
+        /// asks, and Yes sends the cancel to the engine instead of answering "Syncing is not in process.".
+        /// </summary>
+        [Fact]
+        public void CancelSyncWhileTheConsoleSyncsAsksAndSendsTheCancel()
+        {
+            engine.AddUser();
+            FieldInfo single = typeof(MainController).GetField("mcSingleInstance", BindingFlags.NonPublic | BindingFlags.Static);
+            ((MainController)single.GetValue(null))?.Dispose();     // a controller left by other tests listens on the console's queue
+            single.SetValue(null, null);
+            MainController controller = MainController.GetInstance();
+            controller.StartConnectionManager();
+            var form = new MainForm(controller);
+            string asked = null;
+            Func<string, bool> answer = text =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (box == null || !ConsoleTests.F<string>(box, "msgbox_text").Contains(text)) return false;
+                asked = ConsoleTests.F<string>(box, "msgbox_text");
+                ((Button[])box.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box))[0].PerformClick();
+                return true;
+            };
+            try
+            {
+                ConsoleTests.RunModal(form, 600,
+                    () => ConsoleTests.F<DataGrid>(form, "dgUserAccounts").DataSource is DataView,
+                    () => { GlobalUtils.setRegistryValue("Software\\MelneBex\\PELTERIA", "SyncInProcess", 0); controller.SetSyncInProcess(true); return true; },
+                    () => { form.BeginInvoke((Action)ConsoleTests.F<ToolStripMenuItem>(form, "cancelSyncToolStripMenuItem").PerformClick); return true; },
+                    () => answer("in process") || answer("cancel the sync"),
+                    () => { form.BeginInvoke((Action)form.Close); return true; },
+                    () => { Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"); if (box != null) { box.DialogResult = DialogResult.No; box.Close(); } return false; });
+            }
+            finally { single.SetValue(null, null); }
+            Assert.Equal("Do you really want to cancel the sync process? Some data may be lost.", asked);
+            Assert.False(controller.IsSyncInProcess);
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         appSettings.PELTERIAServer = xeEl.InnerText;
 
       xeEl = (XmlElement)appElement["LogFilesLocation"];
-      appSettings.LogFilesLocation = GlobalUtils.getInstallDir() + @"Log\";
+      appSettings.LogFilesLocation = GlobalUtils.getInstallDir() + "Log" + System.IO.Path.DirectorySeparatorChar;
 
       xeEl = (XmlElement)appElement["LogFileSize"];
       if (xeEl != null)

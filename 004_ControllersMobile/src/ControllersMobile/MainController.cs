@@ -400,6 +400,7 @@ namespace MelneBex.PELTERIA.Controllers
                     PELTERIAUser newUser = newDBSettings.UserList[j];
                     newUser.DTOFieldInfoList = oldDBSettings.UserList[j].DTOFieldInfoList;
                     newUser.DTOOpportunityFieldInfoList = oldDBSettings.UserList[j].DTOOpportunityFieldInfoList;
+                    newUser.LastTimeSyncedStatus = oldDBSettings.UserList[j].LastTimeSyncedStatus;
                 }
                 for (int j = 0; j < newDBSettings.SyncProfilesList.Count; j++)
                 {

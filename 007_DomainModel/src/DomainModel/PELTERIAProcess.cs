@@ -45,6 +45,11 @@ namespace MelneBex.PELTERIA.DomainModel
 			get { return m_active; }
 			set { m_active = value; }
 		}
+
+		public override string ToString()
+		{
+			return process;
+		}
 	}
 
 	/// <summary>

@@ -77,7 +77,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
             get
             {
                 if (m_logFilesLocation == null || m_logFilesLocation.Equals(""))
-                    m_logFilesLocation = GlobalUtils.getInstallDir() + @"Log\"; //set to base directory
+                    m_logFilesLocation = GlobalUtils.getInstallDir() + "Log" + Path.DirectorySeparatorChar; //set to base directory
                 return m_logFilesLocation;
             }
 

@@ -244,6 +244,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			currentRow.BeginEdit();
 			currentRow["LastSyncResult"] = message;
 			currentRow.EndEdit();
+			PELTERIAUser user = GetSelectedUser((string)currentRow["PELTERIAUserName"]);
+			if (user != null)
+				user.LastTimeSyncedStatus = message;	// the grid is rebuilt from the settings when the sync ends
 			log.Debug("/updateSynchronizationDataGridStatusColumn");
 		}
 
@@ -266,6 +269,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				currentRow.BeginEdit();
 				currentRow["LastSyncResult"] = message;
 				currentRow.EndEdit();
+				PELTERIAUser user = GetSelectedUser((string)currentRow["PELTERIAUserName"]);
+				if (user != null)
+					user.LastTimeSyncedStatus = message;
 			}
 			log.Debug("/updateSynchronizationDataGridStatusColumn");
 		}
@@ -284,13 +290,13 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				switch (uiMessage.Notification)
 				{
 					case ProcessingType.SyncStarted:
-						syncStatus = WinUIUtils.getResourceString("statusbar.sync.inprogress");
+						syncStatus = string.Format(WinUIUtils.getResourceString("statusbar.sync.inprogress"), uiMessage.SyncSummary.SyncStartTime);
 						sbpNextSyncSchedule.Text = "";
 						sbpSyncStatus.Text = syncStatus;
 						break;
 
 					case ProcessingType.SyncFinished:
-						syncStatus = WinUIUtils.getResourceString("statusbar.sync.finished");
+						syncStatus = string.Format(WinUIUtils.getResourceString("statusbar.sync.finished"), uiMessage.SyncSummary.LastTimeSync);
 						sbpSyncStatus.Text = syncStatus;
 						DateTime nextSchedule = m_mainController.GetNextScheduledSync(uiMessage.SyncSummary.LastTimeSync);
 						nextDefineSync = string.Format(WinUIUtils.getResourceString("statusbar.sync.nexttime"), nextSchedule);
@@ -307,7 +313,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 						break;
 
 					case ProcessingType.SyncFinishedWithSomeProblems:
-						syncStatus = WinUIUtils.getResourceString("statusbar.sync.finished.withproblems");
+						syncStatus = string.Format(WinUIUtils.getResourceString("statusbar.sync.finished.withproblems"), uiMessage.SyncSummary.LastTimeSync);
 						sbpSyncStatus.Text = syncStatus;
 						nextSchedule = m_mainController.GetNextScheduledSync(uiMessage.SyncSummary.LastTimeSync);
 						nextDefineSync = string.Format(WinUIUtils.getResourceString("statusbar.sync.nexttime"), nextSchedule);
@@ -476,7 +482,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 						break;
 
 					case ProcessingType.SyncFinished:
-						syncStatus = WinUIUtils.getResourceString("statusbar.sync.finished");
+						syncStatus = string.Format(WinUIUtils.getResourceString("statusbar.sync.finished"), uiMessage.SyncSummary.LastTimeSync);
 						sbpSyncStatus.Text = syncStatus;
 						DateTime nextSchedule = m_mainController.GetNextScheduledSync(uiMessage.SyncSummary.LastTimeSync);
 						nextDefineSync = string.Format(WinUIUtils.getResourceString("statusbar.sync.nexttime"), nextSchedule);
@@ -492,7 +498,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 						break;
 
 					case ProcessingType.SyncFinishedWithSomeProblems:
-						syncStatus = WinUIUtils.getResourceString("statusbar.sync.finished.withproblems");
+						syncStatus = string.Format(WinUIUtils.getResourceString("statusbar.sync.finished.withproblems"), uiMessage.SyncSummary.LastTimeSync);
 						sbpSyncStatus.Text = syncStatus;
 						DateTime nextSchedule3 = m_mainController.GetNextScheduledSync(uiMessage.SyncSummary.LastTimeSync);
 						nextDefineSync = string.Format(WinUIUtils.getResourceString("statusbar.sync.nexttime"), nextSchedule3);
@@ -848,7 +854,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
 			Object syncInProcess = GlobalUtils.getRegistryValue("Software\\MelneBex\\PELTERIA", "SyncInProcess");
 			short syncIsInProcess = Convert.ToInt16(syncInProcess);
-			if (syncIsInProcess == 1)
+			if (m_mainController.IsSyncInProcess || syncIsInProcess == 1)
 			{
 				DialogResult result = GlobalUtils.Dialog(msg, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 				if (result == DialogResult.Yes)

@@ -134,7 +134,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         {
             log.Debug("OnCommandRemoveProfile");
 
-            DialogResult rslt = GlobalUtils.Dialog(WinUIUtils.getResourceString("profile.removeprofile.confirmation"),
+            DialogResult rslt = GlobalUtils.Dialog(string.Format(WinUIUtils.getResourceString("profile.removeprofile.confirmation"), tvProfiles.SelectedNode.Text),
                                             MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
 
             if (rslt == DialogResult.OK)
