@@ -791,7 +791,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
         private void DisplaySendSyncRequest(string tag)
         {
-            string statusSyncInProgress = WinUIUtils.getResourceString("statusbar.sync.inprogress");
+            string statusSyncInProgress = string.Format(WinUIUtils.getResourceString("statusbar.sync.inprogress"), DateTime.Now);
             sbpSyncStatus.Text = statusSyncInProgress;
             sbpNextSyncSchedule.Text = "";
             
