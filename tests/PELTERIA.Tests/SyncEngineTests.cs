@@ -20,6 +20,7 @@ using MelneBex.PELTERIA.DomainModel;
 using MelneBex.PELTERIA.Shared;
 using MelneBex.PELTERIA.SyncEngine;
 using MelneBex.PELTERIA.WinUI.Forms;
+using MelneBex.PELTERIA.WinUI.Wizard;
 using Xunit;
 
 namespace MelneBex.PELTERIA.Tests
@@ -266,6 +267,21 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Empty(EngineFixture.Received(user, "config"));
         }
 
+        /// <summary>
+        /// A sync on settings with no user yet (the timer's first sync on a fresh install) does not keep later syncs
+        /// with errors from telling the console they ended.
+        /// </summary>
+        [Fact]
+        public void SyncWithErrorsAfterASyncOfSettingsWithoutUsersStillEndsInTheConsole()
+        {
+            PELTERIAUser[] users = null;
+            engine.Settings(cfg => { users = cfg.DBSettingsList[0].UserList; cfg.DBSettingsList[0].UserList = new PELTERIAUser[0]; });
+            SyncManager.GetInstance().SyncNow();     // as the sync timer does
+            EngineFixture.WaitEngine();
+            engine.Settings(cfg => cfg.DBSettingsList[0].UserList = users);
+            Assert.Equal(ProcessingType.SyncHasErrors, ConsoleSyncNow(engine, engine.AddUser()).Last().Notification);
+        }
+
         [Fact]
         public void SyncNowOfAPaidAccountRunsTheWholeSyncAndAppliesTheHandheldUpdates()
         {
@@ -377,6 +393,29 @@ namespace MelneBex.PELTERIA.Tests
             Assert.False(engine.User(user).SyncON);
         }
 
+        /// <summary>
+        /// The console's Erase Data on Handheld: the maintenance form marks the ticked user, the console saves and asks
+        /// for a Sync Now (MainController.EraseData), and the engine sends the erase.
+        /// </summary>
+        [Fact]
+        public void ConsolesEraseDataOnHandheldReachesTheServerAsAnEmptyRebuild()
+        {
+            string user = Active(engine.AddUser());
+            Run(engine, "MUPSyncNow", user);
+            ConfigurationMgr cfg = ConfigurationMgr.loadConfigurationFromXML(false);
+            var form = new MaintenanceForm("EraseData", cfg.DBSettingsList);
+            ListView users = ConsoleTests.F<ListView>(form, "lvMaintenance");
+            Assert.Equal(DialogResult.OK, ConsoleTests.RunModal(form,
+                () => { users.Items.Cast<ListViewItem>().Single(i => ((PELTERIAUser)i.Tag).PELTERIAUserName == user).Checked = true; return true; },
+                () => { Button ok = ConsoleTests.F<Button>(form, "btnOKNext"); if (!ok.Enabled) return false; ok.PerformClick(); return true; }));
+            cfg.SaveConfigurationToXML(ConfigurationMgr.GetSettingsFileName());
+            Assert.Contains(ConsoleSyncNow(engine, user), m => m.Notification == ProcessingType.SyncStatusInfoDataEraseRequestSending);
+
+            var chunk = Newtonsoft.Json.Linq.JObject.Parse(EngineFixture.Received(user, "update").Last());
+            Assert.True((bool)chunk["flush"]);
+            Assert.Empty(chunk["contacts"]);
+        }
+
         [Fact]
         public void ScheduledSyncRunsFromTheTimerForUsersOnAutoSync()
         {
@@ -408,6 +447,55 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Contains("Activities today", mail);
             for (int i = 0; i < 50 && engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date != DateTime.Today; i++) Thread.Sleep(100);
             Assert.Equal(DateTime.Today, engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date);
+        }
+
+        /// <summary>
+        /// The user wizard's daily summary link (the Act! user page, as the console's task panel opens it) adds an
+        /// address; the console saves it and the engine mails the user's daily summary there.
+        /// </summary>
+        [Fact]
+        public void DailySummaryAddressAddedInTheUserWizardIsMailed()
+        {
+            string user = engine.AddUser();
+            MainController mc = MainController.GetInstance();
+            ConfigurationMgr console = mc.ConfigurationManager;
+            mc.ConfigurationManager = ConfigurationMgr.GetConfiguration();
+            mc.CreateDatabaseCacheRegistry();
+            HHCDBSettings db = mc.ConfigurationManager.DBSettingsList[0], saved;
+            UserWizardForm w = null;
+            MUPAddEmailForm add = null;
+            int step = 0, ticks = 0;
+            Func<bool>[] steps =
+            {
+                () => (w = Application.OpenForms.OfType<UserWizardForm>().FirstOrDefault(f => f.Visible)) != null,
+                () => { ConsoleTests.F<CheckBox>(w, "cbEnableDailyAlerts").Checked = true; LinkLabel l = ConsoleTests.F<LinkLabel>(w, "llDailyAlerts");
+                        w.BeginInvoke((Action)(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(l, new object[] { new LinkLabelLinkClickedEventArgs(l.Links[0]) }))); return true; },
+                () => (add = Application.OpenForms.OfType<MUPAddEmailForm>().FirstOrDefault(f => f.Visible)) != null,
+                () => { ConsoleTests.F<TextBox>(add, "tbEmailAddress").Text = "summary@example.com"; return true; },
+                () => { Button ok = ConsoleTests.F<Button>(add, "btnOKNext"); if (!ok.Enabled) return false; add.BeginInvoke((Action)ok.PerformClick); return true; },
+                () => { Button ok = ConsoleTests.F<Button>(w, "btnOKNext"); if (add.Visible || !ok.Enabled) return false; w.BeginInvoke((Action)ok.PerformClick); return true; },
+            };
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                if (++ticks > 600) foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) f.Close();
+                else if (step < steps.Length && steps[step]()) step++;
+            };
+            timer.Start();
+            try
+            {
+                saved = WizardHelper.RunUserWizardAsDialog(DTOUserWizardDataFactory.GetDTOUserWizardDataForUser(db.GetUserByPELTERIAName(user), db), (int)UserWizardState.DBAccount, mc);
+                Assert.NotNull(saved);
+                mc.ConfigurationManager.DBSettingsList = new[] { saved };   // as the console's Act! user link does
+                mc.ConfigurationUpdated += (s, e) => { };
+                mc.OnConfigurationUpdated(new ControllerDataUpdatedArgs("DBUserInfoChanged"));
+            }
+            finally { timer.Dispose(); mc.ConfigurationManager = console; mc.CreateDatabaseCacheRegistry(); }
+
+            Assert.Equal(new[] { "summary@example.com" }, engine.User(user).DailyAlerts.SendToList);
+            string mail = engine.WaitMail("Daily summary of " + user, 90);
+            Assert.NotNull(mail);
+            Assert.Contains("RCPT TO:<summary@example.com>", mail);
         }
 
         [Fact]

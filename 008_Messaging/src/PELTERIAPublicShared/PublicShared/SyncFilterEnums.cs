@@ -104,7 +104,6 @@ namespace MelneBex.PELTERIA.Shared
 	{
 		None,
 		Automatic,
-		EraseAllData,
 		EraseDataOnHandheld,
 		FullSyncUI,
 		Manual,
@@ -116,7 +115,9 @@ namespace MelneBex.PELTERIA.Shared
 		SendAllDataFinished,
 		SubmitReceive_IncrementalEClientAndEStore,
 		Submit_RebuildActivitiesAndNotes,
-		Submit_RebuildAll
+		Submit_RebuildAll,
+		// the console's name for the engine's erase
+		EraseAllData = EraseDataOnHandheld
 	}
 
 	/// <summary>

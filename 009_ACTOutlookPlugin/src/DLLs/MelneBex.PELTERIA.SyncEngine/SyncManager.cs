@@ -498,9 +498,9 @@ namespace MelneBex.PELTERIA.SyncEngine
                     AcknowledgeUI();
                 }
 
-                if (!isValidConfigurationManager(configMgr))
+                m_isConfigValid = isValidConfigurationManager(configMgr);
+                if (!m_isConfigValid)
                 {
-                    m_isConfigValid = false;
                     log.Warn(String.Format("Attempting sync in mode:{0}. Invalid configuration manager - abort", syncMode));
                     Debug.WriteLine("PELTERIASyncmanager:isValidConfigurationManager: not succeed");
                     throw new InvalidConfigurationException("The configuration file is not valid!. Configuration must have at least one PELTERIA user account for each database!");

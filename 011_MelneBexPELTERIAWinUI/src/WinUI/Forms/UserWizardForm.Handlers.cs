@@ -37,20 +37,18 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 		}
 
 		/// <summary>
-		/// The daily alerts are e-mailed with the database's e-mail settings: edits them.
+		/// Adds an address the user's daily summary is e-mailed to.
 		/// </summary>
 		private void llDailyAlerts_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			MUPEmailSettingsForm form = new MUPEmailSettingsForm((ConfigurationManager.HHCDBSettings)lbActDatabases.SelectedItem);
-			if (form.ShowDialog() == DialogResult.OK)
+			MUPAddEmailForm form = new MUPAddEmailForm();
+			if (form.ShowDialog(this) == DialogResult.OK)
 			{
-				m_emailSettings = new ConfigurationManager.MUP.EMailSettings(form.SmtpServer, form.SmtpPort, form.EmailUsername,
-					form.EmailPassword, form.SentFromName, form.SentFromEMail, form.SmtpTimeout, form.UseAuth, form.UseSSL,
-					form.To_Name, form.To_Name, "", "", false, "", "", "", "",
-					form.SentFromNameGmail, form.SentFromEMailGmail, form.AuthGmail,
-					form.SentFromNameOutlook365, form.SentFromEMailOutlook365, form.AuthOutlook365,
-					form.EmailProviderType, form.Token);
 				if (m_dailyAlerts == null) m_dailyAlerts = new EmailDailyAlerts();
+				System.Collections.ArrayList sendToList = new System.Collections.ArrayList();
+				if (m_dailyAlerts.SendToList != null) sendToList.AddRange(m_dailyAlerts.SendToList);
+				sendToList.Add(form.EmailAddress);
+				m_dailyAlerts.SendToList = (string[])sendToList.ToArray(typeof(string));
 				m_dailyAlerts.SendAlerts = true;
 				IsFormDirty = true;
 			}
