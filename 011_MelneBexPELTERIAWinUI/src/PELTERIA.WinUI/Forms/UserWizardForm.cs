@@ -463,6 +463,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 cbSecondaryContacts.Checked = ((PELTERIAUser)dtoUserWizardData.CurrentFilter).SyncSecondaryContacts;
 
                 cbEnableDailyAlerts.Checked = ((PELTERIAUser)dtoUserWizardData.CurrentFilter).EnableDailyAlerts;
+                m_dailyAlerts = ((PELTERIAUser)dtoUserWizardData.CurrentFilter).DailyAlerts;
             }
 
             if (IsAccountBasic(dtoUserWizardData.CurrentFilter.AccountTypeName))
