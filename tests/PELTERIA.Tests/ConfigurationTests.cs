@@ -103,6 +103,36 @@ namespace MelneBex.PELTERIA.Tests
         }
 
         [Fact]
+        public void LoadSettingsGivesBackWhatSaveAsSaved()
+        {
+            ConfigurationMgr cfg = Sample();
+            PELTERIAUser u = cfg.DBSettingsList[0].UserList[0];
+            u.AccountTypeName = AccountTypeName.iPhonePro;
+            u.NHTypesToSync = new[] { new PELTERIANoteHistoryType { name = "Note", id = 0 }, new PELTERIANoteHistoryType { name = "Call", id = 1 } };
+            u.NumberNToSync = NumberNToSync.Recent1;
+            u.NumberHToSync = NumberHToSync.Recent1;
+            u.ProcessesToSync = new[] { new PELTERIAProcess { id = "p1", process = "Sales" }, new PELTERIAProcess { id = "p2", process = "Renewal" } };
+            u.SyncActivitiesFor = SyncActivitiesFor.UserAndGroups;
+            u.SyncActivitiesStarting = SyncStartBefore.OneMonth;
+            u.SyncActivitiesEnding = SyncEndAfter.Immediately;
+            u.FieldInfoList = new[] { new PELTERIAFieldInfo("TBL_CONTACT.COMPANYNAME", "company", "Company", false, FieldSecurityAccess.ReadWrite, true, false),
+                new PELTERIAFieldInfo("TBL_CONTACT.JOBTITLE", "title", "Title", false, FieldSecurityAccess.ReadOnly, true, false) };
+            string file = Temp("saveas.pelteria");
+            Assert.True(cfg.SaveConfigurationToXML(file));   // File > Save As
+
+            PELTERIAUser l = ConfigurationMgr.loadProfile(file).DBSettingsList[0].UserList[0];   // File > Load
+            Assert.Equal(AccountTypeName.iPhonePro, l.AccountTypeName);
+            Assert.Equal(new[] { "Note", "Call" }, Array.ConvertAll(l.NHTypesToSync, t => t.name));
+            Assert.Equal(NumberNToSync.Recent1, l.NumberNToSync);
+            Assert.Equal(NumberHToSync.Recent1, l.NumberHToSync);
+            Assert.Equal(new[] { "p1 Sales", "p2 Renewal" }, Array.ConvertAll(l.ProcessesToSync, p => p.id + " " + p.process));
+            Assert.Equal(SyncActivitiesFor.UserAndGroups, l.SyncActivitiesFor);
+            Assert.Equal(SyncStartBefore.OneMonth, l.SyncActivitiesStarting);
+            Assert.Equal(SyncEndAfter.Immediately, l.SyncActivitiesEnding);
+            Assert.Equal(Array.ConvertAll(u.FieldInfoList, f => f.bbName + " " + f.fieldAccess), Array.ConvertAll(l.FieldInfoList, f => f.bbName + " " + f.fieldAccess));
+        }
+
+        [Fact]
         public void MissingFileAndBackupGiveFileNotFound()
         {
             File.Delete(Temp("settings.pelteria.bkp"));

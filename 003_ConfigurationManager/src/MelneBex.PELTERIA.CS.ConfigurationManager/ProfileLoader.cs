@@ -1144,8 +1144,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
           aType.name = xName.InnerText;
           if (xId != null)
             aType.id = Convert.ToInt16(xId.InnerText);
-          if (aType.name != "Note")
-            nht.Add(aType);
+          nht.Add(aType);
         }
       }
       return (PELTERIANoteHistoryType[])nht.ToArray(typeof(PELTERIANoteHistoryType));
@@ -1233,6 +1232,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
       SyncActivitiesFor SA = SyncActivitiesFor.AllActivities;
       if (xe.InnerText.Equals(SyncActivitiesFor.TheUser.ToString()))
         SA = SyncActivitiesFor.TheUser;
+      if (xe.InnerText.Equals(SyncActivitiesFor.UserAndGroups.ToString()))
+        SA = SyncActivitiesFor.UserAndGroups;
       return SA;
     }
 
@@ -1255,6 +1256,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
     private SyncEndAfter getSyncActivitiesEnding(XmlElement xe)
     {
       SyncEndAfter SA = SyncEndAfter.Today;
+      if (xe.InnerText.Equals(SyncEndAfter.Immediately.ToString()))
+        SA = SyncEndAfter.Immediately;
       if (xe.InnerText.Equals(SyncEndAfter.Yesterday.ToString()))
         SA = SyncEndAfter.Yesterday;
       if (xe.InnerText.Equals(SyncEndAfter.Today.ToString()))
@@ -1337,6 +1340,9 @@ namespace MelneBex.PELTERIA.ConfigurationManager
       if (xe.InnerText.Equals(AccountTypeName.HHCRCONNECTCLOUD.ToString()))
         accType = AccountTypeName.HHCRCONNECTCLOUD;
 
+      if (xe.InnerText.Equals(AccountTypeName.iPhonePro.ToString()))
+        accType = AccountTypeName.iPhonePro;
+
       return accType;
     }
 
@@ -1347,6 +1353,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         num = NumberNToSync.AllNPerYearToSync;
       if (xe.InnerText.Equals(NumberNToSync.NumberNPerYearToSync.ToString()))
         num = NumberNToSync.NumberNPerYearToSync;
+      if (xe.InnerText.Equals(NumberNToSync.Recent1.ToString()))
+        num = NumberNToSync.Recent1;
       if (xe.InnerText.Equals(NumberNToSync.Sync2PerYear.ToString()))
         num = NumberNToSync.Sync2PerYear;
       if (xe.InnerText.Equals(NumberNToSync.Sync3PerYear.ToString()))
@@ -1371,6 +1379,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         num = NumberHToSync.AllHPerYearToSync;
       if (xe.InnerText.Equals(NumberHToSync.Sync1PerYear.ToString()))
         num = NumberHToSync.Sync1PerYear;
+      if (xe.InnerText.Equals(NumberHToSync.Recent1.ToString()))
+        num = NumberHToSync.Recent1;
       if (xe.InnerText.Equals(NumberHToSync.Sync2PerYear.ToString()))
         num = NumberHToSync.Sync2PerYear;
       if (xe.InnerText.Equals(NumberHToSync.Sync3PerYear.ToString()))
@@ -1747,6 +1757,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
       {
         case "ReadOnly": return FieldSecurityAccess.ReadOnly; //"ReadOnly";
         case "Deny": return FieldSecurityAccess.Deny; // "Deny";
+        case "ReadWrite": return FieldSecurityAccess.ReadWrite; // "ReadWrite";
         default: return FieldSecurityAccess.AllowUpdate;// "Allow Update";
       }
     }

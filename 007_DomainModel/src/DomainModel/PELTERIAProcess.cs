@@ -4,7 +4,9 @@ namespace MelneBex.PELTERIA.DomainModel
 {
 	/// <summary>
 	/// An ACT! opportunity process with its stages.
+	/// Saved under the element name ProfileLoader reads.
 	/// </summary>
+	[XmlType("Process")]
 	public class PELTERIAProcess
 	{
 		private string m_id = "";
