@@ -393,7 +393,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
             try
             {
-                progressForm.Invoke(new MethodInvoker(progressForm.Hide));
+                CloseForm();    // a form hidden from another thread hangs under Mono, and the next DisplayProgressForm would reuse it
             }
             catch (Exception e)
             {
