@@ -36,6 +36,7 @@ namespace MelneBex.PELTERIA.Tests
         public readonly string Pad, Db;
         public readonly List<string> Mails = new List<string>();
         readonly TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
+        readonly string settingsBefore;     // the install's settings, given back when the engine's tests end
 
         public EngineFixture()
         {
@@ -43,6 +44,7 @@ namespace MelneBex.PELTERIA.Tests
                 Environment.SetEnvironmentVariable("MONO_MESSAGING_PROVIDER", "Mono.Messaging.RabbitMQ.RabbitMQMessagingProvider,Mono.Messaging.RabbitMQ");
             Db = "sync" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Pad = InstallDirFixture.Dir + Db + ".pad";
+            settingsBefore = File.Exists(ConfigurationMgr.GetSettingsFileName()) ? File.ReadAllText(ConfigurationMgr.GetSettingsFileName()) : null;
             File.Copy(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../stubs/Act.Framework/ExampleDB/Example.pad")), Pad);
             smtp.Start();
             new Thread(Smtp) { IsBackground = true }.Start();
@@ -157,6 +159,10 @@ namespace MelneBex.PELTERIA.Tests
             SyncManager.GetInstance().FinalizeSyncManager();
             PELTERIADataSender.GetInstance().FinalizeDataSender();
             smtp.Stop();
+            if (settingsBefore != null) File.WriteAllText(ConfigurationMgr.GetSettingsFileName(), settingsBefore); else File.Delete(ConfigurationMgr.GetSettingsFileName());
+            FieldInfo single = typeof(MainController).GetField("mcSingleInstance", BindingFlags.NonPublic | BindingFlags.Static);
+            ((MainController)single.GetValue(null))?.Dispose();     // the console's controller made on the engine's settings
+            single.SetValue(null, null);
         }
     }
 
