@@ -336,8 +336,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             }
             finally
             {
-                // Close progress form if it is already created
-                if (ProgressForm.progressForm != null)
+                // Close progress form if it is already created (by this thread: after CloseForm the next progress form has its own)
+                if (ProgressForm.progressForm != null && displayProgressFormThread == Thread.CurrentThread)
                 {
                     try
                     {
@@ -370,7 +370,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     Thread.Sleep(5000);
                 }
 
-                progressForm.Invoke(new MethodInvoker(progressForm.Close));
+                progressForm.Invoke(new MethodInvoker(progressForm.CloseDialog));
             }
             catch (Exception e)
             {
@@ -383,6 +383,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 UpdateControls = false;
             }
         }
+
+        // Ends the dialog loop as Close does on Windows: under Mono a Close is ignored while another modal form (the wizard) is still the active one
+        private void CloseDialog() { DialogResult = DialogResult.Cancel; }
 
         /// <summary>
         /// Force: hide progress form grace fully. Used for multi threads.
@@ -420,7 +423,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     Thread.Sleep(5000);
                 }
                 
-                progressForm.Invoke(new MethodInvoker(progressForm.Close));                
+                progressForm.Invoke(new MethodInvoker(progressForm.CloseDialog));                
             }
             catch (Exception e)
             {
