@@ -110,7 +110,7 @@ namespace MelneBex.PELTERIA.Tests
             u.AccountTypeName = AccountTypeName.iPhonePro;
             u.NHTypesToSync = new[] { new PELTERIANoteHistoryType { name = "Note", id = 0 }, new PELTERIANoteHistoryType { name = "Call", id = 1 } };
             u.NumberNToSync = NumberNToSync.Recent1;
-            u.NumberHToSync = NumberHToSync.Recent1;
+            u.NumberHToSync = NumberHToSync.ALLH;
             u.ProcessesToSync = new[] { new PELTERIAProcess { id = "p1", process = "Sales" }, new PELTERIAProcess { id = "p2", process = "Renewal" } };
             u.SyncActivitiesFor = SyncActivitiesFor.UserAndGroups;
             u.SyncActivitiesStarting = SyncStartBefore.OneMonth;
@@ -124,7 +124,7 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal(AccountTypeName.iPhonePro, l.AccountTypeName);
             Assert.Equal(new[] { "Note", "Call" }, Array.ConvertAll(l.NHTypesToSync, t => t.name));
             Assert.Equal(NumberNToSync.Recent1, l.NumberNToSync);
-            Assert.Equal(NumberHToSync.Recent1, l.NumberHToSync);
+            Assert.Equal(NumberHToSync.ALLH, l.NumberHToSync);
             Assert.Equal(new[] { "p1 Sales", "p2 Renewal" }, Array.ConvertAll(l.ProcessesToSync, p => p.id + " " + p.process));
             Assert.Equal(SyncActivitiesFor.UserAndGroups, l.SyncActivitiesFor);
             Assert.Equal(SyncStartBefore.OneMonth, l.SyncActivitiesStarting);

@@ -358,6 +358,7 @@ namespace MelneBex.PELTERIA.Tests
             using (var wc = new System.Net.WebClient())
                 wc.UploadString("http://127.0.0.1:8444/accounts", "{\"userName\":\"" + user + "\",\"password\":\"pw1\"}");
             var account = new PELTERIAUser { PELTERIAUserName = user, PELTERIAPassword = new Password("wrong1") };
+            MainController.GetInstance().ConfigurationManager.AppSettings.PELTERIAServer = "https://mware.example/ws2007/";
             var form = new ResetPasswordForm(MainController.GetInstance(), account);
             TextBox pwd = F<TextBox>(form, "tbNewPassword");
             string error = null, message = null;

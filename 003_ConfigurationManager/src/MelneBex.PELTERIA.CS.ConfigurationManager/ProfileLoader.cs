@@ -1369,6 +1369,10 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         num = NumberNToSync.Sync15PerYear;
       if (xe.InnerText.Equals(NumberNToSync.Sync20PerYear.ToString()))
         num = NumberNToSync.Sync20PerYear;
+      foreach (NumberNToSync offered in new NumberNToSync[] { NumberNToSync.ALLN, NumberNToSync.Recent2, NumberNToSync.Recent3, NumberNToSync.Recent4,
+        NumberNToSync.Recent5, NumberNToSync.Recent10, NumberNToSync.Recent15, NumberNToSync.Recent20, NumberNToSync.None })  // the user wizard's other choices
+        if (xe.InnerText.Equals(offered.ToString()))
+          num = offered;
       return num;
     }
 
@@ -1400,6 +1404,10 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         num = NumberHToSync.Sync15PerYear;
       if (xe.InnerText.Equals(NumberHToSync.Sync20PerYear.ToString()))
         num = NumberHToSync.Sync20PerYear;
+      foreach (NumberHToSync offered in new NumberHToSync[] { NumberHToSync.ALLH, NumberHToSync.Recent2, NumberHToSync.Recent3, NumberHToSync.Recent4,
+        NumberHToSync.Recent5, NumberHToSync.Recent10, NumberHToSync.Recent15, NumberHToSync.Recent20, NumberHToSync.None })  // the user wizard's other choices
+        if (xe.InnerText.Equals(offered.ToString()))
+          num = offered;
 
       return num;
     }
