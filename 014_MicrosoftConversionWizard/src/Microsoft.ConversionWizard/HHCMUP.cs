@@ -178,6 +178,7 @@ namespace MelneBex.PELTERIA.MUP
             Application.Run(mainForm);
             mainForm.Dispose();
             mainForm = null;
+            System.Environment.Exit(0);     // the messaging provider's pooled connections run on foreground threads and kept the process alive
         }
 
         /// <summary>
