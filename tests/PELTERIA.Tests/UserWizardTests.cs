@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
+using MelneBex.CommandManagement;
 using MelneBex.ControlLib;
 using MelneBex.PELTERIA.ConfigurationManager;
 using MelneBex.PELTERIA.ConfigurationManager.MUP;
@@ -221,6 +222,41 @@ namespace MelneBex.PELTERIA.Tests
                 main.Dispose();
                 single.SetValue(null, null);
             }
+        }
+
+        /// <summary>The main window's delete command on the only user: it asks, and Yes leaves an empty grid and settings without the user.</summary>
+        [Fact]
+        public void DeletingTheOnlyUserLeavesAnEmptyGridAndSavesIt()
+        {
+            FieldInfo single = typeof(MainController).GetField("mcSingleInstance", BindingFlags.NonPublic | BindingFlags.Static);
+            ((MainController)single.GetValue(null))?.Dispose();     // a controller left by other tests listens on the console's queue
+            single.SetValue(null, null);
+            MainController main = MainController.GetInstance();
+            string account = "only" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            HHCDBSettings db = new DTODBWizardData { DatabaseFileName = pad, AdminUserName = "Admin", AdminPassword = new Password("Admin123") }.CreateDBSettings();
+            db.AddPELTERIAUser(new PELTERIAUser { DBUserName = "Dana", DBPassword = new Password("dana1"), PELTERIAUserName = account, PELTERIAPassword = new Password("x") });
+            main.ConfigurationManager.DBSettingsList = new[] { db };
+            ((PELTERIAAppSettingsMUP)main.ConfigurationManager.AppSettings).UsePassword = false;
+            main.ConfigurationManager.SaveConfigurationFromUI(false);
+            var form = new MainForm(main);
+            DataGrid grid = ConsoleTests.F<DataGrid>(form, "dgUserAccounts");
+            Func<Form> box = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+            string asked = null;
+            errors.Clear();
+            try
+            {
+                ConsoleTests.RunModal(form, 600,
+                    () => grid.DataSource is DataView && ((DataView)grid.DataSource).Count == 1,
+                    () => { Command delete = ConsoleTests.F<CommandManager>(form, "m_cmdMgr").Commands["DeleteUser"]; delete.ProcessUpdates(); Post(form, delete.Execute); return true; },
+                    () => { Form b = box(); if (b == null) return false; asked = BoxText(b); ((Button[])b.GetType().GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b))[0].PerformClick(); return true; },
+                    () => box() == null && ((DataView)grid.DataSource).Count == 0,
+                    () => { form.BeginInvoke((Action)form.Close); return true; },
+                    () => { Form b = box(); if (b != null) { b.DialogResult = DialogResult.No; b.Close(); } return false; });
+            }
+            finally { single.SetValue(null, null); }
+            Assert.Equal(string.Format(WinUIUtils.getResourceString("msg.delete.user"), account), asked);
+            Assert.Empty(errors);
+            Assert.DoesNotContain(account, File.ReadAllText(ConfigurationMgr.GetSettingsFileName()));
         }
 
         // an existing handheld user: Chris, with the field mappings the console made for him

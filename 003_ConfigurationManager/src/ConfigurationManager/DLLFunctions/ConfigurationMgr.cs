@@ -290,7 +290,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
                 if (ConflictExist())
                 {
                     ConfigurationMgr seConfigMgr = ConfigurationMgr.loadConfigurationFromXML(false);
-                    updateUIConfigManagerFromSE(seConfigMgr,this,false,false,false, PELTERIAPlusType.ALLDATA, false, false, false);
+                    updateUIConfigManagerFromSE(seConfigMgr,this,false,false,false, PELTERIAPlusType.ALLDATA, false, true, false);
                 }
                 SaveConfigurationToXML(isReviewMode);
                 OnConfigurationSaved(new ConfigurationSavedArgs(ConfigurationSavedBy.UI, isReviewMode));

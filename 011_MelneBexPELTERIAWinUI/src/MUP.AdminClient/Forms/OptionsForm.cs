@@ -222,7 +222,6 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			this.nudLogFileSize.Name = "nudLogFileSize";
 			this.nudLogFileSize.Size = new System.Drawing.Size(56, 21);
 			this.nudLogFileSize.TabIndex = 2;
-			this.nudLogFileSize.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.nudLogFileSize.Value = new decimal(new int[] {
 				1,
 				0,

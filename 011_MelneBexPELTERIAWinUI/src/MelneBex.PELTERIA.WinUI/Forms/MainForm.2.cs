@@ -219,6 +219,14 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 dgUserAccounts.Select(hit.Row);
             }
         }
+
+        /// <summary>
+        /// The user grid is read-only: its Delete key leaves the rows as they are (Mono's DataGrid would remove them).
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
+            if (keyData == Keys.Delete && dgUserAccounts.ContainsFocus) return true;
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
       
         /// <summary>
         /// OnUserAccountsTable_ItemChanged ... 
@@ -292,14 +300,14 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             dgUserAccounts.DataSource = m_userAccountsTable.DefaultView;
             dgUserAccounts.Focus();
 
-            if (currentRowIndex >= 0) {
+            if (currentRowIndex >= 0 && m_userAccountsTable.DefaultView.Count > 0) {
                 m_userAccountsTable.DefaultView.Sort = currentSortSettings;
                 this.dgUserAccounts.CurrentCellChanged -= new EventHandler(OnUserAccounts_CurrentCellChanged);
                 dgUserAccounts.CurrentRowIndex = currentRowIndex;
                 this.dgUserAccounts.CurrentCellChanged += new EventHandler(OnUserAccounts_CurrentCellChanged);                
             }
             
-            if (dgUserAccounts.CurrentRowIndex >= 0) {
+            if (dgUserAccounts.CurrentRowIndex >= 0 && m_userAccountsTable.DefaultView.Count > 0) {
                 m_selectedPELTERIAUser = GetSelectedUser();
                 dgUserAccounts.Select(dgUserAccounts.CurrentRowIndex);
             }
