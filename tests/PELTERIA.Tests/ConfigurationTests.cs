@@ -109,27 +109,31 @@ namespace MelneBex.PELTERIA.Tests
             PELTERIAUser u = cfg.DBSettingsList[0].UserList[0];
             u.AccountTypeName = AccountTypeName.iPhonePro;
             u.NHTypesToSync = new[] { new PELTERIANoteHistoryType { name = "Note", id = 0 }, new PELTERIANoteHistoryType { name = "Call", id = 1 } };
-            u.NumberNToSync = NumberNToSync.Recent1;
+            u.NumberNToSync = NumberNToSync.Zero;       // as Add Multiple Users sets it
             u.NumberHToSync = NumberHToSync.ALLH;
-            u.ProcessesToSync = new[] { new PELTERIAProcess { id = "p1", process = "Sales" }, new PELTERIAProcess { id = "p2", process = "Renewal" } };
+            u.PELTERIAPlusType = PELTERIAPlusType.None;
+            u.ProcessesToSync = new[] { new PELTERIAProcess { id = "p1", process = "Sales" }, new PELTERIAProcess { id = "p2", process = "Renewal", active = false,
+                processDescription = "Yearly", stages = new[] { new PELTERIAStage { id = "s1", name = "Quote", ordinal = 1, probability = 40 } } } };
             u.SyncActivitiesFor = SyncActivitiesFor.UserAndGroups;
             u.SyncActivitiesStarting = SyncStartBefore.OneMonth;
             u.SyncActivitiesEnding = SyncEndAfter.Immediately;
             u.FieldInfoList = new[] { new PELTERIAFieldInfo("TBL_CONTACT.COMPANYNAME", "company", "Company", false, FieldSecurityAccess.ReadWrite, true, false),
-                new PELTERIAFieldInfo("TBL_CONTACT.JOBTITLE", "title", "Title", false, FieldSecurityAccess.ReadOnly, true, false) };
+                new PELTERIAFieldInfo("TBL_CONTACT.JOBTITLE", "title", "Title", false, FieldSecurityAccess.Edit, true, false) };
             string file = Temp("saveas.pelteria");
             Assert.True(cfg.SaveConfigurationToXML(file));   // File > Save As
 
             PELTERIAUser l = ConfigurationMgr.loadProfile(file).DBSettingsList[0].UserList[0];   // File > Load
             Assert.Equal(AccountTypeName.iPhonePro, l.AccountTypeName);
             Assert.Equal(new[] { "Note", "Call" }, Array.ConvertAll(l.NHTypesToSync, t => t.name));
-            Assert.Equal(NumberNToSync.Recent1, l.NumberNToSync);
+            Assert.Equal(NumberNToSync.Zero, l.NumberNToSync);
             Assert.Equal(NumberHToSync.ALLH, l.NumberHToSync);
-            Assert.Equal(new[] { "p1 Sales", "p2 Renewal" }, Array.ConvertAll(l.ProcessesToSync, p => p.id + " " + p.process));
+            Assert.Equal(PELTERIAPlusType.None, l.PELTERIAPlusType);
+            Assert.Equal(new[] { "p1 Sales True 0", "p2 Renewal False 1" }, Array.ConvertAll(l.ProcessesToSync, p => p.id + " " + p.process + " " + p.active + " " + (p.stages ?? new PELTERIAStage[0]).Length));
+            Assert.Equal("Yearly Quote 40", l.ProcessesToSync[1].processDescription + " " + l.ProcessesToSync[1].stages[0].name + " " + l.ProcessesToSync[1].stages[0].probability);
             Assert.Equal(SyncActivitiesFor.UserAndGroups, l.SyncActivitiesFor);
             Assert.Equal(SyncStartBefore.OneMonth, l.SyncActivitiesStarting);
             Assert.Equal(SyncEndAfter.Immediately, l.SyncActivitiesEnding);
-            Assert.Equal(Array.ConvertAll(u.FieldInfoList, f => f.bbName + " " + f.fieldAccess), Array.ConvertAll(l.FieldInfoList, f => f.bbName + " " + f.fieldAccess));
+            Assert.Equal(Array.ConvertAll(u.FieldInfoList, f => f.bbName + " " + f.fieldAccess + " " + f.dataType), Array.ConvertAll(l.FieldInfoList, f => f.bbName + " " + f.fieldAccess + " " + f.dataType));
         }
 
         [Fact]

@@ -1194,7 +1194,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
           xId = (XmlElement)pCode["id"];
         if (xProcessId != null)
         {
-          aProcess = new PELTERIAProcess();
+          aProcess = this.createProcess(pCode);
+          aProcess.active = !((XmlElement)pCode).GetAttribute("active").Equals("false");
           aProcess.id = xProcessId.InnerText;
           aProcess.process = xName.InnerText;
           processes.Add(aProcess);
@@ -1280,6 +1281,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
     private PELTERIAPlusType getPELTERIAPlusType(XmlElement xe)
     {
       PELTERIAPlusType pelteriaPT = PELTERIAPlusType.MIN;
+      if (xe.InnerText.Equals(PELTERIAPlusType.None.ToString()))
+        pelteriaPT = PELTERIAPlusType.None;
       if (xe.InnerText.Equals(PELTERIAPlusType.MIN.ToString()))
         pelteriaPT = PELTERIAPlusType.MIN;
       if (xe.InnerText.Equals(PELTERIAPlusType.MID.ToString()))
@@ -1370,7 +1373,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
       if (xe.InnerText.Equals(NumberNToSync.Sync20PerYear.ToString()))
         num = NumberNToSync.Sync20PerYear;
       foreach (NumberNToSync offered in new NumberNToSync[] { NumberNToSync.ALLN, NumberNToSync.Recent2, NumberNToSync.Recent3, NumberNToSync.Recent4,
-        NumberNToSync.Recent5, NumberNToSync.Recent10, NumberNToSync.Recent15, NumberNToSync.Recent20, NumberNToSync.None })  // the user wizard's other choices
+        NumberNToSync.Recent5, NumberNToSync.Recent10, NumberNToSync.Recent15, NumberNToSync.Recent20, NumberNToSync.None, NumberNToSync.Zero })  // the user wizard's other choices, Zero from Add Multiple Users
         if (xe.InnerText.Equals(offered.ToString()))
           num = offered;
       return num;
@@ -1405,7 +1408,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
       if (xe.InnerText.Equals(NumberHToSync.Sync20PerYear.ToString()))
         num = NumberHToSync.Sync20PerYear;
       foreach (NumberHToSync offered in new NumberHToSync[] { NumberHToSync.ALLH, NumberHToSync.Recent2, NumberHToSync.Recent3, NumberHToSync.Recent4,
-        NumberHToSync.Recent5, NumberHToSync.Recent10, NumberHToSync.Recent15, NumberHToSync.Recent20, NumberHToSync.None })  // the user wizard's other choices
+        NumberHToSync.Recent5, NumberHToSync.Recent10, NumberHToSync.Recent15, NumberHToSync.Recent20, NumberHToSync.None, NumberHToSync.Zero })  // the user wizard's other choices, Zero from Add Multiple Users
         if (xe.InnerText.Equals(offered.ToString()))
           num = offered;
 
@@ -1754,6 +1757,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         case "Url": return PELTERIADataType.Url; //"Url";
 
         case "YesNo": return PELTERIADataType.YesNo; //YesNo
+
+        case "varchar": return PELTERIADataType.varchar; //varchar
         
         default: return PELTERIADataType.Character;
       }
@@ -1766,6 +1771,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         case "ReadOnly": return FieldSecurityAccess.ReadOnly; //"ReadOnly";
         case "Deny": return FieldSecurityAccess.Deny; // "Deny";
         case "ReadWrite": return FieldSecurityAccess.ReadWrite; // "ReadWrite";
+        case "Edit": return FieldSecurityAccess.Edit; // "Edit";
         default: return FieldSecurityAccess.AllowUpdate;// "Allow Update";
       }
     }

@@ -377,17 +377,17 @@ namespace MelneBex.PELTERIA.SyncEngine
         }
         private void removeUploadFiles()
         {
-            string strUploadFolder = GlobalUtils.getInstallDir() + "Upload\\";
+            string strUploadFolder = GlobalUtils.getInstallDir() + "Upload" + Path.DirectorySeparatorChar;
             GlobalUtils.RemoveFilesOlderThenNDays(strUploadFolder, "*.tmp");
         }
         private void removeDownloadFiles()
         {
-            string strDownloadFolder = GlobalUtils.getInstallDir() + "Download\\";
+            string strDownloadFolder = GlobalUtils.getInstallDir() + "Download" + Path.DirectorySeparatorChar;
             GlobalUtils.RemoveFilesOlderThenNDays(strDownloadFolder, "*.tmp");
         }
         private void removeLogFiles()
         {
-            string strLogFolder = GlobalUtils.getInstallDir() + "Log\\";
+            string strLogFolder = GlobalUtils.getInstallDir() + "Log" + Path.DirectorySeparatorChar;
             GlobalUtils.RemoveFilesOlderThenNDays(strLogFolder, "*.*");
 
         }
