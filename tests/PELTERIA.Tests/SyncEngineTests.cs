@@ -448,12 +448,15 @@ namespace MelneBex.PELTERIA.Tests
                 u.DailyAlerts = new EmailDailyAlerts { SendAlerts = true, SendToList = new[] { "chris@example.com" } };
             });
             ConfigurationMgr console = ConfigurationMgr.GetConfiguration();     // the console's settings, read before the summary went
+            ConfigurationMgr sync = ConfigurationMgr.GetConfiguration();        // and a sync's, ending after it
             string mail = engine.WaitMail("Daily summary of " + user, 90);
             Assert.NotNull(mail);
             Assert.Contains("RCPT TO:<chris@example.com>", mail);
             Assert.Contains("Activities today", mail);
             for (int i = 0; i < 50 && engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date != DateTime.Today; i++) Thread.Sleep(100);
             Assert.Equal(DateTime.Today, engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date);
+            sync.SaveConfigurationToXML(ConfigurationMgr.GetSettingsFileName() + ".tmp");    // as the sync manager's user sync ends
+            sync.SaveConfigurationFromSE(false, false, PELTERIAPlusType.None, false, false, false);
             console.SaveConfigurationFromUI(false);     // a console save later that day keeps the send time: not due again
             Assert.Equal(DateTime.Today, engine.User(user).DailyAlerts.LastTimeDailyAlertSent.Date);
             Assert.False(PELTERIADailyAlertTimer.IsUserDailyAlertsScheduled(engine.User(user)));

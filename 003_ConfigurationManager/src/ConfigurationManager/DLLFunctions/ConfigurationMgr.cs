@@ -518,7 +518,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
                     CopySettingsFile(tempSettingsFileName, fullFileName);
                 }
 
-                m_settingsLoadedTime = DateTime.Now;
+                if (fullFileName.Equals(SettingsFileName))   // a copy elsewhere (the engine's settings.pelteria.tmp) is not the settings read back
+                    m_settingsLoadedTime = DateTime.Now;
             }
 			return bStatus;			
 		}
