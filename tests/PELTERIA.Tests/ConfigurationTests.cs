@@ -119,10 +119,14 @@ namespace MelneBex.PELTERIA.Tests
             u.SyncActivitiesEnding = SyncEndAfter.Immediately;
             u.FieldInfoList = new[] { new PELTERIAFieldInfo("TBL_CONTACT.COMPANYNAME", "company", "Company", false, FieldSecurityAccess.ReadWrite, true, false),
                 new PELTERIAFieldInfo("TBL_CONTACT.JOBTITLE", "title", "Title", false, FieldSecurityAccess.Edit, true, false) };
+            cfg.DBSettingsList[0].ProcessList = new[] { new PELTERIAProcess { id = "p3", process = "Old", active = false } };
+            cfg.DBSettingsList[0].ActivityTypeList = new[] { new PELTERIAActivityType { id = 5, name = "Marketing Call", active = false } };
             string file = Temp("saveas.pelteria");
             Assert.True(cfg.SaveConfigurationToXML(file));   // File > Save As
 
-            PELTERIAUser l = ConfigurationMgr.loadProfile(file).DBSettingsList[0].UserList[0];   // File > Load
+            HHCDBSettings d = ConfigurationMgr.loadProfile(file).DBSettingsList[0];   // File > Load
+            PELTERIAUser l = d.UserList[0];
+            Assert.False(d.ProcessList[0].active || d.ActivityTypeList[0].active);
             Assert.Equal(AccountTypeName.iPhonePro, l.AccountTypeName);
             Assert.Equal(new[] { "Note", "Call" }, Array.ConvertAll(l.NHTypesToSync, t => t.name));
             Assert.Equal(NumberNToSync.Zero, l.NumberNToSync);

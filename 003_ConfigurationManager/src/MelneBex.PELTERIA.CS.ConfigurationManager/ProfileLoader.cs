@@ -812,6 +812,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
     private PELTERIAActivityType createActivityType(XmlNode priorityNode)
     {
       PELTERIAActivityType pelteriaActivityType = new PELTERIAActivityType();
+      pelteriaActivityType.active = !((XmlElement)priorityNode).GetAttribute("active").Equals("false");
       XmlElement xe = (XmlElement)priorityNode["ActivityTypeName"];
       if (xe == null)
         xe = (XmlElement)priorityNode["name"];
@@ -918,6 +919,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
     private PELTERIAProcess createProcess(XmlNode processNode)
     {
       PELTERIAProcess pelteriaProcess = new PELTERIAProcess();
+      pelteriaProcess.active = !((XmlElement)processNode).GetAttribute("active").Equals("false");
       XmlElement xe = (XmlElement)processNode["ProcessName"];
       if (xe == null)
         xe = (XmlElement)processNode["process"];
@@ -1195,7 +1197,6 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         if (xProcessId != null)
         {
           aProcess = this.createProcess(pCode);
-          aProcess.active = !((XmlElement)pCode).GetAttribute("active").Equals("false");
           aProcess.id = xProcessId.InnerText;
           aProcess.process = xName.InnerText;
           processes.Add(aProcess);
@@ -1759,6 +1760,8 @@ namespace MelneBex.PELTERIA.ConfigurationManager
         case "YesNo": return PELTERIADataType.YesNo; //YesNo
 
         case "varchar": return PELTERIADataType.varchar; //varchar
+
+        case "UIDoEntireDropdownRefresh": return PELTERIADataType.UIDoEntireDropdownRefresh; //opportunity fields' default
         
         default: return PELTERIADataType.Character;
       }
