@@ -80,7 +80,7 @@ namespace MelneBex.ControlLib
                         }
                     }
 
-                    item.DBName = (String)ColumnComboBox.SelectedValue;
+                    item.DBName = (String)ColumnComboBox.SelectedValue ?? "";
                     Debug.WriteLine(string.Format("ColumnComboBox.SelectedValue is: {0}", item.DBName));
 
                     if (item.DBName.Equals("") || item.DBName.Equals(doNotMap) || item.DBName.Equals("Do not map"))
