@@ -352,7 +352,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
         {
             try
             {
-                message = new System.Messaging.Message(); // a Message sent again keeps its first body under Mono
+                Message message = new System.Messaging.Message(); // a Message sent again keeps its first body under Mono
                 message.Formatter = m_bmfMessageFormatter;
                 if (ipcMessage != null)
                     message.Body = ipcMessage;
@@ -376,7 +376,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
             IPCMessage resultMessage = null;
             try
             {
-                message = new System.Messaging.Message(); // a Message sent again keeps its first body under Mono
+                Message message = new System.Messaging.Message(); // a Message sent again keeps its first body under Mono
                 message.Formatter = m_bmfMessageFormatter;
                 message.Body = ipcMessage;
                 message.Label = "";
@@ -399,7 +399,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
         {
             try
             {
-                message = new System.Messaging.Message(); // a Message sent again keeps its first body under Mono
+                Message message = new System.Messaging.Message(); // a Message sent again keeps its first body under Mono
                 message.Formatter = m_bmfMessageFormatter;
                 message.CorrelationId = ipcMessage.MessageID;
                 message.Label = "Correlated";
