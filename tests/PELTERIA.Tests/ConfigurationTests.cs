@@ -145,6 +145,10 @@ namespace MelneBex.PELTERIA.Tests
         {
             File.Delete(Temp("settings.pelteria.bkp"));
             Assert.Throws<ConfigurationFileNotFoundException>(() => ConfigurationMgr.loadConfigurationFromXML(Temp("missing.pelteria")));
+            File.WriteAllText(Temp("settings.pelteria.bkp"), "<broken");
+            File.WriteAllText(Temp("broken.pelteria"), "<broken");
+            try { Assert.Throws<ConfigurationLoadingFailedException>(() => ConfigurationMgr.loadConfigurationFromXML(Temp("broken.pelteria"))); }
+            finally { File.Delete(Temp("settings.pelteria.bkp")); }
         }
 
         [Fact]

@@ -533,7 +533,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
 
                 FileInfo oldFile = new FileInfo(startFileName);
 
-                oldFile.CopyTo(destFileName);
+                oldFile.CopyTo(destFileName, true);
                 return destFileName;
             }
             catch (Exception ex)
@@ -673,7 +673,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
                 // file is corrupted, load backup copy
                 try
                 {
-                    if (System.IO.File.Exists(backupCopy))
+                    if (System.IO.File.Exists(backupCopy) && !fullFileName.Equals(backupCopy))
                     {
                         ConfigurationMngr = loadConfigurationFromXML(backupCopy);
 
