@@ -1439,6 +1439,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
 
       if (mode == PELTERIAPluginMode.Activesync)
       {
+        return syncConfig;
       }
       else
       {
