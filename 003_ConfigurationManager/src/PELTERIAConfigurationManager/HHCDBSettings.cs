@@ -476,7 +476,7 @@ namespace MelneBex.PELTERIA.ConfigurationManager
 			newObj.AdminPassword = new Password(this.AdminPassword.getDecryptedText());
 			newObj.AdminUserName = new string(this.AdminUserName.ToCharArray());
 			newObj.DatabaseFileName = new string(this.DatabaseFileName.ToCharArray());
-			newObj.SyncConfig = newObj.SyncConfig.Clone();
+			if (newObj.SyncConfig != null) newObj.SyncConfig = newObj.SyncConfig.Clone();
 			return newObj;
 		}
 		#endregion	
