@@ -245,6 +245,16 @@ namespace MelneBex.PELTERIA.Controllers
 					ProgressEvent pe = new ProgressEvent(ProgressFormState.Success);
 					m_eventChannel.PublishEvent(pe);
 				}
+				else
+				{
+					log.Warn("\tloadCacheFromDatabase: logon rejected for database:" + dbName);
+					loginEvent = new LoginEvent();
+					m_dbCacheInfo.ActionType = ActionType.LoginFailed;
+					loginEvent.Data = m_dbCacheInfo;
+					m_eventChannel.PublishEvent(loginEvent);
+					ProgressEvent pe = new ProgressEvent(ProgressFormState.Success);
+					m_eventChannel.PublishEvent(pe);
+				}
 			}
 			catch (Exception err) 
 			{
