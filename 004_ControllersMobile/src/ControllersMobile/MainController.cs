@@ -393,16 +393,17 @@ namespace MelneBex.PELTERIA.Controllers
             for(int i=0; i < ConfigurationManager.DBSettingsList.Length; i++)
             {
                 newDBSettings = ConfigurationManager.DBSettingsList[i];
+                if (i >= oldCfgMgr.DBSettingsList.Length) continue;
                 oldDBSettings = oldCfgMgr.DBSettingsList[i];
                 //Reload UI Configuration
-                for (int j = 0; j < newDBSettings.UserList.Length; j++)
+                for (int j = 0; j < newDBSettings.UserList.Length && j < oldDBSettings.UserList.Length; j++)
                 {
                     PELTERIAUser newUser = newDBSettings.UserList[j];
                     newUser.DTOFieldInfoList = oldDBSettings.UserList[j].DTOFieldInfoList;
                     newUser.DTOOpportunityFieldInfoList = oldDBSettings.UserList[j].DTOOpportunityFieldInfoList;
                     newUser.LastTimeSyncedStatus = oldDBSettings.UserList[j].LastTimeSyncedStatus;
                 }
-                for (int j = 0; j < newDBSettings.SyncProfilesList.Count; j++)
+                for (int j = 0; j < newDBSettings.SyncProfilesList.Count && j < oldDBSettings.SyncProfilesList.Count; j++)
                 {
                     newDBSettings.SyncProfilesList[j].DTOFieldInfoList = oldDBSettings.SyncProfilesList[j].DTOFieldInfoList;
                     newDBSettings.SyncProfilesList[j].DTOOpportunityFieldInfoList = oldDBSettings.SyncProfilesList[j].DTOOpportunityFieldInfoList;
