@@ -66,7 +66,8 @@ namespace MelneBex.PELTERIA.Controllers
 
         public void OnControllerDataUpdated(ControllerDataUpdatedArgs e)
         {
-            ControllerDataUpdated.Invoke(this,e);
+            DelegateControllerDataUpdated handler = ControllerDataUpdated;
+            if (handler != null) handler.Invoke(this, e);
             m_isDataDirty = true;
         }
     }
