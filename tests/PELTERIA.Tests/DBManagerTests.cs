@@ -137,7 +137,7 @@ namespace PELTERIA.Tests
             {
                 PELTERIAContact nina = ContactsOf("Vendors").Single(c => (string)c.Properties["lastName"] == "Berg");
                 Assert.Equal("Berg AB", nina.Properties["company"]);
-                Assert.Equal("5552010142", nina.Properties["phone"]); // PhoneNumberHelper finds no mask for a bare number
+                Assert.Equal("(555) 201-0142", nina.Properties["phone"]); // formatted with the default country's mask
                 Assert.Contains(nina.activities, a => a.regarding == "Visit warehouse" && a.priority == "High" && a.durationMins == 30);
                 Assert.Contains(nina.notesHistory, n => n.isNote && n.details == "Asked for a quote.");
                 Assert.Equal("Nina Berg", gateway.GetContactFullName(nina.id));

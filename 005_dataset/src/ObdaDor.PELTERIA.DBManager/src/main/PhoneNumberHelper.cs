@@ -28,9 +28,10 @@ namespace MelneBex.PELTERIA.DomainModel
 		public PhoneNumberHelper(string pelteriaPhoneNumber, PhoneManager pm)
 		{
 			m_pm = pm;
+			m_defaultCountryCode = getDefaultCountryCode();
+			m_defaultCountryName = getDefaultCountryName();
 			m_countryCode = getCountryCode(pelteriaPhoneNumber);
 			m_rawNumber = getRawNumber(pelteriaPhoneNumber);
-			m_defaultCountryCode = getDefaultCountryCode();
 		}
 
 		public void Update(PhoneNumber pn)
@@ -80,7 +81,7 @@ namespace MelneBex.PELTERIA.DomainModel
 
 		private int getDefaultCountryCode()
 		{
-			string countryName = getDefaultCountryName();
+			string countryName = getDefaultRegion().TwoLetterISORegionName;
 			ISO3166Country ct = ISO3166.FromAlpha2(countryName);
 			int defaultCountryCode = 1;
 			try
@@ -94,9 +95,18 @@ namespace MelneBex.PELTERIA.DomainModel
 
 		private string getDefaultCountryName()
 		{
-			CultureInfo ci = CultureInfo.CurrentUICulture;
-			RegionInfo ri = new RegionInfo(ci.Name);
+			RegionInfo ri = getDefaultRegion();
 			return ri.DisplayName;
+		}
+
+		private RegionInfo getDefaultRegion()
+		{
+			CultureInfo ci = CultureInfo.CurrentUICulture;
+			if(ci.IsNeutralCulture)
+				ci = CultureInfo.CreateSpecificCulture(ci.Name);
+			if(ci.Name.Length == 0)
+				return RegionInfo.CurrentRegion;
+			return new RegionInfo(ci.Name);
 		}
 
 		private string getFormattedNumber(string maskText)
