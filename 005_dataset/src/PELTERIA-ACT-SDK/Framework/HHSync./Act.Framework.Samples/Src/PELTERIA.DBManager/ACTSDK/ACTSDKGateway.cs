@@ -106,19 +106,24 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
 					if (!e.Message.Contains("Browse")) throw e;
 				}
 
-				myGroup = CreateActAutoSyncGroup(fullUserName);
-				roGroupGuidStr = myGroup.ID.ToString();
-
-				LogOff();
-
-				DBCredentials normalUser = new DBCredentials(dbFileName, dbUsername, dbPwd, host);
 				try
 				{
-					LogOn(normalUser);
+					myGroup = CreateActAutoSyncGroup(fullUserName);
+					if (myGroup != null) roGroupGuidStr = myGroup.ID.ToString();
 				}
-				catch (Exception e)
+				finally
 				{
-					if (!e.Message.Contains("Browse")) throw e;
+					LogOff();
+
+					DBCredentials normalUser = new DBCredentials(dbFileName, dbUsername, dbPwd, host);
+					try
+					{
+						LogOn(normalUser);
+					}
+					catch (Exception e)
+					{
+						if (!e.Message.Contains("Browse")) throw e;
+					}
 				}
 
 				myRecord = PELTERIAActFramework.Contacts.GetMyRecord();
@@ -140,11 +145,8 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
                                                                              Visibility.All, System.DateTime.MinValue);
 
                 log.Debug("\tGet activities Scheduled For the current user");
-                if (this.ActivitiesScheduledForUsers == null)
-                {
-                    this.ActivitiesScheduledForUsers = GetActActivitiesScheduledForByUsers(userGUIDs, filter);
-                    activitiesFromNonBrowse = this.ActivitiesScheduledForUsers;
-                }
+                this.ActivitiesScheduledForUsers = GetActActivitiesScheduledForByUsers(userGUIDs, filter);
+                activitiesFromNonBrowse = this.ActivitiesScheduledForUsers;
 
                 log.Debug("\tActivityArray");
                 if (activitiesFromBrowse != null)
@@ -239,29 +241,34 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
 						if (!e.Message.Contains("Browse")) throw e;
 					}
 
-					if (filter.SendAllData)
-					{
-						log.Debug("Filter is SendAllData");
-						myGroup = this.FindGroupByGuid(roGroupGuidStr);
-						myGroup.ClearStaticContacts();
-						myGroup.Update();
-					}
-					log.Debug("\tAppendStaticContacts");
-					myGroup = this.FindGroupByGuid(roGroupGuidStr);
-					myGroup.AppendStaticContacts(ctList);
-					log.Debug("\tUpdating auto sync group");
-					myGroup.Update();
-
-					LogOff();
-
-					admin = new DBCredentials(dbFileName, dbUsername, dbPwd, host);
 					try
 					{
-						LogOn(admin);
+						if (filter.SendAllData)
+						{
+							log.Debug("Filter is SendAllData");
+							myGroup = this.FindGroupByGuid(roGroupGuidStr);
+							myGroup.ClearStaticContacts();
+							myGroup.Update();
+						}
+						log.Debug("\tAppendStaticContacts");
+						myGroup = this.FindGroupByGuid(roGroupGuidStr);
+						myGroup.AppendStaticContacts(ctList);
+						log.Debug("\tUpdating auto sync group");
+						myGroup.Update();
 					}
-					catch (Exception e)
+					finally
 					{
-						if (!e.Message.Contains("Browse")) throw e;
+						LogOff();
+
+						admin = new DBCredentials(dbFileName, dbUsername, dbPwd, host);
+						try
+						{
+							LogOn(admin);
+						}
+						catch (Exception e)
+						{
+							if (!e.Message.Contains("Browse")) throw e;
+						}
 					}
 
 					myRecord = PELTERIAActFramework.Contacts.GetMyRecord();
