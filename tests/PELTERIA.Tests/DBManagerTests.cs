@@ -60,7 +60,7 @@ namespace PELTERIA.Tests
                 MappedFieldsList = Mapping(),
                 Groups = gateway.GetPELTERIAGroupList().Where(g => g.Name == groupName).ToArray(),
                 NHistoryTypes = gateway.GetPELTERIANoteHistoryTypeList(),
-                HistoryNumber = 10, NotesNumber = 10, SyncActivitiesFor = SyncActivitiesFor.AllActivities,
+                HistoryNumber = 10, NotesNumber = 10, SyncActivitiesFor = SyncActivitiesFor.AllActivities, SyncSecondaryContacts = true,
             };
             PELTERIAUser user = gateway.GetPELTERIAUserList().First(u => u.DBUserName == "Chris");
             return gateway.GetContacts(filter, true, null, false, true, user, gateway.CurrentDatabaseName, false, "", "", "", "", "", "");
@@ -128,6 +128,7 @@ namespace PELTERIA.Tests
                 gateway.InsertActivity(ref activity, contact, AccountTypeName.ALL);
                 var note = new PELTERIANoteHistory(new Hashtable { { "type", "Note" } }) { type = "Note", details = "Asked for a quote." };
                 gateway.InsertNoteHistory(ref note, contact);
+                gateway.InsertSecondaryContact(new PELTERIASecondaryContact { firstName = "Ola", lastName = "Berg", Public = "True", bbid = "8" }, contact);
                 Assert.Equal("U", contact.UpdateType);
             }
             finally { gateway.LogOff(); }
@@ -141,6 +142,7 @@ namespace PELTERIA.Tests
                 Assert.Contains(nina.activities, a => a.regarding == "Visit warehouse" && a.priority == "High" && a.durationMins == 30);
                 Assert.Contains(nina.notesHistory, n => n.isNote && n.details == "Asked for a quote.");
                 Assert.Equal("Nina Berg", gateway.GetContactFullName(nina.id));
+                Assert.Equal("True", nina.secondaryContacts.Single().Properties["public"]);
             }
             finally { gateway.LogOff(); }
         }

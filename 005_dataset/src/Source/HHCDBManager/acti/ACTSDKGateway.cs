@@ -141,7 +141,7 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
 
             bool isPublic = Convert.ToBoolean(pelteriaSecondaryContact.Public);
             fullDBName = GetTableName("ISPRIVATE");
-            actNewSecondaryContact.Fields[fullDBName + ".ISPRIVATE", true] = isPublic;
+            actNewSecondaryContact.Fields[fullDBName + ".ISPRIVATE", true] = !isPublic;
 
             actNewSecondaryContact.Update();
             if (Convert.ToInt16(pelteriaSecondaryContact.bbid) != -1)
@@ -193,7 +193,7 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
             string fullDBName;
             dbName = "EDITDATE";
             fullDBName = GetTableName(dbName);
-            act_val = actParentContact.Fields[fullDBName + "." + dbName, true];
+            act_val = foundSecondaryContact.Fields[fullDBName + "." + dbName, true];
             if (act_val != null)
             {
                 DateTime actEditTime = (DateTime)act_val;
@@ -383,8 +383,9 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
             else val = actFieldValue.ToString();
             if (fieldValue == "public")
             {
-                if (val.ToUpper() == "TRUE") actFieldValue = true;
-                else actFieldValue = false;
+                if (val.ToUpper() == "TRUE") actFieldValue = false;
+                else actFieldValue = true;
+                val = actFieldValue.ToString();
             }
 
             String actContactFieldValue = "";
