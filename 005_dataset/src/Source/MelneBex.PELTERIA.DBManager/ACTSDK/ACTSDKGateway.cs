@@ -279,6 +279,11 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
 
             if (opp == null) return;
             CustomSubEntityManager<OpportunityProduct> opportunityProductManager = m_actFramework.Products.OpportunityProductManager;
+            if (string.IsNullOrEmpty(pelteriaOppProduct.id))
+            {
+                InsertOpportunityProduct(ref pelteriaOppProduct, pelteriaOpportunity, pelteriaContact);
+                return;
+            }
             if (pelteriaOppProduct.id.Length > 36)
             {
                 pelteriaOppProduct.id = pelteriaOppProduct.id.Substring(1);
