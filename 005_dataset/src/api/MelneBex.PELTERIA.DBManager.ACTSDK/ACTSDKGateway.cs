@@ -177,7 +177,7 @@ namespace MelneBex.PELTERIA.DBManager.ACTSDK
                     act2Error.DatabaseName = CurrentDatabaseName;
                     act2Error.DBUserName = CurrentUserName;
 
-                    return null;
+                    continue;
                 }
 
                 pelteriaContact = Registry.getPELTERIAContact(contact.ID.ToString());
