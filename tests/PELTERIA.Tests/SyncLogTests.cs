@@ -40,6 +40,7 @@ namespace MelneBex.PELTERIA.Tests
             Assert.True(log.IsUserGUIDExist("u2", db, ann) > 0);
             Assert.Equal(-1, log.IsUserGUIDExist("u2", db, "bob"));
             log.InsertContactGUIDForSendAllData(new[] { Contact("c9", "a9", false, "n9", "o9", "p9") }, "u2", db, ann, true);
+            log.InsertContactGUIDForSendAllData(new[] { Contact("c1", "a8", false, "n8", "o8", "p8") }, "u3", db, ann, true);
 
             log.InsertContactGUIDForSendAllData(new[] { Contact("c1", "a1", true, "n1", "o1", "p1"), Contact("c2", "a2", false, "n2", "o2", "p2") }, "u1", db, ann, true);
             log.InsertContactGUIDs(new[] { "c3", "c4" }, "u1", db, ann);

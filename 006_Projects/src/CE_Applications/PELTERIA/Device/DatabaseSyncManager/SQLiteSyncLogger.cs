@@ -233,6 +233,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
                 throw new InvalidUserIDException();
             }
 
+            htActivities.Clear();
             for (int i = 0; i < contacts.Length; i++)
             {
                 PELTERIAContact contact = (PELTERIAContact)contacts[i];
@@ -299,6 +300,12 @@ namespace MelneBex.PELTERIA.DBSyncLog
             {
                 throw new InvalidUserIDException();
             }
+
+            htActivities.Clear();
+            htNH.Clear();
+            htOpportunities.Clear();
+            htOpportunityProducts.Clear();
+            htSecondaryContacts.Clear();
 
             log.Info("Inserting contacts begin");
 
@@ -1811,7 +1818,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
 
                     for (int i = 0; i < activityGUIDs.Length; i++)
                     {
-                        aID = GetActivityKey(activityGUIDs[i]);
+                        aID = GetActivityKey(activityGUIDs[i], IsContactGUIDExist(contactGUID, userGUID, dbName, pelteriaUserName));
 
                         if (aID != -1)
                         {
@@ -1919,7 +1926,7 @@ namespace MelneBex.PELTERIA.DBSyncLog
 
                     for (int i = 0; i < opportunityGUIDs.Length; i++)
                     {
-                        oID = GetOpportunityKey(opportunityGUIDs[i]);
+                        oID = GetOpportunityKey(opportunityGUIDs[i], IsContactGUIDExist(contactGUID, userGUID, dbName, pelteriaUserName));
                         if (oID != -1)
                         {
                             cmd.Parameters.Add(new SQLiteParameter("@soID", oID));
