@@ -99,7 +99,8 @@ namespace MelneBex.PELTERIA.DomainModel
             }
             else
             {
-                bbid = "N" + bbid;
+                if (!bbid.StartsWith("N"))
+                    bbid = "N" + bbid;
                 return true;
             }
         }
@@ -163,7 +164,9 @@ namespace MelneBex.PELTERIA.DomainModel
 		/// <param name="oValue"></param>
 		public void put(string key,Object oValue)
 		{
-			if (key!=null && oValue!=null)
+			if (oValue is DateTime)
+				put(key,(DateTime)oValue);
+			else if (key!=null && oValue!=null)
 			{
 			
 				//check and remove duplicates
@@ -185,7 +188,7 @@ namespace MelneBex.PELTERIA.DomainModel
 				if (m_htProperties.ContainsKey(key))
 					m_htProperties.Remove(key);
 
-				m_htProperties.Add(key,date.ToString());
+				m_htProperties.Add(key,(date.Kind == DateTimeKind.Utc ? date.ToLocalTime() : date).ToString());
 			}//if		
 		
 		}//put
