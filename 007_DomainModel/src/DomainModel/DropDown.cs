@@ -121,7 +121,7 @@ namespace MelneBex.PELTERIA.DomainModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.name == null ? 0 : this.name.GetHashCode();
         }
 
         public int CompareTo(Object obj)
