@@ -30,8 +30,8 @@ namespace MelneBex.PELTERIA.DomainModel
         {
             get
             {
-                String t = (String)Properties["type"];
-                if (t.Equals("Note"))
+                String t = (String)Properties["type"] ?? this.m_type;
+                if ("Note".Equals(t))
                     return true;
                 else
                     return false;
