@@ -317,7 +317,7 @@ namespace MelneBex.PELTERIA.Tests
         public void ProfileMadeFromAUserIsRenamedGetsAMovedUserLosesAnotherAndIsRemoved()
         {
             HHCDBSettings example = Example();
-            var sales = new SyncProfile { id = Guid.NewGuid().ToString(), Name = "Sales", GroupsToSyncGUIDs = new string[0] };
+            var sales = new SyncProfile { id = Guid.NewGuid().ToString(), Name = "Sales", GroupsToSyncGUIDs = new string[0], AllowExport = false };
             example.SyncProfilesList.Add(sales);
             var chris = new PELTERIAUser { DBUserName = "Chris", PELTERIAUserName = "chris@example.com", GroupsToSyncGUIDs = new string[0] };
             var dana = new PELTERIAUser { DBUserName = "Dana", PELTERIAUserName = "dana@example.com", UseProfile = true, SyncProfileID = sales.id };
@@ -368,6 +368,7 @@ namespace MelneBex.PELTERIA.Tests
 
             HHCDBSettings saved = main.ConfigurationManager.DBSettingsList.Single();
             Assert.Equal("Sales", saved.SyncProfilesList.Cast<SyncProfile>().Single().Name);
+            Assert.False(saved.SyncProfilesList.Cast<SyncProfile>().Single().AllowExport);    // the editor's copy keeps its restrictions
             Assert.All(saved.UserList, u => Assert.False(u.UseProfile));     // the users of the removed profile keep their own settings
             Assert.DoesNotContain("<Name>Field team</Name>", Saved("ChangeProfile"));
         }

@@ -500,6 +500,17 @@ namespace MelneBex.PELTERIA.DomainModel
             
             clonedUser.SecurityPurchased =  SecurityPurchased;
             clonedUser.SyncOpportunities = SyncOpportunities; //OPP
+            clonedUser.SyncProducts = SyncProducts;
+            clonedUser.SyncClearedActivities = SyncClearedActivities;
+            clonedUser.PELTERIAPlusType = PELTERIAPlusType;
+            clonedUser.OneWaySync = OneWaySync;
+            clonedUser.AllowExport = AllowExport;
+            clonedUser.AllowImport = AllowImport;
+            clonedUser.AllowCalendarExport = AllowCalendarExport;
+            clonedUser.AllowCalendarImport = AllowCalendarImport;
+            clonedUser.AllowSendAllData = AllowSendAllData;
+            clonedUser.SyncSecondaryContacts = SyncSecondaryContacts;
+            clonedUser.IsBrowseUser = IsBrowseUser;
 
             clonedUser.ProcessesToSync = ProcessesToSync;
             clonedUser.StatusesToSync = StatusesToSync;
