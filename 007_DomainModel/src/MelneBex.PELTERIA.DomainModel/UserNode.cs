@@ -680,7 +680,7 @@ namespace MelneBex.PELTERIA.DomainModel
 
 		public override int GetHashCode() 
 		{
-			return base.GetHashCode ();
+			return PELTERIAUserName == null ? 0 : PELTERIAUserName.GetHashCode ();
 		}
 
 
