@@ -62,15 +62,19 @@ namespace MelneBex.PELTERIA.DomainModel
             for(int i=0; i< nhTypeList.Length; i++)
             {
                 PELTERIANoteHistoryType childNH = nhTypeList[i];
+                bool found = false;
                 for(int j=0; j<this.noteHistoryTypes.Length; j++)
                 {
                     PELTERIANoteHistoryType parentNH = this.noteHistoryTypes[j];
                     if(childNH.Equals(parentNH))
                     {
+                        found = true;
                         if(!childNH.name.Equals(parentNH.name) || !childNH.active.Equals(parentNH.active))
                             return true;
                     }
                 }
+                if(!found)
+                    return true;
             }
             return nhListChanged;
         }
