@@ -244,7 +244,7 @@ namespace MelneBex.PELTERIA.Shared
 			}
 			finally
 			{
-				this.Close();
+				CloseForm();
 			}
 		}
 
