@@ -120,12 +120,13 @@ namespace MelneBex.PELTERIA.Shared
 		public static void setRegistryValue64(string keyName, string valueName, object value)
 		{
 			RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-			RegistryKey rks = getRegistryKey(keyName);
+			RegistryKey rks = rk.OpenSubKey(keyName, true);
 			if (rks != null)
 			{
 				rks.SetValue(valueName, value);
 				rks.Close();
 			}
+			rk.Close();
 		}
 
         private static RegistryKey getRegistryKey(string keyName)
@@ -631,6 +632,7 @@ namespace MelneBex.PELTERIA.Shared
 				catch(Exception x)
 				{
 					Debug.WriteLine("Error copying file:"+x.Message);
+					return;
 				}
 				StreamWriter fileWriter = new StreamWriter(installPath);
 				fileWriter.AutoFlush = true;
@@ -638,7 +640,7 @@ namespace MelneBex.PELTERIA.Shared
 				String line;
 				long lineCount=0;
 
-				while(lineCount < lineToUpdate-1)
+				while(lineCount < lineToUpdate)
 				{
 					line = sr.ReadLine();
 					if(line != null)
