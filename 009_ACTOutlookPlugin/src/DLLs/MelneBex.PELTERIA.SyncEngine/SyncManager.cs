@@ -277,17 +277,21 @@ namespace MelneBex.PELTERIA.SyncEngine
         #region Private Methods
         private void StartSyncExecuteThread()
         {
-            object syncInProcess = GlobalUtils.getRegistryValue("Software\\MelneBex\\PELTERIA", "SyncInProcess");
-            int syncInProcessInt = Convert.ToInt16(syncInProcess);
-            if (this.SyncInProcess || syncInProcessInt == 1)
+            lock (this)
             {
-                log.Info(String.Format("Attempting sync in mode:{0}. Sync already in process - abort", SyncMode));
-                return;
-            }
+                object syncInProcess = GlobalUtils.getRegistryValue("Software\\MelneBex\\PELTERIA", "SyncInProcess");
+                int syncInProcessInt = Convert.ToInt16(syncInProcess);
+                if (this.SyncInProcess || syncInProcessInt == 1)
+                {
+                    log.Info(String.Format("Attempting sync in mode:{0}. Sync already in process - abort", SyncMode));
+                    return;
+                }
 
-            syncExecuteThread = new Thread(new ThreadStart(StartSyncExecute));
-            syncExecuteThread.Name = "SyncExecute";
-            syncExecuteThread.Start();
+                syncExecuteThread = new Thread(new ThreadStart(StartSyncExecute));
+                syncExecuteThread.Name = "SyncExecute";
+                this.SyncInProcess = true;
+                syncExecuteThread.Start();
+            }
         }
 
         private void StartReviewExecuteThread()
