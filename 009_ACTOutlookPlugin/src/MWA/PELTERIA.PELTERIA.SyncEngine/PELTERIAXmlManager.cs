@@ -270,9 +270,9 @@ namespace MelneBex.PELTERIA.SyncEngine
 				foreach (string key in contactHT.Keys) {
 					if (contactHT[key] is String) {
 						String val = (String)contactHT[key];
-						if (key.Equals("ID"))
+						if (key.Equals("id"))
 							xtw.WriteElementString("ContactID", GlobalUtils.NormalizeStringForXML(val));
-						if (key.Equals("BBID"))
+						if (key.Equals("bbid"))
 							xtw.WriteElementString("ContactBBID", GlobalUtils.NormalizeStringForXML(val));
 					}
 					else {
@@ -841,7 +841,8 @@ namespace MelneBex.PELTERIA.SyncEngine
 			attrVal = getAttribute(node, "bbid");
 			if (attrVal != null) {
 				htProperties.Add("bbid", attrVal.Substring(1));
-				htProperties.Add("updateType", attrVal.Substring(0, 1));
+				if (!htProperties.ContainsKey("updateType"))
+					htProperties.Add("updateType", attrVal.Substring(0, 1));
 			}
 			attrVal = getAttribute(node, "createTime");
 			if (attrVal != null) {
