@@ -105,7 +105,7 @@ namespace MelneBex.PELTERIA.Tapi2Lib
 			this.phoneLines.Name = "phoneLines";
 			this.phoneLines.Size = new System.Drawing.Size(224, 21);
 			this.phoneLines.TabIndex = 1;
-			this.phoneLines.Click += new System.EventHandler(this.phoneLines_SelectedIndexChanged);
+			this.phoneLines.SelectionChangeCommitted += new System.EventHandler(this.phoneLines_SelectedIndexChanged);
 			// 
 			// setup
 			// 
