@@ -263,6 +263,11 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			log.Info("OnCommandAdvanced");
 			MainController controller = ((UserWizardController)this.Controller).GetMainController();
 			DTODBCache currDBCache = this.GetDatabaseCache();
+			if (currDBCache == null)
+			{
+				GlobalUtils.Message(WinUIUtils.getResourceString("warn.database.doesnot.exist"));
+				return;
+			}
 
 			DTOUserWizardData data = (DTOUserWizardData)this.GetWizardData();
 			ISyncFilter filter = data.CurrentFilter;
@@ -285,6 +290,11 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			log.Info("OnCommandAdvancedCalendar");
 			MainController controller = ((UserWizardController)this.Controller).GetMainController();
 			DTODBCache currDBCache = this.GetDatabaseCache();
+			if (currDBCache == null)
+			{
+				GlobalUtils.Message(WinUIUtils.getResourceString("warn.database.doesnot.exist"));
+				return;
+			}
 
 			DTOUserWizardData data = (DTOUserWizardData)this.GetWizardData();
 			ISyncFilter filter = data.CurrentFilter;
@@ -307,6 +317,11 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			log.Info("OnCommandAdvancedOpportunity");
 			MainController controller = ((UserWizardController)this.Controller).GetMainController();
 			DTODBCache currDBCache = this.GetDatabaseCache();
+			if (currDBCache == null)
+			{
+				GlobalUtils.Message(WinUIUtils.getResourceString("warn.database.doesnot.exist"));
+				return;
+			}
 			
 			DTOUserWizardData data = (DTOUserWizardData)this.GetWizardData();
 			ISyncFilter filter = data.CurrentFilter;
