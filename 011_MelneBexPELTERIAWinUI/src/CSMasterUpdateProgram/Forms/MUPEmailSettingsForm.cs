@@ -621,7 +621,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             SentFromEMail = txtFromEMail.Text;
             UseSSL = cbUseSSL.Checked;
             UseAuth = cbUseAuth.Checked;
-            SmtpTimeout = Int32.Parse(tbTimeout.Text);
+            int timeout;
+            if (Int32.TryParse(tbTimeout.Text, out timeout))
+                SmtpTimeout = timeout;
 
             SentFromNameGmail = tbGmailFromName.Text;
             SentFromEMailGmail = tbGmailFromEmail.Text;
@@ -798,6 +800,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             this.Cursor = Cursors.WaitCursor;
             btnTestEMail.Enabled = false;
             txtTestStatus.Text = "";
+            m_isTestMessageSent = false;
             try
             {
                 if (IsEmailSettingsValid())
@@ -826,12 +829,13 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             bool ret = false;
             log.Info("Testing email settings");
             
-            if (IsEmailSettingsDataValid())
+            int timeout;
+            if (IsEmailSettingsDataValid() && Int32.TryParse(tbTimeout.Text, out timeout))
             {
                 ConfigurationManager.MUP.EMailSettings mupOtherEmailSettings = new ConfigurationManager.MUP.EMailSettings(
                      txtSMTPServer.Text, txtSMTPPort.Text, txtUsername.Text, 
                      txtPassword.Text, txtFromName.Text, 
-                     txtFromEMail.Text, Int32.Parse(tbTimeout.Text), cbUseAuth.Checked,
+                     txtFromEMail.Text, timeout, cbUseAuth.Checked,
                      cbUseSSL.Checked, "", "", "", 
                      "", false, "", "", "", "",
                      tbGmailFromName.Text, tbGmailFromEmail.Text, tbGmailAuthorizationStatus.Text, 
@@ -871,12 +875,13 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             bool ret = false;
             log.Info("Testing gmail settings");
 
+            int timeout;
             if (IsGmailSettingsDataValid())
             {
                 ConfigurationManager.MUP.EMailSettings mupOtherEmailSettings = new ConfigurationManager.MUP.EMailSettings(
                      txtSMTPServer.Text, txtSMTPPort.Text, txtUsername.Text,
                      txtPassword.Text, txtFromName.Text,
-                     txtFromEMail.Text, Int32.Parse(tbTimeout.Text), cbUseAuth.Checked,
+                     txtFromEMail.Text, Int32.TryParse(tbTimeout.Text, out timeout) ? timeout : SmtpTimeout, cbUseAuth.Checked,
                      cbUseSSL.Checked, "", "", "",
                      "", false, "", "", "", "",
                      tbGmailFromName.Text, tbGmailFromEmail.Text, tbGmailAuthorizationStatus.Text,
@@ -916,12 +921,13 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             bool ret = false;
             log.Info("Testing outlook settings");
 
+            int timeout;
             if (IsOutlookSettingsDataValid())
             {
                 ConfigurationManager.MUP.EMailSettings mupOtherEmailSettings = new ConfigurationManager.MUP.EMailSettings(
                      txtSMTPServer.Text, txtSMTPPort.Text, txtUsername.Text,
                      txtPassword.Text, txtFromName.Text,
-                     txtFromEMail.Text, Int32.Parse(tbTimeout.Text), cbUseAuth.Checked,
+                     txtFromEMail.Text, Int32.TryParse(tbTimeout.Text, out timeout) ? timeout : SmtpTimeout, cbUseAuth.Checked,
                      cbUseSSL.Checked, "", "", "",
                      "", false, "", "", "", "",
                      tbGmailFromName.Text, tbGmailFromEmail.Text, tbGmailAuthorizationStatus.Text,
@@ -1170,6 +1176,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             this.Cursor = Cursors.WaitCursor;
             btnTestOutlookEmail.Enabled = false;
             tbTestOutlookEmailStatus.Text = "";
+            m_isTestMessageSent = false;
             try
             {
                 if (IsOutlookEmailSettingsValid())
@@ -1197,6 +1204,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             this.Cursor = Cursors.WaitCursor;
             btnTestGmail.Enabled = false;
             tbTestGmailStatus.Text = "";
+            m_isTestMessageSent = false;
             try
             {
                 if (IsGmailEmailSettingsValid())
