@@ -179,6 +179,7 @@ namespace MelneBex.PELTERIA.Tests
             Assert.Equal(db.PadPath, added.DatabaseFileName);
             Assert.Equal("Admin123", added.AdminPassword.getDecryptedText());
             Assert.NotEmpty(main.GetDBCache("Example").DTOFieldInfoList);
+            Assert.Equal("en-US", added.CultureInfoName);
         }
 
         [Fact]

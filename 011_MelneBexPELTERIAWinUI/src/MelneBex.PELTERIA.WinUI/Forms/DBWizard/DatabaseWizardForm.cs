@@ -712,6 +712,13 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         dtoProcessList = ((DTODBWizardData)Controller.Data).ProcessList;
         dtoProducts = ((DTODBWizardData)Controller.Data).Products;
         CurrentHost = ((DTODBWizardData)Controller.Data).CurrentHost;
+        DTODBCache addedDBCache = ((DBWizardController)Controller).GetDBCache( System.IO.Path.GetFileNameWithoutExtension(dbFileName) );
+        if (addedDBCache != null)
+        {
+          dtoOpportunityFieldInfoList = addedDBCache.DTOOpportunityFieldInfoList;
+          CultureInfoName = addedDBCache.CultureInfoName;
+          CurrencyISO = addedDBCache.CurrencyISO;
+        }
         email_settings = eSettings;
       }
       else
