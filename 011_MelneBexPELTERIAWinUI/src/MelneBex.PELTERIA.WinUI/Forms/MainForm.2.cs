@@ -315,9 +315,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             for (int rowIndex = 0; rowIndex < this.m_userAccountsTable.Rows.Count; rowIndex++) {
                 DataRow row = this.m_userAccountsTable.Rows[rowIndex];
                 string pelteriaUserName = (string)row["PELTERIAUserName"];
-                m_selectedPELTERIAUser = GetSelectedUser(pelteriaUserName);
+                object rowUser = GetSelectedUser(pelteriaUserName);
 
-                if (null == m_selectedPELTERIAUser) {
+                if (null == rowUser) {
                     string dbName = (string) row["DBName"];
                     DTODBCache dbCache = m_mainController.GetDBCache(dbName);
                     row.BeginEdit();
