@@ -165,7 +165,7 @@ namespace MelneBex.PELTERIA.MUP
                 int Revision2 = myFileVersionInfo.FileBuildPart;
                 int Compilation2 = myFileVersionInfo.FileBuildPart;
 
-                if (!((MajorRev <= MajorRev2 && MinorRev <= MinorRev2 && Revision <= Revision2)))
+                if (MajorRev > MajorRev2 || (MajorRev == MajorRev2 && (MinorRev > MinorRev2 || (MinorRev == MinorRev2 && Revision > Revision2))))
                 {
                     GlobalUtils.Message("New update is available:" + Environment.NewLine + "Version: " + MajorRev.ToString() + "." + MinorRev.ToString() + "." + Revision.ToString() + "." + Compilation.ToString() + Environment.NewLine + "For more details and download visit: " + UpdatePath, "MelneBex update available", MessageBoxIcon.Asterisk);
                 }

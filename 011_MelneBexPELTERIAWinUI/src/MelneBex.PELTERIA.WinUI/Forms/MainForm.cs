@@ -535,7 +535,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             int pelteriaVersionPrivate = fvi.FileBuildPart;
 
             
-            if (!(VersionMajor <= pelteriaVersionMajor && VersionMinor <= pelteriaVersionMinor) || VersionBuild > pelteriaVersionBuild)
+            if (VersionMajor > pelteriaVersionMajor || (VersionMajor == pelteriaVersionMajor && (VersionMinor > pelteriaVersionMinor || (VersionMinor == pelteriaVersionMinor && VersionBuild > pelteriaVersionBuild))))
             {
                 GlobalUtils.Message("New update is available:" + System.Environment.NewLine + "Version: " + VersionMajor + "." + VersionMinor + "." + VersionBuild + "." + VersionPrivate + System.Environment.NewLine + "For more details and download visit: " + url, "MelneBex update available", MessageBoxIcon.Asterisk);           
             }
