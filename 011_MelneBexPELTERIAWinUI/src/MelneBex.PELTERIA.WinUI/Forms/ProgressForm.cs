@@ -455,7 +455,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             }
             finally
             {
-                Close();
+                CloseForm();
             }
         }
 
@@ -497,13 +497,16 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
             object[] paramArray = new object[] { args };
 
+            ProgressForm form = ProgressForm.progressForm;
+            if (form == null) return;
+
             // Wait that the form is created
-            while (!ProgressForm.progressForm.IsHandleCreated)
+            while (!form.IsHandleCreated)
             {
                 Thread.Sleep(50);
             }
 
-            progressForm.Invoke(UpdateFormDel, paramArray);            
+            form.Invoke(UpdateFormDel, paramArray);            
         }
 
         /// <summary>
