@@ -91,6 +91,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private SubscriptionType m_subscriptionType = SubscriptionType.PELTERIA; // It is PELTERIA Subscription by default
         private IContainer components = null;
         private bool m_isBrowseUser = false;
+        private List<DTOUserProfileInfo> m_browseUsers = new List<DTOUserProfileInfo>();
         
         #endregion
         #region Ctor/Dispose
@@ -936,6 +937,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			for (int i = 0; i < dtoUserProfileInfoList.Length; i++)
             {
                 userData = dtoUserProfileInfoList[i];
+                m_isBrowseUser = m_browseUsers.Contains(userData);
 
                 ISyncFilter pelteriaUserFilter = null;
 
@@ -1187,8 +1189,10 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                             newPELTERIAUser.DTOFieldInfoList = FieldMapUtil.CloneDTOFieldInfoList(dtoFieldInfoList);
                             newPELTERIAUser.FieldInfoList = FieldMapUtil.CloneFieldInfoList(fieldInfoList);
                         }
+                        fieldInfoList = newPELTERIAUser.FieldInfoList;
+                        dtoFieldInfoList = newPELTERIAUser.DTOFieldInfoList;
 
-                        if (newPELTERIAUser.MapQSalesFields)
+                        if (fieldInfoList != null && dtoFieldInfoList != null && newPELTERIAUser.MapQSalesFields)
                         {
                             Hashtable qsalesRealFieldNames = dtoWizardData.CurrentDBSetting.QSalesRealFieldNames;
                             IDictionaryEnumerator idqsalesRealFieldNames = qsalesRealFieldNames.GetEnumerator();
@@ -1292,7 +1296,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                                 }
                             }
                         }
-                        else
+                        else if (fieldInfoList != null && dtoFieldInfoList != null)
                         {
                             Hashtable qsalesRealFieldNames = dtoWizardData.CurrentDBSetting.QSalesRealFieldNames;
                             IDictionaryEnumerator idqsalesRealFieldNames = qsalesRealFieldNames.GetEnumerator();
@@ -1933,6 +1937,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             {
                 ListViewItem item = CreateUserListViewItem();
                 lvUsers.Items.Add(item);
+                if (m_isBrowseUser)
+                    m_browseUsers.Add((DTOUserProfileInfo)item.Tag);
                 ClearUserData();
                 cmbDBUserName.Focus();
             }
@@ -2071,6 +2077,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             log.Debug("TestDatabaseConnection");
             string errorMessage = WinUIUtils.getResourceString("msg.test.login.failed");
             bool check = false;
+            m_isBrowseUser = false;
 
             Cursor.Current = Cursors.WaitCursor;
             if (dbName.Equals(""))
@@ -2512,7 +2519,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             e.DrawBackground();
             Brush brush = SystemBrushes.ControlText;
             Font font = e.Font;
-            if (e.Index > 0)       // First item is already used
+            if (e.Index >= 0)       // Nothing to draw when no item is given
             {
                 if (((PELTERIAUser)cmbDBUserName.Items[e.Index]).UserStatus == UserStatus.Disabled)
                 {
