@@ -87,7 +87,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                 if (RefreshGrid == false)
                     dgUserAccounts.CurrentCellChanged += new EventHandler(OnUserAccounts_CurrentCellChanged);
                 dgUserAccounts.Select(i);
-                if (GetSelectedUser().DBUserName == pelteriaUser.DBUserName &&
+                if (GetSelectedUser() != null &&
+                    GetSelectedUser().DBUserName == pelteriaUser.DBUserName &&
                     GetSelectedUser().PELTERIAUserName == pelteriaUser.PELTERIAUserName)
                 {
                     i = 1000; //Poor mans break
@@ -389,7 +390,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                         sc.Status.Equals(ServiceControllerStatus.Running))
                         sc.Stop();
 
-                    ThreadPool.QueueUserWorkItem(_ => StopServiceAndWait(sc));
+                    ThreadPool.QueueUserWorkItem(_ => { try { StopServiceAndWait(sc); } catch (Exception ex) { log.Warn("RestartSyncService: " + ex.Message); _resetEvent.Set(); } });
                     ThreadPool.QueueUserWorkItem(_ => ResetEvent());
                 }
             }
@@ -796,6 +797,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             log.Info("OnContactsChange_LinkClicked");
 
             DTOUserWizardData wizardData = CreateDTOUserWizardData();
+            if (wizardData == null) return;
             bool hasProfile = m_selectedPELTERIAUser.UseProfile;
             HHCDBSettings dbSettings = WizardHelper.RunUserWizardAsDialog(wizardData, 3, m_mainController);
             if (dbSettings != null)
@@ -833,6 +835,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private void OnActivitiesChange_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             DTOUserWizardData wizardData = CreateDTOUserWizardData();
+            if (wizardData == null) return;
 
             bool hasProfile = m_selectedPELTERIAUser.UseProfile;
             HHCDBSettings dbSettings = WizardHelper.RunUserWizardAsDialog(wizardData, 4, m_mainController);
@@ -871,6 +874,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private void OnNHChange_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             DTOUserWizardData wizardData = CreateDTOUserWizardData();
+            if (wizardData == null) return;
 
             bool hasProfile = m_selectedPELTERIAUser.UseProfile;
             HHCDBSettings dbSettings = WizardHelper.RunUserWizardAsDialog(wizardData, 5, m_mainController);
@@ -919,6 +923,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private void OnOpportunityChanged_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             DTOUserWizardData wizardData = CreateDTOUserWizardData();
+            if (wizardData == null) return;
             bool hasProfile = m_selectedPELTERIAUser.UseProfile;
             HHCDBSettings dbSettings = WizardHelper.RunUserWizardAsDialog(wizardData, 7, m_mainController);
             if (dbSettings != null)
