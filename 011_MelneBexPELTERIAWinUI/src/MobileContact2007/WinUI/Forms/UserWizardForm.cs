@@ -59,7 +59,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
                     // Set the database fields that are not bound directly to the filter.
                     PELTERIAUser cachedUser = GetPELTERIAUserFromCache(GetDatabaseCache().UserList, tbDBUserName.Text);
-                    ((PELTERIAUser)filter).id = cachedUser.id;
+                    if (cachedUser != null) ((PELTERIAUser)filter).id = cachedUser.id;
                     if (cachedUser != null) ((PELTERIAUser)filter).FullName = cachedUser.FullName;
                     filter.AccountTypeName = m_accountTypeName;
                     filter.SecurityPurchased = m_securityPurchased;
@@ -480,7 +480,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             FormValidator.ControlValidator ValidateEmailSettings = new FormValidator.ControlValidator(FormValidator.IsDataValid);
 
             tbDBPassword.Tag = (Object)TestDatabaseConnection(tbDBUserName.Text, tbDBPassword.Text, databaseFileName);
-            if (m_emailSettings == null) 
+            if (m_emailSettings == null && lbActDatabases.SelectedItem != null) 
                 m_emailSettings = ((HHCDBSettings)lbActDatabases.SelectedItem).EmailSettings;
 
             if (m_dailyAlerts == null) m_dailyAlerts = new EmailDailyAlerts();
