@@ -1344,7 +1344,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             else
                 m_isTestMessageSent = false;
 
-            InitEmailTabs("");
+            InitEmailTabs(rbGmail.Checked ? "gmail" : (rbOutlook.Checked ? "outlook" : "smtp"));
 			if (lstErrorAlertsEmails.Items.Count>0)
 				lstErrorAlertsEmails.Items.Clear();
 
@@ -1756,7 +1756,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			SentFromEMail=txtFromEMail.Text;
             UseAuth = cbUseAuth.Checked;
             UseSSL = cbUseSSL.Checked;
-            Timeout = int.Parse(tbTimeout.Text);
+            Timeout = ParseTimeout();
 
             SentFromNameGmail = tbGmailFromName.Text;
             SentFromEMailGmail = tbGmailFromEmail.Text;
@@ -1983,6 +1983,12 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 			return GlobalUtils.IsEmailAddress(email);
 		}
 
+        private int ParseTimeout()
+        {
+            int value;
+            return int.TryParse(tbTimeout.Text, out value) ? value : m_mupAppSettings.EmailSettings.SmtpTimeout;
+        }
+
         private bool IsPortDataValid()
         {
             if (txtSMTPPort.Text.Equals("")) return false;
@@ -2008,7 +2014,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     txtPassword.Text,
                     txtFromName.Text,
                     txtFromEMail.Text,
-                    int.Parse(tbTimeout.Text),
+                    ParseTimeout(),
                     cbUseAuth.Checked,
                     cbUseSSL.Checked,
                     "", // Need Attachment
@@ -2059,7 +2065,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     txtPassword.Text,
                     txtFromName.Text,
                     txtFromEMail.Text,
-                    int.Parse(tbTimeout.Text),
+                    ParseTimeout(),
                     cbUseAuth.Checked,
                     cbUseSSL.Checked,
                     "", // Need Attachment
@@ -2110,7 +2116,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     txtPassword.Text,
                     txtFromName.Text,
                     txtFromEMail.Text,
-                    int.Parse(tbTimeout.Text),
+                    ParseTimeout(),
                     cbUseAuth.Checked,
                     cbUseSSL.Checked,
                     "", // Need Attachment
@@ -2156,10 +2162,10 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 				Control ctrl = controlColl[i];
 
 				if( ctrl.Controls.Count > 0 )
-					EnableFormUpdatingListeners(ctrl.Controls);
+					EnableEmailSettingUpdatingListeners(ctrl.Controls);
 				else
 				{
-					if( ctrl is TextBox && ctrl.Name != "txtTestStatus" )
+					if( ctrl is TextBox && !(ctrl as TextBox).ReadOnly )
 						(ctrl as TextBox).TextChanged += new EventHandler(onEmailSettingUpdated);
 					else if( ctrl is ComboBox || ctrl is ListBox || ctrl is CheckedListBox )
 						(ctrl as ListControl).SelectedValueChanged += new EventHandler(onEmailSettingUpdated);
