@@ -689,13 +689,18 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private void OnQSalesCheckedChanged(object sender, EventArgs e)
         {
             int cnt = 0;
+            bool reservedSlotsMapped = false;
             for (int i = 0; i < m_filter.FieldInfoList.Length; i++)
             {
                 if (m_filter.FieldInfoList[i].isMapped)
+                {
                     cnt++;
+                    if (i >= 66 && i <= 72 && !m_filter.MapQSalesFields)
+                        reservedSlotsMapped = true;
+                }
             }
 
-            if (cnt > 66)
+            if (cnt > 66 || reservedSlotsMapped)
             {
                 if (cbQSales.Checked)
                 {
