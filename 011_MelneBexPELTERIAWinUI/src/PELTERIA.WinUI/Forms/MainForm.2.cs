@@ -716,7 +716,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 					break;
 
 			}
-			UpdateSyncDisplay(message, syncSummary.UserName);
+			UpdateSyncDisplay(message, syncSummary != null ? syncSummary.UserName : null);
 			log.Debug("/UpdateSyncStatusControls ended");
 		}
 
