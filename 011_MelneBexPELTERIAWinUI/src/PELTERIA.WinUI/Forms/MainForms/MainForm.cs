@@ -641,8 +641,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             // update connection state icon and connection status text
             if (state == MelneBex.PELTERIA.Shared.ConnectionManagement.ConnectionState.Offline)
             {
-                this.sbpConnectionStatus.Text = Resources.ResourceMgr.getResourceString("connection.status.online");
-                this.sbpConnectionStatus.Icon = Resources.ResourceMgr.getResourceIcon("connection.icon.online");
+                this.sbpConnectionStatus.Text = Resources.ResourceMgr.getResourceString("connection.status.offline");
+                this.sbpConnectionStatus.Icon = Resources.ResourceMgr.getResourceIcon("connection.icon.offline");
             }
             else
             {
