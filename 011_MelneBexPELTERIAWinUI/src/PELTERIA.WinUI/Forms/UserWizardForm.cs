@@ -402,6 +402,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 
             System.Drawing.Brush myBrush = System.Drawing.SystemBrushes.ControlText;
             Font normalFont = e.Font;
+            if (e.Index < 0)
+                return;
             if (((PELTERIAUser)lbUsers.Items[e.Index]).UserStatus == UserStatus.ITEM_NONRENEWED)
             {
                 myBrush = Brushes.Gray;
