@@ -230,6 +230,9 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                             dbUser = dbCache.UserList[i];
                     }
 
+                    if (dbUser == null)
+                        continue;
+
                     user.FieldInfoList = dbUser.FieldInfoList;
                     user.ActivityTypesToSync = dbUser.ActivityTypesToSync;
                     user.DTOFieldInfoList = dbUser.DTOFieldInfoList;
