@@ -145,7 +145,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 					return;
 				}
 			}
-            if (m_syncSummaryDTO != null)
+            else if (m_syncSummaryDTO != null)
             {
                 InitializeDBDetails(m_syncSummaryDTO);
             }
