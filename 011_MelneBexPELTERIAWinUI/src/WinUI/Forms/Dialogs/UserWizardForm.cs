@@ -27,7 +27,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         private void GetGroupNamesFromGuids(string[] guids, PELTERIAGroup[] groups, ArrayList namesList, SyncProfile profile)
         {
             PELTERIAUser user = GetPELTERIAUserFromCache(GetDatabaseCache().UserList, tbDBUserName.Text);
-            string fullName = user.FullName;
+            string fullName = user != null ? user.FullName : null;
             foreach (var g in groups)
             {
                 if (g != null)
