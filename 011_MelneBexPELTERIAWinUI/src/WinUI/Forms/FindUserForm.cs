@@ -203,6 +203,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 		
 		private void lvResults_DoubleClick(object sender, EventArgs e)
 		{
+			if (lvResults.SelectedItems.Count == 0 || lvResults.SelectedItems[0].SubItems[0].Text == string.Empty)
+				return;
 			this.DialogResult = DialogResult.OK;
 			this.Close();
 			SelectedUserIndex = GetSelectedUserIndex();
