@@ -460,7 +460,11 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     {
 
                         cbQSales.Enabled = true;
-                        if (cbQSales.Checked)
+                        if (dtoFieldInfoList == null)
+                        {
+                            // the DTO field list is not set yet; it is loaded below
+                        }
+                        else if (cbQSales.Checked)
                         {
 
                             Hashtable realNames = dtoUserWizardData.CurrentDBSetting.QSalesRealFieldNames;
