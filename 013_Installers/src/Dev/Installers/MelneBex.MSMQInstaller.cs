@@ -80,6 +80,8 @@ namespace MelneBex.MSMQInstaller {
 						}
 					} else if (operatingSystemName.Contains("Windows 8") || operatingSystemName.Contains("Server 2012") || operatingSystemName.Contains("Windows 10") || operatingSystemName.Contains("Server 2016")) {
 						args = " /online /enable-feature /all /featurename:MSMQ-Server";
+					} else if (System.Environment.OSVersion.Version >= new Version(6, 2)) {
+						args = " /online /enable-feature /all /featurename:MSMQ-Server";
 					} else {
 						args = " MSMQ-Container;MSMQ-Server /unattendfile:\"" + instDir + "MSMQVistaUnattended.xml\"";
 					}
@@ -87,7 +89,7 @@ namespace MelneBex.MSMQInstaller {
 					Debug.WriteLine("Args: " + args);
 
 					if (msmqExists == null) {
-						if (operatingSystemName != null && (operatingSystemName.Contains("Windows 8") || operatingSystemName.Contains("Server 2012") || operatingSystemName.Contains("Windows 10") || operatingSystemName.Contains("Server 2016"))) {
+						if (args.StartsWith(" /online", StringComparison.Ordinal)) {
 							string sys32Dir = System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Windows), "system32");
 							if (System.Environment.Is64BitOperatingSystem && !System.Environment.Is64BitProcess) {
 								sys32Dir = System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Windows), "sysnative");
