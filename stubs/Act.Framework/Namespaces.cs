@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 // Namespaces the callers import (using lines) but take no type from: each holds one internal marker so
 // that the namespace exists and the using lines resolve.
 namespace Act.Shared.Errors { internal static class NamespaceMarker { } }

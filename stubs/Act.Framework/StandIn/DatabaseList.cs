@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 // The databases this machine has opened, by name: what a host log-on (host + database name) finds.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 // One open ACT! database per .pad path: read from its JSON file, every change written back at once.
 using System;
 using System.Collections.Generic;

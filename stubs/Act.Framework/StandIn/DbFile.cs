@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 // The JSON shape of one ACT! database (the .pad file itself).
 using System;
 using System.Collections.Generic;

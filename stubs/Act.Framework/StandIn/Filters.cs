@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 // Filtering of records by IFilterCriteria and sorting by SortCriteria.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 // The tables and columns an ACT! database knows (standard ones here, custom ones in the file),
 // and the conversion of column values between the file and the typed values callers see.
 using System;

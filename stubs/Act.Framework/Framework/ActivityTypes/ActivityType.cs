@@ -1,4 +1,4 @@
-// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in 005_dataset.
+// Stand-in for the ACT! SDK (Act.Framework) for this project, written from its callers in src/MelneBex.PELTERIA.DBManager.
 namespace Act.Framework.ActivityTypes
 {
     /// <summary>A kind of activity (Call, Meeting, To-do ...), kept in the database's list of activity types.</summary>
