@@ -1,4 +1,4 @@
-// Namespaces the ACT! gateway imports (using lines in Source/MelneBex.PELTERIA.DBManager/ACTSDK/ACTSDKGateway.cs)
+// Namespaces the ACT! gateway imports (using lines in ACTSDKGateway.OpportunityProducts.cs)
 // but takes no type from: each holds one internal marker so that the namespace exists and the using lines resolve.
 namespace MelneBex.PELTERIA.Shared.Enums { internal static class NamespaceMarker { } }
 namespace MelneBex.PELTERIA.Shared.Interfaces { internal static class NamespaceMarker { } }
