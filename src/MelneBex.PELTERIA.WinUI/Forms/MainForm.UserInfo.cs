@@ -315,7 +315,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             for (int rowIndex = 0; rowIndex < this.m_userAccountsTable.Rows.Count; rowIndex++) {
                 DataRow row = this.m_userAccountsTable.Rows[rowIndex];
                 string pelteriaUserName = (string)row["PELTERIAUserName"];
-                object rowUser = GetSelectedUser(pelteriaUserName);
+                PELTERIAUser rowUser = GetSelectedUser(pelteriaUserName);
 
                 if (null == rowUser) {
                     string dbName = (string) row["DBName"];
