@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the PELTERIA server (the maker's m-ware sync server, default setting
 https://mware.example/ws2007/, the user wizard's https://sync.example/server/).
-It answers what PELTERIAHttpManager (002 CommunicationManager) and the console's user
+It answers what PELTERIAHttpManager (CommunicationManager) and the console's user
 statistics page send, on 127.0.0.1 over TLS, and keeps accounts and everything it was
 sent in plain JSON files in a data directory.
 
