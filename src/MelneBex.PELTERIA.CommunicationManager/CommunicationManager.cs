@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Management;
 using System.Messaging;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using MelneBex.PELTERIA.Shared;
 using System.Diagnostics;
@@ -30,7 +34,7 @@ namespace MelneBex.PELTERIA.CommunicationManager
         private string usersSID = "S-1-5-32-545";
         private string currentPrincipalName = "";
 
-        private BinaryMessageFormatter m_bmfMessageFormatter = new BinaryMessageFormatter();
+        private BinaryMessageFormatter m_bmfMessageFormatter = new IPCMessageFormatter();
         private Message message = new System.Messaging.Message();
 
 		#region ctor
@@ -519,5 +523,34 @@ namespace MelneBex.PELTERIA.CommunicationManager
             }
 		}
 		#endregion
+
+        /// <summary>
+        /// Writes as the BinaryMessageFormatter does, and reads back only the types that the console and the
+        /// sync engine send one another (IPCMessage, its bodies and their lists): other local programs may write
+        /// to the queues too.
+        /// </summary>
+        private class IPCMessageFormatter : BinaryMessageFormatter, IMessageFormatter
+        {
+            public new object Read(Message message)
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new IPCMessageBinder();
+                message.BodyStream.Position = 0;
+                return formatter.Deserialize(message.BodyStream);
+            }
+        }
+
+        private class IPCMessageBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Assembly pelteria = typeof(IPCMessage).Assembly;
+                if (new AssemblyName(assemblyName).Name == pelteria.GetName().Name)
+                    return pelteria.GetType(typeName, true);
+                if (typeName == typeof(ArrayList).FullName)
+                    return typeof(ArrayList);
+                throw new SerializationException("CommunicationManager: " + typeName + " is not a type of the PELTERIA messages.");
+            }
+        }
 	}
 }

@@ -27,6 +27,7 @@ namespace MelneBex.PELTERIA.Shared
 		public static ProgressForm progressForm = null;
 		private object m_target	= null;
 		private object[] m_args = null; 
+		private Exception m_error = null;
 
 		public static bool UpdateControls = false;
 
@@ -134,8 +135,11 @@ namespace MelneBex.PELTERIA.Shared
 			m_target	  = target;
 			m_methodName  = methodName;
 			m_args		  = args;
+			m_error		  = null;
         
 			RunMethodThread();
+			if ( m_error != null )
+				throw m_error;
 		}
 
 		private void RunMethodThread()
@@ -268,6 +272,7 @@ namespace MelneBex.PELTERIA.Shared
 			catch ( Exception e ) 
 			{
 				Debug.WriteLine ( "ProgressForm:CallMethod: " + e.Message );
+				m_error = e;
 			}			
 		}
 

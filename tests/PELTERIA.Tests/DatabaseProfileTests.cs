@@ -315,6 +315,18 @@ namespace MelneBex.PELTERIA.Tests
             Assert.All(accounts, a => Assert.Contains(a, saved));
         }
         [Fact]
+        public void LoadSettingsGivesNoteHistoryTypesWithoutIdTheDatabasesIds()
+        {
+            HHCDBSettings example = Example();
+            var chris = new PELTERIAUser { DBUserName = "Chris", PELTERIAUserName = "chris@example.com", GroupsToSyncGUIDs = new string[0],
+                NHTypesToSync = new[] { new PELTERIANoteHistoryType { name = "Note" }, new PELTERIANoteHistoryType { name = "Meeting Held" } } };
+            example.AddPELTERIAUser(chris);
+            // File > Load, once the loaded settings' database caches are made (its form's own state is not used)
+            Call(System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainForm)), "UpdateNoteHistoriesWithNHTypeID", main);
+            Assert.Equal(new[] { 0, 2 }, Array.ConvertAll(chris.NHTypesToSync, t => t.id));
+        }
+
+        [Fact]
         public void ProfileMadeFromAUserIsRenamedGetsAMovedUserLosesAnotherAndIsRemoved()
         {
             HHCDBSettings example = Example();

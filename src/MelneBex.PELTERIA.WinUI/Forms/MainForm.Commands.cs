@@ -212,7 +212,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
 										for(int i=0; i<dbCacheDTO.NHTypeList.Length; i++)
 										{
 											nHTypeFromDb = dbCacheDTO.NHTypeList[i];
-											if(nHType.id.Equals(nHTypeFromDb.id))
+											if(nHType.name.Equals(nHTypeFromDb.name))
 												nHType.id = nHTypeFromDb.id;
 										}
 									}

@@ -746,7 +746,8 @@ namespace MelneBex.PELTERIA.WinUI.Forms
                     (HHCDBSettings[])dbSettingsList.ToArray(typeof(HHCDBSettings));
 
                 m_selectedPELTERIAUser = GetSelectedUser();
-                m_selectedPELTERIAUser.IsSyncingScopeChanged = true;
+                if (m_selectedPELTERIAUser != null)
+                    m_selectedPELTERIAUser.IsSyncingScopeChanged = true;
                 m_mainController.OnConfigurationUpdated(new ControllerDataUpdatedArgs("DBUserInfoChanged"));
             }
         }

@@ -55,6 +55,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
         public bool m_displayModal = true;
         private object m_target = null;
         private object[] m_args = null;
+        private Exception m_error = null;
         private Thread executeMethodThread = null;
 
         /// <summary>
@@ -263,8 +264,11 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             m_target = target;
             m_methodName = methodName;
             m_args = args;
+            m_error = null;
 
             RunMethodThread();
+            if (m_error != null)
+                throw m_error;
         }
         #endregion
 
@@ -478,6 +482,7 @@ namespace MelneBex.PELTERIA.WinUI.Forms
             catch (Exception e)
             {
                 Debug.WriteLine("ProgressForm:CallMethod: " + e.Message);
+                m_error = e;
             }
         }
 
